@@ -1,0 +1,36 @@
+namespace Beldera.Gameserver.Debugger {
+	using Beldera.UI;
+	using Popup;
+	using UnityEngine;
+
+	public class UIReportCategories: MonoBehaviour {
+		public UIListViewer categoriesList;
+		public UIReportCategory categoryDetail;
+
+		/// <summary>
+		/// Rebuilds the category list from the server each time the panel is shown.
+		/// </summary>
+		public void OnEnable() {
+			Debugger.Instance.GetCategories(
+				(Categories result) => {
+					categoriesList.Empty();
+					foreach (var category in result.categories) {
+						// A per-iteration copy so each button's closure opens its own category.
+						var c = category;
+						categoriesList.Add(category.name,
+							() => {
+								PopupWindow.instance.ShowPopup(categoryDetail.gameObject, c.name, true,
+									obj => {
+										var detail = obj.GetComponent<UIReportCategory>();
+										detail.ShowReports(c.id);
+									});
+							}
+						);
+					}
+					categoriesList.AutoResize();
+				}
+			);
+
+		}
+	}
+}

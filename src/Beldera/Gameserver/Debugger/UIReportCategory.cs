@@ -1,0 +1,69 @@
+namespace Beldera.Gameserver.Debugger {
+	using System.Linq;
+	using RestSharp.Contrib;
+	using TMPro;
+	using Beldera.UI;
+	using Popup;
+	using UnityEngine;
+	using UnityEngine.UI;
+
+	public class UIReportCategory: MonoBehaviour {
+		public UIListViewer buglist;
+		public UIReportDetail reportDetail;
+		public UIReportAdd addWindow;
+
+		int actual = 0;
+
+		/// <summary>
+		/// Remembers the category so Reload and ShowAdd reuse it.
+		/// </summary>
+		public void ShowReports(int category) {
+			actual = category;
+			Debugger.Instance.GetReports(
+				(Reports result) => {
+					buglist.Empty();
+					foreach (var report in result.reports) {
+						var r = report;
+						buglist.Add(report.name,
+							report.status,
+							report.votes.Length.ToString(),
+							report.GetStatusColor(),
+							()=>{
+								PopupWindow.instance.ShowPopup(reportDetail.gameObject, r.name, true,
+									obj => {
+										var detail = obj.GetComponent<UIReportDetail>();
+										detail.ShowReport(r);
+									});
+							},
+							() => {
+								//vote
+								int status = r.votes.Contains(GameserverManager.LocalUser.name) ? 0 : 1;
+								Debugger.Instance.VoteForReport(r.id, GameserverManager.LocalUser.name, status);
+								// Waits 1 s so the vote reaches the server before the list is
+								// fetched again.
+								Invoke("Reload", 1);
+							}
+						);
+					}
+					buglist.AutoResize();
+				}, 0, category
+			);
+		}
+
+		void Reload() {
+			ShowReports(actual);
+		}
+
+		public void ShowAdd() {
+			// The header text is inserted in place of {0} in the title.
+			PopupWindow.instance.ShowPopup(addWindow.gameObject, "Add report to {0}|" + PopupWindow.instance.headerText.text, true,
+				obj => {
+					var add = obj.GetComponent<UIReportAdd>();
+					// New reports from this popup go into the category currently shown.
+					add.category = actual;
+				}
+			);
+		}
+
+	}
+}
