@@ -1,0 +1,35 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using GamePlayer;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>Starts the player on a scene with a fresh data folder, and keeps the log lines for a test to read.</summary>
+    public class Game : IDisposable
+    {
+        public readonly List<string> Log = new List<string>();
+        readonly Application.LogCallback listener;
+
+        public Game(string scene = null, string dataPath = null)
+        {
+            Application.persistentDataPath = dataPath ?? Directory.CreateTempSubdirectory("game-test").FullName;
+            PlayerPrefs.Reload();
+            listener = (text, trace, type) => Log.Add(type + ": " + text);
+            Application.logMessageReceived += listener;
+            if (scene != null) Player.Start(scene);
+        }
+
+        public string DataPath { get { return Application.persistentDataPath; } }
+
+        public void Run(params string[] commands) { foreach (var c in commands) Player.Execute(c); }
+
+        public bool Logged(string part) { return Log.Exists(l => l.Contains(part)); }
+
+        public void Dispose() { Application.logMessageReceived -= listener; }
+    }
+}
