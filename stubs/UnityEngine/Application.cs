@@ -9,7 +9,7 @@ namespace UnityEngine
     public enum SystemLanguage { English = 10, Czech = 6, Unknown = 42 }
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
-    public static class Application
+    public static partial class Application
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
 

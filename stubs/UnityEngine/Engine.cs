@@ -75,9 +75,26 @@ namespace UnityEngine
             }
         }
 
+        static List<GameObject> building;
+        internal static bool IsBuilding { get { return building != null; } }
+
+        /// <summary>While a scene is built its objects wait; then each is woken in the order made, as a loaded scene is.</summary>
+        internal static void Build(Action builder)
+        {
+            building = new List<GameObject>();
+            try { builder(); }
+            finally
+            {
+                var made = building;
+                building = null;
+                foreach (var go in made.Where(g => !g.destroyed && g.activeInHierarchy)) Activated(go);
+            }
+        }
+
         internal static void ComponentAdded(Component c)
         {
             if (c is MonoBehaviour mb) behaviours.Add(mb);
+            if (building != null) { if (!building.Contains(c.gameObject)) building.Add(c.gameObject); return; }
             if (c.gameObject.activeInHierarchy) Activate(c);
         }
 
@@ -94,7 +111,11 @@ namespace UnityEngine
             Call(b, "OnEnable");
         }
 
-        internal static void Activated(GameObject go) { foreach (var c in go.components.ToList()) Activate(c); }
+        internal static void Activated(GameObject go)
+        {
+            if (building != null) { if (!building.Contains(go)) building.Add(go); return; }
+            foreach (var c in go.components.ToList()) Activate(c);
+        }
 
         internal static void Deactivated(GameObject go)
         {

@@ -14,7 +14,7 @@ namespace UnityEngine
         public int tapCount { get; set; }
     }
 
-    public static class Input
+    public static partial class Input
     {
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
         static readonly bool[] mouseHeld = new bool[3], mouseDown = new bool[3], mouseUp = new bool[3];

@@ -11,7 +11,7 @@ namespace UnityEngine
     public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
-    public class Object
+    public partial class Object
     {
         static int nextId;
         readonly int instanceId = ++nextId;
@@ -89,7 +89,7 @@ namespace UnityEngine
         internal object CloneFields() { return MemberwiseClone(); }
     }
 
-    public sealed class GameObject : Object
+    public sealed partial class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
         internal bool activeSelfFlag = true;
@@ -120,6 +120,7 @@ namespace UnityEngine
         public void SetActive(bool value)
         {
             if (value == activeSelfFlag) return;
+            if (Engine.IsBuilding) { activeSelfFlag = value; return; }
             var before = Engine.Hierarchy(this).Where(g => g.activeInHierarchy).ToList();
             if (!value) foreach (var go in before) Engine.Deactivated(go);
             activeSelfFlag = value;
@@ -200,7 +201,7 @@ namespace UnityEngine
         public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.AllGameObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray(); }
     }
 
-    public class Component : Object
+    public partial class Component : Object
     {
         internal GameObject attachedTo;
 
@@ -226,7 +227,7 @@ namespace UnityEngine
         public void BroadcastMessage(string methodName, object value = null) { attachedTo.BroadcastMessage(methodName, value); }
     }
 
-    public class Behaviour : Component
+    public partial class Behaviour : Component
     {
         bool enabledFlag = true;
 
@@ -247,7 +248,7 @@ namespace UnityEngine
         public bool isActiveAndEnabled { get { return enabledFlag && gameObject != null && gameObject.activeInHierarchy; } }
     }
 
-    public class MonoBehaviour : Behaviour
+    public partial class MonoBehaviour : Behaviour
     {
         public bool useGUILayout = true;
 
@@ -274,7 +275,7 @@ namespace UnityEngine
         public static void print(object message) { Debug.Log(message); }
     }
 
-    public class ScriptableObject : Object
+    public partial class ScriptableObject : Object
     {
         public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
 

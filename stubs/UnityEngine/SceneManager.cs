@@ -55,7 +55,7 @@ namespace UnityEngine.SceneManagement
             }
             active = new Scene { name = sceneName, buildIndex = Array.IndexOf(BuildOrder, sceneName) };
             Time.levelLoadTime = Time.time;
-            Builder?.Invoke(sceneName);
+            if (Builder != null) Engine.Build(() => Builder(sceneName));
             sceneLoaded?.Invoke(active, LoadSceneMode.Single);
             activeSceneChanged?.Invoke(old, active);
         }
