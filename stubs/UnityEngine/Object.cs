@@ -103,8 +103,8 @@ namespace UnityEngine
         {
             this.name = name;
             Engine.Register(this);
-            AddComponentInternal(typeof(Transform));
-            foreach (Type t in componentTypes) AddComponent(t);
+            AddComponentInternal(componentTypes.FirstOrDefault(typeof(Transform).IsAssignableFrom) ?? typeof(Transform));
+            foreach (Type t in componentTypes) if (!typeof(Transform).IsAssignableFrom(t)) AddComponent(t);
         }
 
         public Transform transform { get { return (Transform)components[0]; } }
@@ -131,10 +131,27 @@ namespace UnityEngine
 
         public Component AddComponent(Type type)
         {
+            if (typeof(Transform).IsAssignableFrom(type)) return ReplaceTransform(type);
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
                     if (req != null && GetComponent(req) == null) AddComponent(req);
             return AddComponentInternal(type);
+        }
+
+        /// <summary>A RectTransform added to an object takes the place of its Transform, keeping its place in the hierarchy.</summary>
+        Component ReplaceTransform(Type type)
+        {
+            Transform old = transform;
+            if (type.IsInstanceOfType(old)) return old;
+            var t = (Transform)Activator.CreateInstance(type, true);
+            t.attachedTo = this;
+            t.localPosition = old.localPosition; t.localRotation = old.localRotation; t.localScale = old.localScale;
+            t.parentTransform = old.parentTransform;
+            if (t.parentTransform != null) t.parentTransform.children[t.parentTransform.children.IndexOf(old)] = t;
+            foreach (Transform c in old.children) { c.parentTransform = t; t.children.Add(c); }
+            components[0] = t;
+            old.destroyed = true;
+            return t;
         }
 
         internal Component AddComponentInternal(Type type)
