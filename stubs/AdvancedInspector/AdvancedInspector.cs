@@ -87,6 +87,7 @@ namespace AdvancedInspector
     public class CollectionAttribute : Attribute
     {
         public int MaxDisplayedItems { get; set; }
+        public bool AlwaysExpanded { get; set; }
         public CollectionAttribute() { }
         public CollectionAttribute(bool sortable) { }
     }
