@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using UnityEngine.Events;
 using System;
 using System.Linq;
-using PointCollisionController;
+using static PointCollisionController;
 
 [RequireComponent(typeof(MotionControl))]
 public class CornerCrashChecker : MonoBehaviour
