@@ -1,7 +1,6 @@
 using UnityEngine;
 using Beldera;
 
-using cakeslice;
 
 using System.Collections;
 using System.Collections.Generic;

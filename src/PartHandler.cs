@@ -5,7 +5,6 @@ using System;
 using AdvancedInspector;
 using Beldera;
 
-using cakeslice;
 
 public class PartTouched : BelderaEvent<PartTouched> {
     public PartHandler part;

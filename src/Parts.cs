@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Advertisements;
 using System;
 using System.Linq;
 using AdvancedInspector;

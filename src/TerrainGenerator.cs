@@ -1,6 +1,5 @@
 using AdvancedInspector;
 using Beldera;
-using Beldera.Terrain;
 using System;
 using System.Collections.Generic;
 using System.Linq;

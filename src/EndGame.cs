@@ -1,0 +1,6 @@
+/// <summary>
+/// Raised when the run ends.
+/// </summary>
+public class EndGame : BelderaEvent<EndGame>
+{
+}

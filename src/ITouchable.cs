@@ -1,0 +1,7 @@
+/// <summary>
+/// Something in the scene that answers a tap.
+/// </summary>
+public interface ITouchable
+{
+    void touch();
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Raised when an ended run goes on.
+/// </summary>
+public class Resurrect : BelderaEvent<Resurrect>
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The player's tricks.
+/// </summary>
+public class TrickManager : MonoBehaviour
+{
+}
