@@ -183,7 +183,8 @@ namespace Beldera.InApp
 
         private void ReloadInitiailzation(Source source)
         {
-            OnInitialized(controller, extensions);
+            if (source == Source.Server)
+                OnInitialized(controller, extensions);
         }
 
         public void OnInitializeFailed(InitializationFailureReason error)
@@ -249,7 +250,6 @@ namespace Beldera.InApp
                 if (item.GetId() == product.definition.id)
                 {
                     item.OnPurchaseFailed(product, reason);
-                    return;
                 }
             }
         }
