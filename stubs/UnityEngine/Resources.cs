@@ -43,6 +43,7 @@ namespace UnityEngine
         public static Object Load(string path, Type type)
         {
             string file = Find(path);
+            if (file != null && typeof(ScriptableObject).IsAssignableFrom(type)) type = ScriptType(file, type);
             if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
             {
                 if (file == null) return null;
@@ -54,6 +55,15 @@ namespace UnityEngine
             if (type == typeof(TextAsset) || type == typeof(Object))
                 return file == null ? null : new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(path) };
             return Placeholder(path, type);
+        }
+
+        /// <summary>An asset of a derived class names it in "m_Script" (as a Unity asset names its script).</summary>
+        static Type ScriptType(string file, Type type)
+        {
+            var script = (string)Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file))["m_Script"];
+            if (script == null) return type;
+            return AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes())
+                .FirstOrDefault(t => t.Name == script && type.IsAssignableFrom(t)) ?? type;
         }
 
         /// <summary>Missing art: a blank object of the asked kind, named after its path.</summary>

@@ -8,7 +8,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Analytics;
-using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 
 namespace Beldera.Gameserver

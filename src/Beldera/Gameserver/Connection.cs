@@ -7,7 +7,6 @@ namespace Beldera.Gameserver {
 	using UnityEngine.UI;
 	using System.Threading;
 	using CielaSpike;
-	using Beldera.Gameserver.Game.Service;
 
 	public class Connection: Singleton<Connection, DontDestroyOnLoad> {
 

@@ -1,4 +1,3 @@
-using Beldera.Gameserver.Api.Models;
 using Beldera.Gameserver.Model;
 using Confirmator;
 using PlayFab;
@@ -6,7 +5,6 @@ using PlayFab.ClientModels;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.SceneManagement;
 
 namespace Beldera.Gameserver

@@ -137,7 +137,7 @@ namespace Beldera.Gameserver.GameService
 			{
 				if (NPBinding.GameServices.IsAvailable())
 				{
-					GameserverManager.TryDeviceIdLogin(InternalAutoSign, InternalAutoSign);
+					GameserverManager.TryDeviceIdLogin(InternalAutoSign, InternalAutoSign, GameserverManager.setup.autoCreateAccount);
 				}
 			}, 1, TimeType.GameTime);
 		}
