@@ -48,9 +48,9 @@ namespace Confirmator
 			}
 		}
 
-		public void Info(string title, string text, string okText)
+		public void Info(string title, string text, string okText, Action onOk = null)
 		{
-			Confirm(title, text, null, okText, null, null);
+			Confirm(title, text, null, okText, onOk, null);
 		}
 
 		public static string Format(string text)

@@ -31,7 +31,7 @@ namespace CielaSpike
             return false;
         }
 
-        /// <summary>The main-thread side: waits for each background stretch (a short one within the frame it began)
+        /// <summary>The main-thread side: waits for each background stretch until it ends or sleeps (then on later frames)
         /// and steps the main-thread stretches as a coroutine.</summary>
         internal IEnumerator Run()
         {
@@ -41,8 +41,10 @@ namespace CielaSpike
             {
                 if (background)
                 {
-                    var stretch = System.Threading.Tasks.Task.Run(() => RunInBackground());
-                    stretch.Wait(200);
+                    System.Threading.Thread worker = null;
+                    var stretch = System.Threading.Tasks.Task.Run(() => { worker = System.Threading.Thread.CurrentThread; return RunInBackground(); });
+                    while (!stretch.IsCompleted && (worker == null || (worker.ThreadState & System.Threading.ThreadState.WaitSleepJoin) == 0))
+                        System.Threading.Thread.Yield();
                     while (!stretch.IsCompleted) yield return null;
                     if (stretch.IsFaulted) { Exception = stretch.Exception.GetBaseException(); State = TaskState.Error; Debug.LogException(Exception); yield break; }
                     if (!stretch.Result) break;

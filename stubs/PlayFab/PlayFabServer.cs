@@ -115,7 +115,7 @@ namespace PlayFab
 
         internal static PlayerProfileModel Profile(Account a, PlayerProfileViewConstraints show)
         {
-            show = show ?? new PlayerProfileViewConstraints();
+            show = show ?? new PlayerProfileViewConstraints { ShowDisplayName = true };
             return new PlayerProfileModel
             {
                 PlayerId = a.PlayFabId,
