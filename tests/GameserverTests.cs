@@ -24,6 +24,16 @@ namespace Tests
             return game;
         }
 
+        /// <summary>A start whose connection check fails (the server can't be reached).</summary>
+        static Game StartOffline(string dataPath = null)
+        {
+            var check = GameserverSettings.Instance.connectionCheck;
+            string url = check.defaultTestUrl;
+            check.defaultTestUrl = "file://Resources/NO_SUCH_FILE.txt";
+            try { return new Game("game", dataPath); }
+            finally { check.defaultTestUrl = url; }
+        }
+
         [Fact]
         public void StartSignsInWithTheDeviceAndASecondRunFindsTheSameAccount()
         {
@@ -97,6 +107,9 @@ namespace Tests
             second.Run("frames 2");
             Assert.Equal(new[] { 8000, 7999 }, board.Leaderboard.Select(e => e.StatValue));
             Assert.Equal(new[] { first, Id }, around.Leaderboard.Select(e => e.PlayFabId));
+            API.GetLeaderboard("TOTAL_SCORE", false, r => board = r);
+            second.Run("frames 2");
+            Assert.Equal(new[] { Id }, board.Leaderboard.Select(e => e.PlayFabId));
 
             GameserverManager.LocalUser.UpdateStatistics(new Dictionary<string, int> { { "TOTAL_SCORE", Info.GetLevelScoreLimit(3) } });
             Assert.Equal(3, Info.GetLevel());
@@ -150,33 +163,66 @@ namespace Tests
         [Fact]
         public void OfflineCallsAreDroppedAndImagesAreCached()
         {
-            var check = GameserverSettings.Instance.connectionCheck;
-            string url = check.defaultTestUrl;
-            check.defaultTestUrl = "file://Resources/NO_SUCH_FILE.txt";
+            using var game = StartOffline();
+            game.Run("frames 5");
+            Assert.Equal(Status.Disconnected, Connection.Instance.status);
+            bool answered = false;
+            API.SetData("skin", "red", () => answered = true, e => answered = true);
+            game.Run("frames 2");
+            Assert.False(answered);
+            Assert.True(game.Logged("handling offline requests not implemented"));
+
+            string url = GameserverSettings.Instance.connectionCheck.defaultTestUrl;
+            var image = new GameObject("Avatar").AddComponent<Image>();
+            var again = new GameObject("Avatar").AddComponent<Image>();
+            Connection.Instance.LoadImage(url, image);
+            game.Run("frames 2");
+            Connection.Instance.LoadImage(url, again);
+            game.Run("frames 2");
+            Assert.NotNull(image.sprite);
+            Assert.Same(image.sprite, again.sprite);
+            Assert.Single(game.Log, l => l.Contains("downloading: "));
+        }
+
+        [Fact]
+        public void StatisticsMadeOfflineAreSentAtTheNextSync()
+        {
+            string dataPath;
+            using (var offline = StartOffline())
+            {
+                offline.Run("frames 5");
+                GameserverManager.LocalUser.UpdateStatistics(new Dictionary<string, int> { { "TOTAL_SCORE", 5000 } });
+                dataPath = offline.DataPath;
+            }
+            using var game = new Game("game", dataPath);
+            game.Run("frames 5");
+            GetLeaderboardResult board = null;
+            API.GetLeaderboard("TOTAL_SCORE", true, r => board = r);
+            game.Run("frames 2");
+            Assert.Equal(Id, board.Leaderboard.Single().PlayFabId);
+            Assert.Equal(5000, board.Leaderboard.Single().StatValue);
+        }
+
+        [Fact]
+        public void LoggedOutCallSignsInWithAnAuthorisedPlatformAndIsSent()
+        {
+            var platform = Application.platform;
+            Application.platform = RuntimePlatform.LinuxPlayer;
             try
             {
                 using var game = new Game("game");
                 game.Run("frames 5");
-                Assert.Equal(Status.Disconnected, Connection.Instance.status);
-                bool answered = false;
-                API.SetData("skin", "red", () => answered = true, e => answered = true);
-                game.Run("frames 2");
-                Assert.False(answered);
-                Assert.True(game.Logged("handling offline requests not implemented"));
-
-                var image = new GameObject("Avatar").AddComponent<Image>();
-                var again = new GameObject("Avatar").AddComponent<Image>();
-                Connection.Instance.LoadImage(url, image);
-                game.Run("frames 2");
-                Connection.Instance.LoadImage(url, again);
-                game.Run("frames 2");
-                Assert.NotNull(image.sprite);
-                Assert.Same(image.sprite, again.sprite);
-                Assert.Single(game.Log, l => l.Contains("downloading: "));
+                Assert.False(PlayFabClientAPI.IsClientLoggedIn());
+                NPBinding.GameServices.LocalUser.Authenticate((ok, e) => { });
+                bool saved = false;
+                API.SetData("skin", "red", () => saved = true);
+                game.Run("frames 5");
+                Assert.True(game.Logged("perform signed in platform GameService"));
+                Assert.True(saved);
             }
             finally
             {
-                check.defaultTestUrl = url;
+                Application.platform = platform;
             }
         }
 
