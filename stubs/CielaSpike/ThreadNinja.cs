@@ -11,22 +11,16 @@ namespace CielaSpike
         public static readonly object JumpBack = new object();
     }
 
-    public enum TaskState { Init, Running, Done, Cancelled, Error }
-
     public class Task
     {
         readonly IEnumerator routine;
-        public TaskState State { get; private set; }
-        public System.Exception Exception { get; private set; }
 
         internal Task(IEnumerator routine) { this.routine = routine; }
-
-        public void Cancel() { if (State == TaskState.Running || State == TaskState.Init) State = TaskState.Cancelled; }
 
         /// <summary>Runs the routine on a background thread until it asks for the main thread; false when it ended.</summary>
         bool RunInBackground()
         {
-            while (State == TaskState.Running && routine.MoveNext())
+            while (routine.MoveNext())
                 if (routine.Current == Ninja.JumpToUnity) return true;
             return false;
         }
@@ -35,9 +29,8 @@ namespace CielaSpike
         /// and steps the main-thread stretches as a coroutine.</summary>
         internal IEnumerator Run()
         {
-            State = TaskState.Running;
             bool background = true;
-            while (State == TaskState.Running)
+            while (true)
             {
                 if (background)
                 {
@@ -46,7 +39,7 @@ namespace CielaSpike
                     while (!stretch.IsCompleted && (worker == null || (worker.ThreadState & System.Threading.ThreadState.WaitSleepJoin) == 0))
                         System.Threading.Thread.Yield();
                     while (!stretch.IsCompleted) yield return null;
-                    if (stretch.IsFaulted) { Exception = stretch.Exception.GetBaseException(); State = TaskState.Error; Debug.LogException(Exception); yield break; }
+                    if (stretch.IsFaulted) { Debug.LogException(stretch.Exception.GetBaseException()); yield break; }
                     if (!stretch.Result) break;
                     background = false;
                 }
@@ -57,7 +50,6 @@ namespace CielaSpike
                     else if (routine.Current != Ninja.JumpToUnity) yield return routine.Current;
                 }
             }
-            if (State == TaskState.Running) State = TaskState.Done;
         }
     }
 
@@ -67,11 +59,6 @@ namespace CielaSpike
         {
             task = new Task(routine);
             return behaviour.StartCoroutine(task.Run());
-        }
-
-        public static Coroutine StartCoroutineAsync(this MonoBehaviour behaviour, IEnumerator routine)
-        {
-            return StartCoroutineAsync(behaviour, routine, out Task task);
         }
     }
 }

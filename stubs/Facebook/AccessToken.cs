@@ -5,6 +5,5 @@ namespace Facebook.Unity
     {
         public static AccessToken CurrentAccessToken { get; set; }
         public string TokenString { get; set; }
-        public string UserId { get; set; }
     }
 }

@@ -19,11 +19,9 @@ namespace PlayFab
 
     public class PlayFabError
     {
-        public int HttpCode;
         public PlayFabErrorCode Error;
         public string ErrorMessage;
         public Dictionary<string, List<string>> ErrorDetails;
-        public object CustomData;
     }
 
     public static class PlayFabClientAPI
@@ -36,13 +34,12 @@ namespace PlayFab
             var account = PlayFabServer.Session(PlayFabHttp.AuthKey);
             R result = null;
             PlayFabError error = null;
-            if (!login && account == null) error = new PlayFabError { HttpCode = 401, Error = PlayFabErrorCode.NotAuthenticated, ErrorMessage = "Must be logged in to call this method" };
+            if (!login && account == null) error = new PlayFabError { Error = PlayFabErrorCode.NotAuthenticated, ErrorMessage = "Must be logged in to call this method" };
             else
             {
                 try { result = handler(account); result.CustomData = customData; }
                 catch (PlayFabServer.Failure f) { error = f.error; }
             }
-            if (error != null) error.CustomData = customData;
             PlayFabHttp.Post(() =>
             {
                 if (error != null) { if (fail != null) fail(error); return; }

@@ -18,7 +18,7 @@ namespace PlayFab
         internal class Failure : Exception
         {
             public readonly PlayFabError error;
-            public Failure(PlayFabErrorCode code, string message) : base(message) { error = new PlayFabError { HttpCode = 400, Error = code, ErrorMessage = message }; }
+            public Failure(PlayFabErrorCode code, string message) : base(message) { error = new PlayFabError { Error = code, ErrorMessage = message }; }
         }
 
         internal class Record { public string Value; public UserDataPermission Permission; public DateTime LastUpdated; }

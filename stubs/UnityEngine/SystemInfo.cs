@@ -32,7 +32,6 @@ namespace UnityEngine
         }
 
         public static string deviceModel { get { return "Player " + Environment.MachineName; } }
-        public static string deviceName { get { return Environment.MachineName; } }
         public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
     }
 

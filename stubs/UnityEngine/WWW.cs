@@ -15,17 +15,15 @@ namespace UnityEngine
         public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
     }
 
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         readonly Task<byte[]> download;
-        public readonly string url;
 
         public WWW(string url) : this(url, (WWWForm)null) { }
 
         public WWW(string url, WWWForm form)
         {
-            this.url = url;
             if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
                 download = Read(Path.Combine(AppContext.BaseDirectory, Uri.UnescapeDataString(url.Substring(7))));
             else if (form == null)
@@ -39,7 +37,6 @@ namespace UnityEngine
 
         public bool isDone { get { return download.IsCompleted; } }
         public override bool keepWaiting { get { return !isDone; } }
-        public float progress { get { return isDone ? 1f : 0f; } }
 
         public string error
         {
@@ -65,9 +62,5 @@ namespace UnityEngine
                 return new Texture2D(8, 8);
             }
         }
-
-        public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
-
-        public void Dispose() { }
     }
 }
