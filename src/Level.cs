@@ -24,6 +24,7 @@ public class Level : Singleton<Level, DestroyOnLoad>
     public MotionControl Mc;
     public TerrainGenerator terrain;
     public Camera cam;
+    public Gesturator.GesturatorRoot gesturator;
 
     public LevelSettings settings = new LevelSettings();
 

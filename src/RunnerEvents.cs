@@ -11,7 +11,12 @@ public class PlayerStartTransition : BelderaEvent<PlayerStartTransition>
 }
 
 /// <summary>The gesture control has a new gesture for the runner.</summary>
-public class Newgesture : BelderaEvent<Newgesture> { }
+public class Newgesture : BelderaEvent<Newgesture>
+{
+    public int gesture;
+    public Newgesture() { }
+    public Newgesture(int gesture) { this.gesture = gesture; }
+}
 
 /// <summary>The runner performed the gesture it was sent.</summary>
 public class GestureUsed : BelderaEvent<GestureUsed> { }
