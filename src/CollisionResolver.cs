@@ -38,7 +38,7 @@ public partial class CollisionResolver
     /// </summary>
     public static float getPositionAngle(Vector3 position)
     {
-        float angle = Mathf.Atan2(-position.z, position.x) * Mathf.Rad2Deg;
+        float angle = Mathf.Atan2(position.z, position.x) * Mathf.Rad2Deg;
         return Mathf.Repeat(angle, 360f);
     }
 
@@ -49,7 +49,7 @@ public partial class CollisionResolver
 
     public static Vector3 toWorldPos(float angle, float height, float radius)
     {
-        return Quaternion.Euler(0, angle, 0) * new Vector3(radius, height, 0);
+        return Quaternion.Euler(0, -angle, 0) * new Vector3(radius, height, 0);
     }
 
     /// <summary>
@@ -67,7 +67,7 @@ public partial class CollisionResolver
     public static float getStepPosition(float angle, float direction = 1)
     {
         float position = angle / level.angleStep - Mathf.Round(angle / level.angleStep) + 0.5f;
-        return direction < 0 ? 1 - position : position;
+        return Mathf.Cos(direction * Mathf.Deg2Rad) < 0 ? 1 - position : position;
     }
 
     /// <summary>

@@ -277,10 +277,8 @@ public class MotionControl : MonoBehaviour
         if (col == null) col = FindObjectOfType<CollisionResolver>();
         terrain = GetComponent<PredictionCircleTerrainScanner>();
         jumpResolver = GetComponent<JumpResolver>();
-        controller = GetComponent<PointCollisionController>();
+        animator = GetComponent<Animator>();
         lastTransformPosition = plTrans.position;
-        // animator must already be assigned here; init() does not look it up and reads
-        // bodyPosition directly.
         lastMassPosition = animator.bodyPosition;
         LevelOperations.Instance.subscribe<Newgesture>(applyGesture);
         LevelOperations.Instance.subscribe<PlayerStartTransition>(setActualHash);
