@@ -171,6 +171,7 @@ public class PartHandler : MonoBehaviour, ITouchable {
 	public void init(TerrainGenerator terrainGenerator, int destinationY, Part part, int rotation, int position, int[] terrainAfter, bool upside) {
         convertedToLine = false;
         renderer.enabled = true;
+        gameObject.layer = fallingLayer;
         this.upside = upside;
 
         this.terrainGenerator = terrainGenerator;
