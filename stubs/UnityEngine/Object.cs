@@ -158,6 +158,7 @@ namespace UnityEngine
         {
             var c = (Component)Activator.CreateInstance(type, true);
             c.attachedTo = this;
+            EmptySerializedArrays(c);
             components.Add(c);
             Engine.ComponentAdded(c);
             return c;
