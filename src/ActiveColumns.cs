@@ -66,8 +66,9 @@ public class ColumnQueue : Queue<PartHandler> {
                 c = 0;
             PartHandler result = base.Dequeue();
             peekCache = (c == 0) ? null : base.Peek();
-            if (peekCache != null && peekCache.part == null) {
-                this.Dequeue();
+            while (peekCache != null && peekCache.part == null) {
+                base.Dequeue();
+                peekCache = (--c == 0) ? null : base.Peek();
             }
             if (result.part != null)
                 return result;

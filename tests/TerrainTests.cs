@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using UnityEngine;
@@ -7,6 +8,8 @@ namespace Tests
 {
     public class TerrainTests
     {
+        static TerrainGenerator Terrain { get { return Level.Instance.terrain; } }
+
         static PartHandler[] Falling()
         {
             return Object.FindObjectsOfType<PartHandler>().Where(h => h.initialized && !h.stay && !h.isPassed()).ToArray();
@@ -24,14 +27,112 @@ namespace Tests
         }
 
         [Fact]
-        public void TapOnAFallingPieceSpeedsItUpWithItsTrail()
+        public void PiecesFallLandInTheirColumnsAndCompleteAFloor()
         {
             using var game = new Game("game");
+            int landed = 0;
+            var floors = new List<TerrainFloorCompleted>();
+            LevelOperations.Instance.subscribe<PartFalled>(() => landed++);
+            LevelOperations.Instance.subscribe<TerrainFloorCompleted>(floors.Add);
+            game.Run("call FloorFollower.show");
+            for (int i = 0; i < 40 && floors.Count == 0; i++) game.Run("frames 100");
+
+            Assert.True(landed > 10);
+            Assert.Equal(1, floors[0].physicFloor);
+            Assert.Equal(1, Terrain.stayTerrain.Min());
+            foreach (var piece in Object.FindObjectsOfType<PartHandler>().Where(h => h.stay))
+                for (int c = 0; c < piece.part.shapes[piece.rotation].Length; c++)
+                    Assert.True(Terrain.stayTerrain[(piece.position + c) % 30] >= piece.destinationY + piece.part.heights[piece.rotation][c]);
+            var next = GameObject.Find("NextLevelReached");
+            Assert.Equal(1, next.transform.position.y);
+            Assert.True(next.GetComponent<Animation>().isPlaying);
+            Assert.True(game.Logged("move FloorFollower to floor 1"));
+        }
+
+        [Fact]
+        public void RaisingTheTerrainLowersTheGroundAndMergesANewLine()
+        {
+            using var game = new Game("game");
+            int raised = 0;
+            var floors = new List<TerrainFloorCompleted>();
+            LevelOperations.Instance.subscribe<MoveTerrainUp>(() => raised++);
+            LevelOperations.Instance.subscribe<TerrainFloorCompleted>(floors.Add);
+            game.Run("key G", "call Terrain.moveTerrainUp", "frames 150");
+
+            Assert.Equal(1, raised);
+            Assert.Equal(1, Terrain.maxFloor);
+            Assert.Equal(-1, GameObject.Find("Ground").transform.position.y, 3);
+            Assert.NotNull(GameObject.Find("CompleteLinePrefab(Clone)"));
+            Assert.Contains(floors, f => f.floor == 1 && !f.physic);
+        }
+
+        [Fact]
+        public void TapSpeedsUpThePieceUnderThePointerOnly()
+        {
+            using var game = new Game("game");
+            int touched = 0;
+            LevelOperations.Instance.subscribe<PartTouched>(() => touched++);
             game.Run("frames 62");
-            PartHandler piece = Falling().First();
+            PartHandler piece = Falling().Single();
+            float before = piece.speedMultiplicator;
             game.Run("touch " + ScreenPoint(piece.GetComponent<MeshCollider>().bounds.center), "call EnviromentTouching.touch");
-            System.Console.WriteLine("layer " + piece.gameObject.layer + " pos " + piece.transform.position + " b " + piece.GetComponent<MeshCollider>().bounds + " " + ScreenPoint(piece.GetComponent<MeshCollider>().bounds.center));
+
             Assert.Equal(10, piece.speedMultiplicator);
+            Assert.True(PartTrail.Instance.enabled);
+            Assert.Equal(1, touched);
+
+            game.Run("frames 10");
+            PartHandler other = Falling().Single();
+            float speed = other.speedMultiplicator;
+            game.Run("touch 5 5", "call EnviromentTouching.touch");
+            Assert.False(Object.FindObjectOfType<EnviromentTouching>().touched);
+            Assert.Equal(speed, other.speedMultiplicator);
+            Assert.Equal(1, touched);
+        }
+
+        [Fact]
+        public void DeletedPieceLeavesItsColumnsAndBurstsIntoParticles()
+        {
+            using var game = new Game("game");
+            int destroyed = 0;
+            Terrain.OnCubeDestroyed.AddListener(() => destroyed++);
+            game.Run("frames 62");
+            PartHandler piece = Falling().Single();
+            int cells = piece.part.vectors[piece.rotation].Length;
+            game.Run("call " + piece.name + ".delete");
+
+            Assert.False(piece.gameObject.activeSelf);
+            Assert.All(Terrain.terrain, h => Assert.Equal(0, h));
+            Assert.False(Terrain.activeColumns.isActive(piece.position));
+            Assert.Equal(cells * 3, CubeToParticles.Instance.Particles.particleCount);
+            Assert.Equal(1, destroyed);
+        }
+
+        [Fact]
+        public void GKeyTogglesGeneration()
+        {
+            using var game = new Game("game");
+            game.Run("key G", "frames 200");
+            Assert.False(Terrain.generate);
+            Assert.DoesNotContain(Object.FindObjectsOfType<PartHandler>(), h => h.initialized);
+            game.Run("key G", "frames 70");
+            Assert.True(Terrain.generate);
+            Assert.Single(Object.FindObjectsOfType<PartHandler>(), h => h.initialized);
+        }
+
+        [Fact]
+        public void PieceBehindADeletedOneStillLandsOnItsColumn()
+        {
+            using var game = new Game("game");
+            game.Run("key G");
+            Terrain.generatePart(Parts.Instance.getPart(1), 0, 5);
+            PartHandler deleted = Terrain.generatePart(Parts.Instance.getPart(2), 0, 4);
+            Terrain.generatePart(Parts.Instance.getPart(1), 0, 5);
+            deleted.delete();
+            game.Run("frames 600");
+
+            Assert.Equal(2, Terrain.stayTerrain[5]);
+            Assert.Equal(0, Terrain.stayTerrain[4]);
         }
     }
 }
