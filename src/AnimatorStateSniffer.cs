@@ -12,7 +12,7 @@ public class AnimatorStateSniffer : Singleton<AnimatorStateSniffer>
     public Dictionary<int, string> hash2name = new Dictionary<int, string>();
     int lastState;
 
-    public IEnumerable<string> stateNames { get { return states; } }
+    public string[] stateNames { get { return states; } }
 
     protected override void Awake()
     {

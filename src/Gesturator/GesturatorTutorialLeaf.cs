@@ -1,5 +1,4 @@
 using BelderaLogger;
-using DG.Tweening;
 using ValueAnimator;
 
 namespace Gesturator {

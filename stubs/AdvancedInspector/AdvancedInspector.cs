@@ -30,6 +30,7 @@ namespace AdvancedInspector
         public InspectAttribute() { }
         public InspectAttribute(int priority) { }
         public InspectAttribute(string methodName) { }
+        public InspectAttribute(string methodName, int priority) { }
     }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
@@ -71,6 +72,7 @@ namespace AdvancedInspector
     [AttributeUsage(AttributeTargets.All)]
     public class BackgroundAttribute : Attribute
     {
+        public BackgroundAttribute(float r, float g, float b) { }
         public BackgroundAttribute(float r, float g, float b, float a) { }
     }
 
@@ -94,4 +96,10 @@ namespace AdvancedInspector
 
     [AttributeUsage(AttributeTargets.All)]
     public class CreateDerivedAttribute : Attribute { }
+
+    [AttributeUsage(AttributeTargets.All)]
+    public class AdvancedInspectorAttribute : Attribute
+    {
+        public AdvancedInspectorAttribute(bool inspectDefaultItems, bool showScript) { }
+    }
 }
