@@ -1,0 +1,79 @@
+using System;
+using System.Reflection;
+using Beldera.InApp;
+using Beldera.Persist;
+using GamePlayer;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+namespace Tests
+{
+    public class StoreTests
+    {
+        /// <summary>
+        /// A new app launch on the menu: IAPStoreManager is made once per process (its static field),
+        /// so each test makes it anew on its own fresh data folder.
+        /// </summary>
+        static Game Launch()
+        {
+            var game = new Game();
+            typeof(IAPStoreManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static)
+                .SetValue(null, Activator.CreateInstance(typeof(IAPStoreManager), true));
+            Player.Start("menu");
+            game.Run("frames 1");
+            return game;
+        }
+
+        static GameObject Target(string enabler) { return GameObject.Find(enabler).GetComponent<ProductEnabler>().objects[0]; }
+
+        [Fact]
+        public void StoreInitialisesFromTheCatalogueWithNothingOwned()
+        {
+            using var game = Launch();
+            Product[] products = IAPStoreManager.Instance.StoreController.products.all;
+            Assert.Equal(2, products.Length);
+            foreach (Product product in products)
+            {
+                Assert.Same(product, IAPStoreManager.Instance.GetProduct(product.definition.id));
+                Assert.False(IAPStoreManager.Instance.IsPurchased(product.definition.id));
+            }
+            Assert.True(Target("PremiumOfferEnabler").activeSelf);
+            Assert.False(Target("PremiumBadgeEnabler").activeSelf);
+        }
+
+        [Fact]
+        public void UnpaidPurchaseReachesEveryEnablerAndOwnsNothing()
+        {
+            using var game = Launch();
+            // Both enablers' objects are set to the owned look; the failure must reach each to set them back.
+            Target("PremiumOfferEnabler").SetActive(false);
+            Target("PremiumBadgeEnabler").SetActive(true);
+            game.Run("call BuyPremium.Click", "frames 1");
+
+            Assert.True(Target("PremiumOfferEnabler").activeSelf);
+            Assert.False(Target("PremiumBadgeEnabler").activeSelf);
+            Assert.False(IAPStoreManager.Instance.IsPurchased("com.tetrun.premium"));
+            Assert.Equal(0, PersistData.Instance.Get<int>("iap_premium"));
+        }
+
+        [Fact]
+        public void PaidPurchaseIsStoredOwnedSentAndSwitchesTheEnablers()
+        {
+            using (var game = Launch())
+            {
+                FakeStore.answerPaid = true;
+                try { game.Run("call BuyPremium.Click", "frames 1"); }
+                finally { FakeStore.answerPaid = false; }
+
+                Assert.Equal(1, PersistData.Instance.Get<int>("iap_premium"));
+                Assert.True(IAPStoreManager.Instance.IsPurchased("com.tetrun.premium"));
+                Assert.False(IAPStoreManager.Instance.IsPurchased("com.tetrun.gestureall"));
+                Assert.False(Target("PremiumOfferEnabler").activeSelf);
+                Assert.True(Target("PremiumBadgeEnabler").activeSelf);
+                Assert.True(game.Logged("#analytics# purchase_processed {\"product\":\"com.tetrun.premium\""));
+            }
+            Launch().Dispose(); // later tests start with nothing owned
+        }
+    }
+}
