@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.UI's Image: the sprite it shows (nothing is drawn).
 namespace UnityEngine.UI
 {
-    public partial class Image : MonoBehaviour
+    public partial class Image : Graphic
     {
         public Sprite sprite;
 

@@ -344,6 +344,11 @@ namespace UnityEngine
         {
             var go = new GameObject(src.name);
             go.activeSelfFlag = false;
+            if (src.transform is RectTransform srt)
+            {
+                var rt = (RectTransform)go.AddComponent<RectTransform>();
+                rt.anchorMin = srt.anchorMin; rt.anchorMax = srt.anchorMax; rt.sizeDelta = srt.sizeDelta; rt.pivot = srt.pivot; rt.anchoredPosition = srt.anchoredPosition;
+            }
             go.tag = src.tag; go.layer = src.layer;
             map[src] = go;
             map[src.transform] = go.transform;

@@ -25,6 +25,18 @@ namespace Beldera.JSONBase
     /// </summary>
     public class Database<T> : IDatabase where T : Storable, new()
     {
+        /// <summary>
+        /// A record's field of a base type (a Gesture's conditions and their rules) holds derived
+        /// records, named by "$type".
+        /// </summary>
+        static readonly JsonSerializerSettings settings = new JsonSerializerSettings
+        {
+            Converters = JsonUtility.Settings.Converters,
+            ContractResolver = JsonUtility.Settings.ContractResolver,
+            ObjectCreationHandling = ObjectCreationHandling.Replace,
+            TypeNameHandling = TypeNameHandling.Auto,
+        };
+
         public Dictionary<int, T> data = new Dictionary<int, T>();
         public UnityEvent onUpdated = new UnityEvent();
 
@@ -43,7 +55,7 @@ namespace Beldera.JSONBase
                 Debug.LogWarningFormat("Database {0} not found in resources", resource);
                 return;
             }
-            foreach (T record in JsonConvert.DeserializeObject<T[]>(text.text, JsonUtility.Settings))
+            foreach (T record in JsonConvert.DeserializeObject<T[]>(text.text, settings))
             {
                 data[record.id] = record;
             }
