@@ -9,7 +9,7 @@ namespace GamePlayer
     /// The game scene's gesture control (in screen pixels): the runner scene's GesturatorRoot in a
     /// container scaled by the size setting, eight leaves around it (1 up, clockwise to 8), each
     /// growing three sub-leaves (1 to 3, clockwise) from one prefab; its own animator; the
-    /// enabler, the replay state and the terrain macros.
+    /// enabler, the replay state, a gesture playback (off until a replay) and the terrain macros.
     /// </summary>
     public class GesturesScene : SceneSetup
     {
@@ -42,6 +42,10 @@ namespace GamePlayer
                 leafs[n - 1] = Leaf(control.transform, n, (n - 1) * 45f, Radius, LeafSize, prefab);
             }
             gesturator.leafs = leafs;
+
+            var playback = new GameObject("GesturatorPlayback");
+            playback.SetActive(false);
+            playback.AddComponent<GesturatorPlayback>().leafs = new GesturatorLeaf[0];
 
             new GameObject("GesturatorEnabler").AddComponent<GesturatorEnabler>();
             new GameObject("GlobalReplay").AddComponent<GlobalReplay>();
