@@ -90,5 +90,45 @@ namespace Tests
             Draw(game, (580, 300));
             Assert.True(game.Logged("Gesturator: gesture"));
         }
+    
+        [Fact]
+        public void RecordedRunReplays()
+        {
+            System.Collections.Generic.List<TerrainRecorder.Record> parts;
+            Gesturator.Record[] gestures;
+            using (var game = new Game("game"))
+            {
+                GlobalReplay.time = 0f;
+                GlobalReplay.Instance.state = GlobalReplay.State.Recording;
+                GesturatorRecorder.start();
+                game.Run("call GesturatorControl.SetSize 1", "frames 30");
+                Draw(game, (520, 300));
+                game.Run("frames 200");
+                parts = TerrainRecorder.record;
+                gestures = GesturatorRecorder.get();
+            }
+            Assert.NotEmpty(parts);
+            Assert.Equal(3, Assert.Single(gestures).gesture);
+
+            using (var game = new Game("game"))
+            {
+                GlobalReplay.time = 0f;
+                GlobalReplay.Instance.state = GlobalReplay.State.Recording;
+                game.Run("frames 1");
+                TerrainRecorder.record = parts;
+                TerrainRecorder.playback();
+                TerrainRecorder.startRecord();
+                var playback = Engine.AllGameObjects().Single(g => g.name == "GesturatorPlayback").GetComponent<GesturatorPlayback>();
+                playback.gameObject.SetActive(true);
+                Level.Instance.Mc.gesture = playback;
+                playback.setData(gestures);
+                Assert.False(Level.Instance.Mc.isRunning);
+                game.Run("frames 260");
+                // Gesture 3 makes the standing runner run.
+                Assert.True(game.Logged("G PLAYBACK:</b> gesture 3 sended"));
+                Assert.True(Level.Instance.Mc.isRunning);
+                Assert.Equal(parts.Select(r => (r.cubeId, r.cubeRotation, r.cubePosition)), TerrainRecorder.record.Select(r => (r.cubeId, r.cubeRotation, r.cubePosition)).Take(parts.Count));
+            }
+        }
     }
 }
