@@ -130,5 +130,22 @@ namespace Tests
                 Assert.Equal(parts.Select(r => (r.cubeId, r.cubeRotation, r.cubePosition)), TerrainRecorder.record.Select(r => (r.cubeId, r.cubeRotation, r.cubePosition)).Take(parts.Count));
             }
         }
+    
+        [Fact]
+        public void TutorialLinksLeavesAndFadesItsPath()
+        {
+            using var game = new Game("menu");
+            game.Run("frames 2");
+            var tutorial = Object.FindObjectOfType<GesturatorTutorialRoot>();
+            Assert.Equal(3, tutorial.leafs[1].getGesture());
+            Assert.NotNull(tutorial.tutorial);
+            game.Run("touch 0 0", "frames 10");
+            tutorial.mousePosition.position = new Vector3(120f, 0f, 0f);
+            game.Run("frames 5", "release", "frames 70");
+            Assert.Equal(GestPhase.END, tutorial.phase);
+            Assert.Same(tutorial.leafs[1], Assert.Single(tutorial.gestureLeafs));
+            Assert.Equal(0.3f, tutorial.leafs[1].GetComponent<SVGImporter.SVGImage>().color.a, 3);
+            Assert.Equal(0.3f, tutorial.GetComponent<SVGImporter.SVGImage>().color.a, 3);
+        }
     }
 }

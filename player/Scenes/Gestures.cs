@@ -34,12 +34,12 @@ namespace GamePlayer
             prefab.AddComponent<RectTransform>();
             for (int n = 1; n <= 3; n++)
             {
-                Leaf(prefab.transform, n, (n - 2) * 45f, SubRadius, SubSize, null);
+                Leaf<GesturatorLeaf, Image>(prefab.transform, n, (n - 2) * 45f, SubRadius, SubSize, null);
             }
             var leafs = new GesturatorLeaf[8];
             for (int n = 1; n <= 8; n++)
             {
-                leafs[n - 1] = Leaf(control.transform, n, (n - 1) * 45f, Radius, LeafSize, prefab);
+                leafs[n - 1] = Leaf<GesturatorLeaf, Image>(control.transform, n, (n - 1) * 45f, Radius, LeafSize, prefab);
             }
             gesturator.leafs = leafs;
 
@@ -54,7 +54,8 @@ namespace GamePlayer
         }
 
         /// <summary>A leaf at an angle clockwise from up, turned to point outwards.</summary>
-        static GesturatorLeaf Leaf(Transform parent, int number, float angle, float radius, float size, GameObject subleafs)
+        public static TLeaf Leaf<TLeaf, TGraphic>(Transform parent, int number, float angle, float radius, float size, GameObject subleafs)
+            where TLeaf : GesturatorLeaf where TGraphic : Graphic
         {
             var go = new GameObject("Leaf " + number);
             var rt = (RectTransform)go.AddComponent<RectTransform>();
@@ -62,15 +63,52 @@ namespace GamePlayer
             go.transform.SetParent(parent, false);
             go.transform.localRotation = Quaternion.Euler(0f, 0f, -angle);
             go.transform.localPosition = go.transform.localRotation * new Vector3(0f, radius, 0f);
-            go.AddComponent<Image>();
-            var hover = new GameObject("Hover");
-            hover.transform.SetParent(go.transform, false);
-            hover.AddComponent<Image>().enabled = false;
-            var leaf = go.AddComponent<GesturatorLeaf>();
+            go.AddComponent<TGraphic>();
+            Hover<TGraphic>(go.transform);
+            var leaf = go.AddComponent<TLeaf>();
             leaf._number = number;
             leaf.leafs = new GesturatorLeaf[0];
             leaf.generateLeafFromPrefab = subleafs;
             return leaf;
+        }
+
+        /// <summary>The image a leaf shows while it is in the path (its first child).</summary>
+        public static void Hover<TGraphic>(Transform leaf) where TGraphic : Graphic
+        {
+            var hover = new GameObject("Hover");
+            hover.transform.SetParent(leaf, false);
+            hover.AddComponent<TGraphic>().enabled = false;
+        }
+    }
+
+    /// <summary>
+    /// The menu's tutorial gesture control: a tutorial root in a container with four leaves (up,
+    /// right, down, left) drawn as SVG images, and the tutorial finger whose position is the
+    /// tutorial's pointer.
+    /// </summary>
+    public class GestureTutorialScene : SceneSetup
+    {
+        public override string[] Scenes { get { return new[] { "menu" }; } }
+
+        public override void Build()
+        {
+            var control = new GameObject("GesturatorTutorial");
+            control.AddComponent<RectTransform>();
+            var go = new GameObject("TutorialRoot");
+            go.transform.SetParent(control.transform, false);
+            go.AddComponent<SVGImporter.SVGImage>();
+            GesturesScene.Hover<SVGImporter.SVGImage>(go.transform);
+            var tutorial = go.AddComponent<GesturatorTutorialRoot>();
+            tutorial.root = control.transform;
+            tutorial.gAnimator = new GameObject("TutorialAnimator").AddComponent<ValueAnimator.ValAnimator>();
+            var finger = new GameObject("TutorialFinger");
+            tutorial.mousePosition = (RectTransform)finger.AddComponent<RectTransform>();
+            finger.AddComponent<Beldera.Gui.GuiTutorialFinger>();
+            tutorial.leafs = new GesturatorLeaf[4];
+            for (int i = 0; i < 4; i++)
+            {
+                tutorial.leafs[i] = GesturesScene.Leaf<GesturatorTutorialLeaf, SVGImporter.SVGImage>(control.transform, 1 + 2 * i, i * 90f, GesturesScene.Radius, GesturesScene.LeafSize, null);
+            }
         }
     }
 }
