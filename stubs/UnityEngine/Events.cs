@@ -10,8 +10,11 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
     public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
+    public enum UnityEventCallState { Off, EditorAndRuntime, RuntimeOnly }
+
     public abstract class UnityEventBase
     {
+        public void SetPersistentListenerState(int index, UnityEventCallState state) { }
         public void RemoveAllListeners() { Clear(); }
         protected abstract void Clear();
         public int GetPersistentEventCount() { return 0; }
