@@ -26,7 +26,7 @@ namespace UnityEngine
         public static SystemLanguage systemLanguage = SystemLanguage.English;
         public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         /// <summary>Set when the game asks to quit; the player stops.</summary>
-        public static bool quitRequested { get; private set; }
+        public static bool quitRequested { get; internal set; }
 
         static string dataPath;
         public static string persistentDataPath

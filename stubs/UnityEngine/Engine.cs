@@ -206,6 +206,7 @@ namespace UnityEngine
             gameObjects.Clear(); behaviours.Clear(); awoken.Clear(); started.Clear();
             coroutines.Clear(); invokes.Clear(); toDestroy.Clear();
             Time.timeScale = 1f;
+            Application.quitRequested = false;
             Input.Clear();
             SceneManagement.SceneManager.Unload();
         }

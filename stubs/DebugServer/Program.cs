@@ -1,0 +1,15 @@
+using System;
+using System.IO;
+
+namespace DebugServer
+{
+    /// <summary>dotnet run --project stubs/DebugServer [-- PORT]: serves on http://127.0.0.1:PORT (8765) until stopped.</summary>
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+            string port = args.Length > 0 ? args[0] : "8765";
+            new Server(Path.Combine(AppContext.BaseDirectory, "settings.json")).Run("http://127.0.0.1:" + port);
+        }
+    }
+}
