@@ -9,7 +9,7 @@ namespace DebugServer
         public static void Main(string[] args)
         {
             string port = args.Length > 0 ? args[0] : "8765";
-            new Server(Path.Combine(AppContext.BaseDirectory, "settings.json")).Run("http://127.0.0.1:" + port);
+            new Server(Path.Combine(AppContext.BaseDirectory, "DebugServer.json")).Run("http://127.0.0.1:" + port);
         }
     }
 }

@@ -1,0 +1,80 @@
+using System;
+using System.IO;
+using Beldera.Gameserver.Debugger;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The testers' debug tool against the debug server, started here on the settings asset's address.</summary>
+    public class DebuggerTests : IDisposable
+    {
+        readonly DebugServer.Server server = new DebugServer.Server(Path.Combine(AppContext.BaseDirectory, "DebugServer.json"));
+
+        public DebuggerTests() { server.Start(DebuggerSettings.Instance.serverAddress); }
+
+        public void Dispose()
+        {
+            server.Stop();
+            SystemInfo.deviceUniqueIdentifier = "device-1";
+        }
+
+        [Fact]
+        public void LogsTheDeviceInAndPingsItsSessionEvery10Seconds()
+        {
+            using var game = new Game("menu");
+            game.Run("frames 1");
+            Assert.True(game.Logged("\"error\":\"\""));
+            game.Run("frames 600");
+            Assert.False(server.sessions.ContainsKey("device-1"));
+            game.Run("frames 10");
+            Assert.Equal(1, server.sessions["device-1"]);
+            game.Run("frames 600");
+            Assert.Equal(2, server.sessions["device-1"]);
+            Assert.False(Application.quitRequested);
+        }
+
+        [Fact]
+        public void ADeviceNotAdmittedOrNoServerQuitsAfterOneSecond()
+        {
+            SystemInfo.deviceUniqueIdentifier = "device-9";
+            using (var game = new Game("menu"))
+            {
+                game.Run("frames 50");
+                Assert.True(game.Logged("Error: Device device-9 is not on the testers list"));
+                Assert.False(Application.quitRequested);
+                game.Run("frames 20");
+                Assert.True(Application.quitRequested);
+            }
+            SystemInfo.deviceUniqueIdentifier = "device-1";
+            server.Stop();
+            using (var game = new Game("menu"))
+            {
+                game.Run("frames 70");
+                Assert.True(game.Logged("Warning: #Debugger# Error: Connection refused"));
+                Assert.True(Application.quitRequested);
+            }
+            server.Start(DebuggerSettings.Instance.serverAddress);
+        }
+
+        [Fact]
+        public void WarningsAndErrorsGoOutWithTheNextReportOnly()
+        {
+            using var game = new Game("menu");
+            game.Run("frames 1");
+            Debug.Log("plain line");
+            Debug.LogWarning("low memory");
+            Debug.LogError("missing piece");
+            Assert.Equal("missing piece", Debugger.Instance.lastError.text);
+            Debugger.Instance.SendReport("Crash", "It fell", "Tom", 1);
+            Debugger.Instance.SendReport("Again", "", "Tom", 1);
+            game.Run("frames 121");
+            Assert.Equal(2, server.reports.Count);
+            Assert.Contains("\"message\":\"low memory\"", server.reports[0].data);
+            Assert.Contains("\"message\":\"missing piece\",\"trace\":\"\",\"type\":\"Error\"", server.reports[0].data);
+            Assert.DoesNotContain("plain line", server.reports[0].data);
+            Assert.Equal("", server.reports[1].data);
+            Assert.Equal("", Debugger.Instance.lastError.text);
+        }
+    }
+}
