@@ -16,5 +16,8 @@ namespace TMPro
     public class TMP_InputField : Selectable
     {
         public string text = "";
+
+        /// <summary>What typing into the field does (the player's "call FIELD.SetTextWithoutNotify WORD").</summary>
+        public void SetTextWithoutNotify(string input) { text = input; }
     }
 }

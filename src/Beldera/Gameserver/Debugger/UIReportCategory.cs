@@ -61,6 +61,10 @@ namespace Beldera.Gameserver.Debugger {
 					var add = obj.GetComponent<UIReportAdd>();
 					// New reports from this popup go into the category currently shown.
 					add.category = actual;
+					// The form may have been used for a comment before: it files a new report again.
+					add.subreport = 0;
+					add.nameField.interactable = true;
+					add.btn.interactable = true;
 				}
 			);
 		}

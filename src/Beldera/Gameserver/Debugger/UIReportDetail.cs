@@ -85,6 +85,7 @@ namespace Beldera.Gameserver.Debugger {
 					add.subreport = actual.id;
 					add.nameField.text = "Reply to " + actual.name;
 					add.nameField.interactable = false;
+					add.btn.interactable = true;
 				}
 			);
 		}
