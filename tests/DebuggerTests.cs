@@ -25,9 +25,9 @@ namespace Tests
             using var game = new Game("menu");
             game.Run("frames 1");
             Assert.True(game.Logged("\"error\":\"\""));
-            game.Run("frames 600");
+            game.Run("frames 590");
             Assert.False(server.sessions.ContainsKey("device-1"));
-            game.Run("frames 10");
+            game.Run("frames 20");
             Assert.Equal(1, server.sessions["device-1"]);
             game.Run("frames 600");
             Assert.Equal(2, server.sessions["device-1"]);

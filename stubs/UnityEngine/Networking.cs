@@ -47,14 +47,14 @@ namespace UnityEngine
 
         public WWW(string url, WWWForm form)
         {
-            task = Send(form == null ? client.GetAsync(url) : client.PostAsync(url, form.Content()));
+            task = Send(() => form == null ? client.GetAsync(url) : client.PostAsync(url, form.Content()));
         }
 
-        async Task Send(Task<HttpResponseMessage> request)
+        async Task Send(Func<Task<HttpResponseMessage>> request)
         {
             try
             {
-                using var response = await request.ConfigureAwait(false);
+                using var response = await request().ConfigureAwait(false);
                 body = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                 if (!response.IsSuccessStatusCode) failure = (int)response.StatusCode + " " + response.ReasonPhrase;
             }
