@@ -9,13 +9,8 @@ namespace Tests
     /// <summary>The testers' debug tool against the debug server, started here on the settings asset's address.</summary>
     public class DebuggerTests : IDisposable
     {
-        readonly DebugServer.Server server = new DebugServer.Server(Path.Combine(AppContext.BaseDirectory, "DebugServer.json"));
-
-        public DebuggerTests() { server.Start(DebuggerSettings.Instance.serverAddress); }
-
         public void Dispose()
         {
-            server.Stop();
             SystemInfo.deviceUniqueIdentifier = "device-1";
         }
 
@@ -23,6 +18,7 @@ namespace Tests
         public void LogsTheDeviceInAndPingsItsSessionEvery10Seconds()
         {
             using var game = new Game("menu");
+            var server = game.Server;
             game.Run("frames 1");
             Assert.True(game.Logged("\"error\":\"\""));
             game.Run("frames 590");
@@ -47,20 +43,19 @@ namespace Tests
                 Assert.True(Application.quitRequested);
             }
             SystemInfo.deviceUniqueIdentifier = "device-1";
-            server.Stop();
-            using (var game = new Game("menu"))
+            using (var game = new Game("menu", server: false))
             {
                 game.Run("frames 70");
                 Assert.True(game.Logged("Warning: #Debugger# Error: Connection refused"));
                 Assert.True(Application.quitRequested);
             }
-            server.Start(DebuggerSettings.Instance.serverAddress);
         }
 
         [Fact]
         public void WarningsAndErrorsGoOutWithTheNextReportOnly()
         {
             using var game = new Game("menu");
+            var server = game.Server;
             game.Run("frames 1");
             Debug.Log("plain line");
             Debug.LogWarning("low memory");

@@ -9,14 +9,23 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Starts the player on a scene with a fresh data folder, and keeps the log lines for a test to read.</summary>
+    /// <summary>
+    /// Starts the player on a scene with a fresh data folder and a fresh debug server (the testers' gate quits the
+    /// game without one), and keeps the log lines for a test to read.
+    /// </summary>
     public class Game : IDisposable
     {
         public readonly List<string> Log = new List<string>();
+        public readonly DebugServer.Server Server;
         readonly Application.LogCallback listener;
 
-        public Game(string scene = null, string dataPath = null)
+        public Game(string scene = null, string dataPath = null, bool server = true)
         {
+            if (server)
+            {
+                Server = new DebugServer.Server(Path.Combine(AppContext.BaseDirectory, "DebugServer.json"));
+                Server.Start(Beldera.Gameserver.Debugger.DebuggerSettings.Instance.serverAddress);
+            }
             Application.persistentDataPath = dataPath ?? Directory.CreateTempSubdirectory("game-test").FullName;
             PlayerPrefs.Reload();
             listener = (text, trace, type) => Log.Add(type + ": " + text);
@@ -30,6 +39,10 @@ namespace Tests
 
         public bool Logged(string part) { return Log.Exists(l => l.Contains(part)); }
 
-        public void Dispose() { Application.logMessageReceived -= listener; }
+        public void Dispose()
+        {
+            Application.logMessageReceived -= listener;
+            Server?.Stop();
+        }
     }
 }

@@ -1,19 +1,19 @@
-// Stand-in for TextMesh Pro: a text label (TMP_Text) and a text input field (TMP_InputField)
-// that keep their text; nothing is drawn.
+// Stand-in for TextMesh Pro: a text label (TMP_Text, with its font size) and a text input field
+// (TMP_InputField) that keep their text; nothing is drawn.
 using UnityEngine;
 using UnityEngine.UI;
 
 namespace TMPro
 {
-    public class TMP_Text : MonoBehaviour
+    public partial class TMP_Text : Graphic
     {
         public string text = "";
-        public Color color = Color.white;
+        public float fontSize = 36f;
 
         public void SetText(string text) { this.text = text; }
     }
 
-    public class TMP_InputField : Selectable
+    public partial class TMP_InputField : Selectable
     {
         public string text = "";
 

@@ -1,17 +1,12 @@
-// Stand-in for the engine's UI (UnityEngine.UI): Selectable with its interactable flag, Button and
-// Image. Nothing is drawn.
+// Stand-in for the engine's UI (UnityEngine.UI): Selectable with its interactable flag and Button. Nothing is drawn.
 namespace UnityEngine.UI
 {
-    public class Selectable : MonoBehaviour
+    public partial class Selectable : MonoBehaviour
     {
         public bool interactable = true;
     }
 
-    public class Button : Selectable
-    {
-    }
-
-    public class Image : MonoBehaviour
+    public partial class Button : Selectable
     {
     }
 }
