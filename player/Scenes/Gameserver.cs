@@ -18,12 +18,18 @@ namespace GamePlayer.Scenes
     {
         public override string[] Scenes { get { return new[] { "menu", "game" }; } }
 
+        /// <summary>Before the other parts, which may read the local user or the connection.</summary>
+        public override int Order { get { return -10; } }
+
+        /// <summary>This run's connection: gone after a new start of the player.</summary>
+        static Connection connection;
+
         public override void Build()
         {
-            if (UnityEngine.Object.FindObjectOfType<Connection>() == null)
+            if (connection == null)
             {
                 NewRun();
-                new GameObject("Connection").AddComponent<Connection>();
+                connection = UnityEngine.Object.FindObjectOfType<Connection>() ?? new GameObject("Connection").AddComponent<Connection>();
             }
 
             new GameObject("UserAnalytics").AddComponent<UserAnalytics>();
