@@ -8,10 +8,12 @@ namespace UnityEngine
 {
     public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
 
-    public class Texture2D : Object
+    public partial class Texture2D : Object
     {
-        public readonly int width, height;
+        public int width, height;
         readonly byte[] pixels;
+
+        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, false) { }
 
         public Texture2D(int width, int height, TextureFormat format, bool mipChain)
         {
