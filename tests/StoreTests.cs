@@ -15,9 +15,9 @@ namespace Tests
         /// A new app launch on the menu: IAPStoreManager is made once per process (its static field),
         /// so each test makes it anew on its own fresh data folder.
         /// </summary>
-        static Game Launch()
+        static Game Launch(string dataPath = null)
         {
-            var game = new Game();
+            var game = new Game(null, dataPath);
             typeof(IAPStoreManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static)
                 .SetValue(null, Activator.CreateInstance(typeof(IAPStoreManager), true));
             Player.Start("menu");
@@ -58,10 +58,12 @@ namespace Tests
         }
 
         [Fact]
-        public void PaidPurchaseIsStoredOwnedSentAndSwitchesTheEnablers()
+        public void PaidPurchaseIsStoredOwnedSentAndSwitchesTheEnablersAlsoOnTheNextLaunch()
         {
+            string dataPath;
             using (var game = Launch())
             {
+                dataPath = game.DataPath;
                 FakeStore.answerPaid = true;
                 try { game.Run("call BuyPremium.Click", "frames 1"); }
                 finally { FakeStore.answerPaid = false; }
@@ -72,6 +74,13 @@ namespace Tests
                 Assert.False(Target("PremiumOfferEnabler").activeSelf);
                 Assert.True(Target("PremiumBadgeEnabler").activeSelf);
                 Assert.True(game.Logged("#analytics# purchase_processed {\"product\":\"com.tetrun.premium\""));
+            }
+            // The next launch's store has no receipt: the stored flag keeps the product owned.
+            using (var game = Launch(dataPath))
+            {
+                Assert.True(IAPStoreManager.Instance.IsPurchased("com.tetrun.premium"));
+                Assert.False(Target("PremiumOfferEnabler").activeSelf);
+                Assert.True(Target("PremiumBadgeEnabler").activeSelf);
             }
             Launch().Dispose(); // later tests start with nothing owned
         }

@@ -37,7 +37,7 @@ namespace Beldera.InApp
         public void UpdateObject(Product product)
         {
             bool targetSet;
-            if (product != null)
+            if (product != null && product.hasReceipt)
             {
                 targetSet = product.hasReceipt && ifPurchased == Behaviour.Enable
                     || !product.hasReceipt && ifPurchased == Behaviour.Disable;
