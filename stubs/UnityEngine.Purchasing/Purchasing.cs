@@ -10,11 +10,11 @@ using Newtonsoft.Json.Converters;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
+    public enum ProductType { Consumable, NonConsumable }
     public enum PurchaseProcessingResult { Complete, Pending }
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
-    public enum FakeStoreUIMode { Default, StandardUser, DeveloperUser }
+    public enum PurchaseFailureReason { PaymentDeclined }
+    public enum InitializationFailureReason { NoProductsAvailable }
+    public enum FakeStoreUIMode { Default, StandardUser }
 
     public class ProductCatalogItem
     {
