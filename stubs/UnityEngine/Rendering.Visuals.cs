@@ -1,7 +1,8 @@
 // Stand-in for the engine's rendering side as the visual scripts use it: Shader (property ids and
 // global values), Material (keeps its properties), Renderer (materials; visible while enabled and
-// active), Light, Camera (main), Texture2D (pixels), Sprite (a rect of a texture), Gizmos and GUI
-// (editor and debug drawing: nothing is drawn). UnityException is what an unreadable texture throws.
+// active), Light, Camera (main), Texture2D's pixels with alpha,
+// Gizmos and GUI (editor and debug drawing: nothing is drawn). UnityException is what an unreadable
+// texture would throw; every texture here is readable.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,7 +14,7 @@ namespace UnityEngine
         public UnityException(string message) : base(message) { }
     }
 
-    public class Shader : Object
+    public partial class Shader : Object
     {
         static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
         static readonly Dictionary<int, object> globals = new Dictionary<int, object>();
@@ -30,17 +31,16 @@ namespace UnityEngine
         public static Color GetGlobalColor(string name) { return globals.TryGetValue(PropertyToID(name), out var v) ? (Color)v : default(Color); }
     }
 
-    public class Material : Object
+    public partial class Material : Object
     {
         readonly Dictionary<int, object> properties = new Dictionary<int, object>();
         public Shader shader;
-        public Texture mainTexture;
 
         public Material() { }
         public Material(Shader shader) { this.shader = shader; }
         public Material(Material source)
         {
-            shader = source.shader; mainTexture = source.mainTexture; name = source.name;
+            shader = source.shader; name = source.name;
             foreach (var p in source.properties) properties[p.Key] = p.Value;
         }
 
@@ -57,7 +57,7 @@ namespace UnityEngine
         public Vector4 GetVector(string name) { return properties.TryGetValue(Shader.PropertyToID(name), out var v) ? (Vector4)v : default(Vector4); }
     }
 
-    public class Renderer : Component
+    public partial class Renderer : Component
     {
         public bool enabled = true;
         public Material[] sharedMaterials = new Material[0];
@@ -78,7 +78,6 @@ namespace UnityEngine
                 instanced = true;
                 return sharedMaterial;
             }
-            set { sharedMaterial = value; instanced = true; }
         }
 
         public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
@@ -86,7 +85,7 @@ namespace UnityEngine
 
     public class Light : Behaviour { }
 
-    public class Camera : Behaviour
+    public partial class Camera
     {
         public static Camera main
         {
@@ -94,61 +93,33 @@ namespace UnityEngine
         }
     }
 
-    public class Texture : Object
-    {
-        public int width { get; protected set; }
-        public int height { get; protected set; }
-    }
+    public class Texture : Object { }
 
-    public class Texture2D : Texture
+    public partial class Texture2D
     {
-        Color[] pixels = new Color[0];
-        public bool isReadable { get; private set; }
-
-        public Texture2D() { }
-        public Texture2D(int width, int height)
-        {
-            this.width = width; this.height = height;
-            pixels = new Color[width * height];
-            isReadable = true;
-        }
+        /// <summary>The alpha of each pixel of an RGBA32 texture; an RGB24 one is opaque.</summary>
+        byte[] alpha;
 
         /// <summary>Outside the texture the edge pixel is read (clamp).</summary>
         public Color GetPixel(int x, int y)
         {
-            if (!isReadable) throw new UnityException("Texture '" + name + "' is not readable, the texture memory can not be accessed from scripts.");
-            return pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
+            int i = Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1);
+            return new Color32(pixels[3 * i], pixels[3 * i + 1], pixels[3 * i + 2], alpha == null ? (byte)255 : alpha[i]);
         }
 
         public void SetPixel(int x, int y, Color color)
         {
-            if (!isReadable) throw new UnityException("Texture '" + name + "' is not readable, the texture memory can not be accessed from scripts.");
-            pixels[y * width + x] = color;
-        }
-
-        public void Apply() { }
-    }
-
-    public class Sprite : Object
-    {
-        public Texture2D texture { get; private set; }
-        public Rect textureRect { get; private set; }
-        public Vector4 border { get; private set; }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f, 0, 0, Vector4.zero); }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, int meshType, Vector4 border)
-        {
-            return new Sprite { texture = texture, textureRect = rect, border = border, name = texture.name };
+            int i = y * width + x;
+            Color32 c = color;
+            pixels[3 * i] = c.r; pixels[3 * i + 1] = c.g; pixels[3 * i + 2] = c.b;
+            if (alpha != null) alpha[i] = c.a;
         }
     }
 
-    public static class Gizmos
+    public static partial class Gizmos
     {
-        public static Color color { get; set; }
         public static void DrawWireSphere(Vector3 center, float radius) { }
         public static void DrawWireCube(Vector3 center, Vector3 size) { }
-        public static void DrawLine(Vector3 from, Vector3 to) { }
     }
 
     public static class GUI

@@ -1,5 +1,5 @@
-// Stand-in for the engine's SystemInfo and Hash128. The device id is made once for the player's data folder
-// (one device), and may be set (another device).
+// Stand-in for the engine's SystemInfo and Hash128. The device id is DEVICE_ID from the environment when set,
+// else the one kept in the player's data folder ("device-1" for a new folder); it may be set (another device).
 using System;
 using System.IO;
 using System.Globalization;
@@ -18,7 +18,7 @@ namespace UnityEngine
                 {
                     deviceIdFolder = Application.persistentDataPath;
                     string file = Path.Combine(deviceIdFolder, "device-id");
-                    if (!File.Exists(file)) File.WriteAllText(file, Guid.NewGuid().ToString("N"));
+                    if (!File.Exists(file)) File.WriteAllText(file, Environment.GetEnvironmentVariable("DEVICE_ID") ?? "device-1");
                     deviceId = File.ReadAllText(file).Trim();
                 }
                 return deviceId;
@@ -31,6 +31,7 @@ namespace UnityEngine
             }
         }
 
+        public static string deviceName = Environment.MachineName;
         public static string deviceModel { get { return "Player " + Environment.MachineName; } }
         public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
     }
