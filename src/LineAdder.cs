@@ -133,7 +133,8 @@ public class LineAdder : Singleton<LineAdder> {
 
     /// Part of queue animation
     private void runInQueue() {       
-        addLine(queue.Dequeue());
+        // addBlock may already have taken this line from the queue when the previous one ended.
+        if (queue.Count > 0) addLine(queue.Dequeue());
     }
 
     /// Add line into terrain. Insert is animated by pausing on each step
