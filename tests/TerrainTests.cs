@@ -66,7 +66,7 @@ namespace Tests
             Assert.Contains(floors, f => f.floor == 1 && !f.physic);
 
             // A second raise while its line is still growing.
-            game.Run("call Terrain.moveTerrainUp", "frames 40", "call Terrain.moveTerrainUp", "frames 200");
+            game.Run("call Terrain.moveTerrainUp", "frames 90", "call Terrain.moveTerrainUp", "frames 200");
             Assert.Equal(-3, GameObject.Find("Ground").transform.position.y, 3);
             Assert.Equal(3, Object.FindObjectsOfType<TripleSideComponent>().Count(c => c.name == "CompleteLinePrefab(Clone)"));
             Assert.False(game.Logged("Exception"));
