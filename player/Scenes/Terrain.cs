@@ -83,7 +83,7 @@ namespace GamePlayer
             var follower = new GameObject("FloorFollower").AddComponent<CompleteFloorFollower>();
             follower.curve = AnimationCurve.Linear(0, 0, 1, 1);
 
-            new GameObject("CubeToParticles").AddComponent<ParticleSystem>().gameObject.AddComponent<CubeToParticles>().randomSeeds = new CubeToParticles.RandomSeed[0];
+            new GameObject("CubeToParticles", typeof(ParticleSystem), typeof(CubeToParticles));
             var trail = new GameObject("PartTrail");
             trail.AddComponent<ParticleSystem>();
             trail.AddComponent<PartTrail>().onSpeededUpCubeEnd = new UnityEvent();
@@ -113,7 +113,6 @@ namespace GamePlayer
             adder.front = CircleMeshGenerator.generate(level.circleSteps, 1, level.blockHeight, generator.tickness, normals, SideMask.Front);
             adder.top = CircleMeshGenerator.generate(level.circleSteps, 1, level.blockHeight, generator.tickness, normals, SideMask.Top);
             adder.rear = CircleMeshGenerator.generate(level.circleSteps, 1, level.blockHeight, generator.tickness, normals, SideMask.Back);
-            adder.preload = new TripleSideComponent[0];
             typeof(LineAdder).GetMethod("buildPreload", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(adder, null);
 
             var line = TripleSideObject.Build(TransformData.Zero, adder.front, adder.rear, adder.top, "CompleteLinePrefab", false);
