@@ -1,6 +1,6 @@
 // Stand-in for the engine's rendering side as the visual scripts use it: Shader (property ids and
 // global values), Material (keeps its properties), Renderer (materials; visible while enabled and
-// active), Light, Camera (main), Texture2D's pixels with alpha, Sprite (a rect of a texture),
+// active), Light, Camera (main), Texture2D's pixels with alpha,
 // Gizmos and GUI (editor and debug drawing: nothing is drawn). UnityException is what an unreadable
 // texture would throw; every texture here is readable.
 using System;
@@ -100,11 +100,6 @@ namespace UnityEngine
         /// <summary>The alpha of each pixel of an RGBA32 texture; an RGB24 one is opaque.</summary>
         byte[] alpha;
 
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true)
-        {
-            alpha = new byte[width * height];
-        }
-
         /// <summary>Outside the texture the edge pixel is read (clamp).</summary>
         public Color GetPixel(int x, int y)
         {
@@ -118,18 +113,6 @@ namespace UnityEngine
             Color32 c = color;
             pixels[3 * i] = c.r; pixels[3 * i + 1] = c.g; pixels[3 * i + 2] = c.b;
             if (alpha != null) alpha[i] = c.a;
-        }
-    }
-
-    public class Sprite : Object
-    {
-        public Texture2D texture { get; private set; }
-        public Rect textureRect { get; private set; }
-        public Vector4 border { get; private set; }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
-        {
-            return new Sprite { texture = texture, textureRect = rect, name = texture.name };
         }
     }
 
