@@ -172,7 +172,7 @@ public partial class CollisionResolver : MonoBehaviour
                 float side = Mathf.Sign(Mathf.DeltaAngle(getPositionAngle(step), direction.angle));
                 float edge = getPositionAngle(step) + side * 0.51f * lengthToAngle;
                 float y = target.y;
-                int neighbour = normalizeStep(step + (int)side);
+                int neighbour = getStep(edge);
                 data.mode = mode.horizontalActive;
                 if (solidAt(neighbour, y, out bottom, out top, out active) && forceMode != mode.horizontalActive)
                 {

@@ -1,8 +1,10 @@
 using UnityEngine;
 
 /// <summary>
-/// Geometry of the ring: columns (steps) are angleStep degrees wide and centred on step*angleStep
-/// degrees round the Y axis, at the level's radius; heights count in blocks.
+/// Geometry of the ring: columns (steps) are angleStep degrees wide and centred on -step*angleStep
+/// degrees round the Y axis (the angle of (cos, sin) in x and z, as MotionControl places the runner;
+/// steps count the other way, as the pieces are turned), at the level's radius; heights count in
+/// blocks.
 /// </summary>
 public partial class CollisionResolver
 {
@@ -30,7 +32,7 @@ public partial class CollisionResolver
 
     public static float getPositionAngle(int step)
     {
-        return step * level.angleStep;
+        return -step * level.angleStep;
     }
 
     /// <summary>
@@ -57,7 +59,7 @@ public partial class CollisionResolver
     /// </summary>
     public static int getStep(float angle)
     {
-        return normalizeStep(Mathf.RoundToInt(angle / level.angleStep));
+        return normalizeStep(-Mathf.RoundToInt(angle / level.angleStep));
     }
 
     /// <summary>

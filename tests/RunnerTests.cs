@@ -10,7 +10,6 @@ namespace Tests
         readonly ITestOutputHelper output;
         public RunnerTests(ITestOutputHelper output) { this.output = output; }
 
-        /// <summary>The game scene on the debug terrain (placeDebug: columns 1 1 2 0 ...), the runner one block above its column.</summary>
         static Game OnDebugTerrain(out MotionControl mc)
         {
             var game = new Game("game");
@@ -23,10 +22,15 @@ namespace Tests
         public void Debug()
         {
             using var game = OnDebugTerrain(out var mc);
-            for (int i = 0; i < 40; i++)
+            var anim = mc.GetComponent<Animator>();
+            var ccc = mc.GetComponent<CornerCrashChecker>();
+            game.Run("frames 40");
+            mc.overrideMove = true;
+            mc.overridedDeltaPosition = new Vector3(0, 0, 0.03f);
+            for (int i = 0; i < 60; i++)
             {
                 game.Run("frames 1");
-                output.WriteLine($"{i} y={mc.transform.position.y} d={mc.distanceToGround} a={mc.positionAngle} sp={mc.stepPosition} floor={mc.floor} st={string.Join("", Level.Instance.terrain.stayTerrain)}");
+                output.WriteLine($"{i} y={mc.transform.position.y} d={mc.distanceToGround} a={mc.positionAngle} sp={mc.stepPosition} step={mc.stepCorrected} dist={mc.terrain.distance} hand={anim.GetBoneTransform(HumanBodyBones.RightHand).position} crash={anim.GetInteger("cornerCrash")} up={ccc.stepUp} pred={string.Join(",", mc.terrain.localPredictedTerrain)}");
             }
             foreach (var l in game.Log) output.WriteLine(l);
         }

@@ -50,9 +50,9 @@ namespace GamePlayer
                 new PointCollisionController.Point { point = head, basic = true, dieLimit = 2 },
             };
             var mc = level.Mc;
-            // The terrain's debug layout (placeDebug): the runner's column and the next one a block
-            // high, then a wall of two.
-            level.terrain.terrainToGenerate = "112" + new string('0', level.circleSteps - 3);
+            // The terrain's debug layout (placeDebug): the runner's column and the next one to the
+            // right (steps count down to the right) a block high, then a wall of two.
+            level.terrain.terrainToGenerate = "1" + new string('0', level.circleSteps - 3) + "21";
             mc.foots = new[] { leftFoot, rightFoot };
             mc.head = head;
             mc.reference = reference;
