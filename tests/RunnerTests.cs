@@ -1,15 +1,15 @@
 using System.Collections.Generic;
+using Beldera.JSONBase;
+using Gesturator;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Tests
 {
+    /// <summary>The runner in the game scene, on the terrain's debug layout: its column and the next one to
+    /// the right a block high, then a wall of two (placeDebug puts the runner a block above its column).</summary>
     public class RunnerTests
     {
-        readonly ITestOutputHelper output;
-        public RunnerTests(ITestOutputHelper output) { this.output = output; }
-
         static Game OnDebugTerrain(out MotionControl mc)
         {
             var game = new Game("game");
@@ -18,21 +18,146 @@ namespace Tests
             return game;
         }
 
-        [Fact]
-        public void Debug()
+        /// <summary>Walks right with a debug root motion, recording the corner crash values the Animator gets.</summary>
+        static HashSet<int> WalkToTheWall(Game game, MotionControl mc)
         {
-            using var game = OnDebugTerrain(out var mc);
-            var anim = mc.GetComponent<Animator>();
-            var ccc = mc.GetComponent<CornerCrashChecker>();
-            game.Run("frames 40");
+            var crashes = new HashSet<int>();
             mc.overrideMove = true;
             mc.overridedDeltaPosition = new Vector3(0, 0, 0.03f);
-            for (int i = 0; i < 60; i++)
+            for (int i = 0; i < 70; i++)
             {
                 game.Run("frames 1");
-                output.WriteLine($"{i} y={mc.transform.position.y} d={mc.distanceToGround} a={mc.positionAngle} sp={mc.stepPosition} step={mc.stepCorrected} dist={mc.terrain.distance} hand={anim.GetBoneTransform(HumanBodyBones.RightHand).position} crash={anim.GetInteger("cornerCrash")} up={ccc.stepUp} pred={string.Join(",", mc.terrain.localPredictedTerrain)}");
+                crashes.Add(mc.GetComponent<Animator>().GetInteger("cornerCrash"));
             }
-            foreach (var l in game.Log) output.WriteLine(l);
+            return crashes;
+        }
+
+        [Fact]
+        public void RunnerFallsOntoItsColumnWalksToTheWallAndTurns()
+        {
+            using var game = OnDebugTerrain(out var mc);
+            Assert.Equal(2f, mc.transform.position.y, 3);
+            game.Run("frames 40");
+            Assert.Equal(1f, mc.transform.position.y, 3);
+            Assert.Equal(0f, mc.distanceToGround);
+            Assert.Equal(1, mc.floor);
+            Assert.Equal(0.5f, mc.stepPosition, 2);
+
+            WalkToTheWall(game, mc);
+            Assert.Equal(29, mc.stepCorrected);
+            Assert.InRange(mc.positionAngle, 15f, 18f);
+            Assert.True(mc.terrain.distance < 0.35f);
+
+            game.Run("call Player.setAngle 0", "frames 1");
+            Assert.Equal(MotionControl.Direction.Left, mc.direction);
+            Assert.True(mc.correctAngle);
+        }
+
+        [Fact]
+        public void GesturesStopRunJumpOrGoToTheAnimatorAsTricks()
+        {
+            using var game = OnDebugTerrain(out var mc);
+            var animator = mc.GetComponent<Animator>();
+            var events = new List<string>();
+            LevelOperations.Instance.subscribe<GestureUsed>(() => events.Add("used"));
+            LevelOperations.Instance.subscribe<GestureCanceled>(() => events.Add("canceled"));
+            game.Run("frames 40");
+            var gesturator = Object.FindObjectOfType<GesturatorRoot>();
+            void Send(int gesture)
+            {
+                events.Clear();
+                gesturator.gestureInt = gesture;
+                LevelOperations.Instance.call(Newgesture.Default);
+                game.Run("frames 1");
+            }
+
+            Send(3);
+            Assert.True(mc.isRunning);
+            Assert.Equal(new[] { "used" }, events);
+            Send(0);
+            Assert.False(mc.isRunning);
+            Assert.Contains("used", events);
+            Send(1);
+            Assert.True(animator.GetBool("jump"));
+            Assert.Equal(new[] { "canceled" }, events);
+
+            GestureTrickMapper.trickAllow[55] = new[] { 7, -1 };
+            Send(55);
+            Assert.Equal(55, animator.GetInteger("gesture"));
+            Assert.True(animator.GetBool("newgesture"));
+            Assert.Equal(7, animator.GetInteger("purchase1"));
+            Assert.Equal(-1, animator.GetInteger("purchase2"));
+            game.Run("frames 100");
+            Assert.Empty(events);
+            game.Run("frames 10");
+            Assert.Equal(new[] { "canceled" }, events);
+            Assert.False(animator.GetBool("newgesture"));
+            Assert.Equal(-1, animator.GetInteger("gesture"));
+        }
+
+        [Fact]
+        public void ScannerPredictsTheColumnsAndTellsChanges()
+        {
+            using var game = new Game("game");
+            var heights = new List<int>();
+            int changes = 0;
+            LevelOperations.Instance.subscribe<PlayerHeightChanged>(e => heights.Add(e.height));
+            LevelOperations.Instance.subscribe<TerrainChanged>(() => changes++);
+            game.Run("frames 1", "call Terrain.placeDebug", "frames 40");
+            var scanner = Level.Instance.Mc.terrain;
+            Assert.Equal(Level.Instance.terrain.stayTerrain, scanner.predictedTerrain);
+            Assert.Equal(new[] { 0, 0, 1, -1 }, scanner.localPredictedTerrain[..4]);
+            Assert.Equal(2, heights[^2]);
+            Assert.Equal(1, heights[^1]);
+            Assert.True(changes > 0);
+            int before = changes;
+            game.Run("frames 10");
+            Assert.Equal(before, changes);
+        }
+
+        [Fact]
+        public void CornerCrashUsesTheSetupOfTheAnimatorState()
+        {
+            using var game = OnDebugTerrain(out var mc);
+            Assert.Same(JSONBaseManager.getDatabase<CornerCrashChecker.CornerCrashState>(), JSONBaseManager.getDatabase<CornerCrashChecker.CornerCrashState>("CornerCrashState"));
+            game.Run("frames 40");
+            Assert.Contains(1, WalkToTheWall(game, mc));
+            Assert.True(game.Logged("called up in state , WalkRun"));
+
+            game.Run("call Player.Play Roll", "frames 20");
+            var crashes = new HashSet<int>();
+            for (int i = 0; i < 30; i++)
+            {
+                game.Run("frames 1");
+                crashes.Add(mc.GetComponent<Animator>().GetInteger("cornerCrash"));
+            }
+            Assert.Contains(-1, crashes);
+            Assert.DoesNotContain(1, crashes);
+        }
+
+        [Fact]
+        public void FallingPieceKillsTheRunnerAndTheRagdollTakesTheMove()
+        {
+            using var game = OnDebugTerrain(out var mc);
+            int ended = 0;
+            LevelOperations.Instance.subscribe<EndGame>(() => ended++);
+            game.Run("frames 40");
+            Level.Instance.terrain.forcePos = 0;
+            Level.Instance.terrain.forcePart = 1;
+            game.Run("call Terrain.forceAdd", "frames 150");
+            Assert.False(mc.GetComponent<LifeControl>().dead);
+            game.Run("frames 30");
+            Assert.True(mc.GetComponent<LifeControl>().dead);
+            Assert.True(game.Logged("Player died under"));
+            Assert.Equal(1, ended);
+
+            var ragdoll = mc.GetComponent<RagdollControl>();
+            game.Run("call Player.enableRagdoll true");
+            Assert.False(mc.enabled);
+            Assert.Null(ragdoll.root.parent);
+            var hand = System.Array.Find(ragdoll.bones, b => b.name == "RightHand");
+            Assert.False(hand.isKinematic);
+            Assert.InRange(hand.velocity.y, -2.01f, -0.5f);
         }
     }
 }

@@ -35,8 +35,8 @@ namespace GamePlayer
             var head = Child(hips, "Head", new Vector3(0, 0.8f, 0), true);
             var leftFoot = Child(hips, "LeftFoot", new Vector3(0, -0.85f, 0.1f), true);
             var rightFoot = Child(hips, "RightFoot", new Vector3(0, -0.85f, -0.1f), true);
-            var leftHand = Child(hips, "LeftHand", new Vector3(0, 0.1f, 0.15f), true);
-            var rightHand = Child(hips, "RightHand", new Vector3(0, 0.1f, -0.15f), true);
+            var leftHand = Child(hips, "LeftHand", new Vector3(-0.25f, 0.1f, 0), true);
+            var rightHand = Child(hips, "RightHand", new Vector3(0.25f, 0.1f, 0), true);
 
             var controller = runner.AddComponent<PointCollisionController>();
             controller.centerOfBody = hips;
