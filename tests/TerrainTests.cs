@@ -30,12 +30,14 @@ namespace Tests
         public void PiecesFallLandInTheirColumnsAndCompleteAFloor()
         {
             using var game = new Game("game");
+            // The runner stands in column 0: it must outlive the pieces for a whole floor.
+            Level.Instance.Mc.GetComponent<LifeControl>().enabled = false;
             int landed = 0;
             var floors = new List<TerrainFloorCompleted>();
             LevelOperations.Instance.subscribe<PartFalled>(() => landed++);
             LevelOperations.Instance.subscribe<TerrainFloorCompleted>(floors.Add);
             game.Run("call FloorFollower.show");
-            for (int i = 0; i < 40 && floors.Count == 0; i++) game.Run("frames 100");
+            for (int i = 0; i < 400 && floors.Count == 0; i++) game.Run("frames 10");
 
             Assert.True(landed > 10);
             Assert.Equal(1, floors[0].physicFloor);
