@@ -35,8 +35,8 @@ namespace GamePlayer
             var head = Child(hips, "Head", new Vector3(0, 0.8f, 0), true);
             var leftFoot = Child(hips, "LeftFoot", new Vector3(0, -0.85f, 0.1f), true);
             var rightFoot = Child(hips, "RightFoot", new Vector3(0, -0.85f, -0.1f), true);
-            var leftHand = Child(hips, "LeftHand", new Vector3(0, 0.1f, 0.15f), true);
-            var rightHand = Child(hips, "RightHand", new Vector3(0, 0.1f, -0.15f), true);
+            var leftHand = Child(hips, "LeftHand", new Vector3(-0.25f, 0.1f, 0), true);
+            var rightHand = Child(hips, "RightHand", new Vector3(0.25f, 0.1f, 0), true);
 
             var controller = runner.AddComponent<PointCollisionController>();
             controller.centerOfBody = hips;
@@ -50,9 +50,9 @@ namespace GamePlayer
                 new PointCollisionController.Point { point = head, basic = true, dieLimit = 2 },
             };
             var mc = level.Mc;
-            // The terrain's debug layout (placeDebug): the runner's column and the next one a block
-            // high, then a wall of two.
-            level.terrain.terrainToGenerate = "112" + new string('0', level.circleSteps - 3);
+            // The terrain's debug layout (placeDebug): the runner's column and the next one to the
+            // right (steps count down to the right) a block high, then a wall of two.
+            level.terrain.terrainToGenerate = "1" + new string('0', level.circleSteps - 3) + "21";
             mc.foots = new[] { leftFoot, rightFoot };
             mc.head = head;
             mc.reference = reference;
