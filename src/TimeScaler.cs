@@ -43,7 +43,7 @@ public class TimeScaler : Singleton<TimeScaler, DestroyOnLoad>
     [SerializeField]
     public float targetTerrainScale
     {
-        set { setTime(value); }
+        set { setTerrainTime(value); }
     }
 
 
