@@ -1,5 +1,4 @@
 using UnityEngine;
-using Stores;
 using Newtonsoft.Json;
 using Beldera.JSONBase;
 

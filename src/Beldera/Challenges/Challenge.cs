@@ -1,0 +1,9 @@
+namespace Beldera.Challenges
+{
+    /// <summary>
+    /// A challenge given to the player by the ChallengeManager.
+    /// </summary>
+    public class Challenge
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// An effect on a text.
+/// </summary>
+public class TextEffect : MonoBehaviour
+{
+}
