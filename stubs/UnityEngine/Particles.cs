@@ -7,7 +7,7 @@ namespace UnityEngine
 {
     public enum ParticleSystemShapeType { Sphere = 0, Box = 5, Mesh = 6, MeshRenderer = 13 }
 
-    public class ParticleSystem : Component
+    public partial class ParticleSystem : Component
     {
         readonly List<Particle> live = new List<Particle>();
         Color mainStartColor = Color.white;

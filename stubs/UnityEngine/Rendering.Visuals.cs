@@ -13,7 +13,7 @@ namespace UnityEngine
         public UnityException(string message) : base(message) { }
     }
 
-    public class Shader : Object
+    public partial class Shader : Object
     {
         static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
         static readonly Dictionary<int, object> globals = new Dictionary<int, object>();

@@ -5,6 +5,11 @@ namespace Beldera
 {
     public static class ArrayUtils
     {
+        public static bool Contains(int[] array, int value)
+        {
+            return System.Array.IndexOf(array, value) >= 0;
+        }
+
         public static string Join(string separator, int[] values)
         {
             return string.Join(separator, values.Select(v => v.ToString()).ToArray());
