@@ -23,11 +23,11 @@ namespace GamePlayer
         {
             ("DestroyPiece", typeof(DestroyPieceHandler), "DestroyPiece"),
             ("FallingPause", typeof(FallingPauseHandler), "FallingPause"),
-            ("TimeFreeze", typeof(TimeFreezeHandler), "TimeFreeze"),
+            //("TimeFreeze", typeof(TimeFreezeHandler), "TimeFreeze"),
             ("PauseCubes", typeof(PauseCubes), null),
             ("Flash", typeof(ActivateFlash), "Flash"),
             ("Shield", typeof(ActivateShield), "Shield"),
-            ("Die", typeof(DieBonus), null),
+            //("Die", typeof(DieBonus), null),
             ("Challenge", typeof(GetChallenge), null),
             ("Levels", typeof(LevelsAdd), "Levels"),
             ("Random", typeof(RandomBonus), null),
