@@ -1,4 +1,11 @@
+using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using Beldera.Challenges;
+using Beldera.Money;
+using Bonusator;
+using Levels;
 using UnityEngine;
 using Xunit;
 
@@ -6,6 +13,29 @@ namespace Tests
 {
     public class BonusTests
     {
+        static Level Level { get { return Singleton<Level, DestroyOnLoad>.Instance; } }
+
+        /// <summary>Puts the named kind's pickup on the runner, who takes it on the next frame.</summary>
+        static AbstractBonusPoint PickUp(Game game, string kind)
+        {
+            var point = Engine.AllGameObjects().Single(g => g.name == kind + "Point(Clone)").GetComponent<AbstractBonusPoint>();
+            point.transform.position = Level.playerTr.position;
+            point.gameObject.SetActive(true);
+            game.Run("frames 1");
+            return point;
+        }
+
+        /// <summary>The pointer position over a world point, for the scene's camera.</summary>
+        static string ScreenPoint(Vector3 world)
+        {
+            Transform cam = Camera.main.transform;
+            Vector3 p = Quaternion.Inverse(cam.rotation) * (world - cam.position);
+            float tan = Mathf.Tan(CameraRays.fieldOfView * 0.5f * Mathf.Deg2Rad);
+            float x = (p.x / p.z / (tan * Screen.width / Screen.height) + 1) / 2 * Screen.width;
+            float y = (p.y / p.z / tan + 1) / 2 * Screen.height;
+            return x.ToString(CultureInfo.InvariantCulture) + " " + y.ToString(CultureInfo.InvariantCulture);
+        }
+
         [Fact]
         public void TimeScalerEasesGameTimeInRealTimeAndTerrainTimeAlone()
         {
@@ -31,6 +61,84 @@ namespace Tests
             game.Run("frames 15");
             Assert.Equal(1f, Time.timeScale);
             Assert.Equal(Time.FrameStep, Time.fixedDeltaTime, 5);
+        }
+
+        [Fact]
+        public void SpawnerPutsASpawnablePickupAboveATallColumnOnTheFarHalf()
+        {
+            using var game = new Game("game");
+            var spawner = Singleton<BonusSpawner, DestroyOnLoad>.Instance;
+            game.Run("frames 590");
+            Assert.False(spawner.spawned);
+            for (int i = 0; i < 1200 && !spawner.spawned; i++) game.Run("frames 1");
+
+            AbstractBonusPoint point = spawner.lastSpawnedBonus;
+            Assert.True(point.gameObject.activeSelf);
+            int step = CollisionResolver.getStep(CollisionResolver.getPositionAngle(point.transform.position));
+            Assert.Equal(Level.terrain.stayTerrain[step] + 0.5f, point.transform.position.y, 3);
+            Assert.True(Level.terrain.stayTerrain[step] >= Level.terrain.maxHeight - 1);
+            Assert.InRange(Math.Abs(CollisionResolver.DeltaStep(Level.Mc.stepCorrected, step)), Level.circleSteps / 4, Level.circleSteps / 2);
+
+            ChallengeManager.instance.RenewChallenge();
+            for (int i = 0; i < 30; i++) Assert.IsNotType<GetChallenge>(spawner.PickRandomBonus().info.handler);
+        }
+
+        [Fact]
+        public void TimedPickupsRunTheirEffectAndEnd()
+        {
+            using var game = new Game("game");
+            game.Run("frames 60");
+            var mc = Level.Mc;
+            var life = mc.GetComponent<LifeControl>();
+            var shield = mc.GetComponent<ShieldField>();
+            var flash = mc.GetComponent<FlashMode>();
+
+            PickUp(game, "FallingPause");
+            Assert.False(Level.terrain.generate);
+            Assert.False(Singleton<BonusSpawner, DestroyOnLoad>.Instance.spawned);
+            PickUp(game, "PauseCubes");
+            game.Run("frames 30");
+            Assert.Equal(0f, TimeScaler.Instance.terrainTimeScale);
+            game.Run("frames 280");
+            Assert.True(Level.terrain.generate);
+            Assert.Equal(1f, TimeScaler.Instance.terrainTimeScale);
+
+            float speed = mc.maxSpeed;
+            PickUp(game, "Flash");
+            Assert.True(flash.isActive);
+            Assert.Equal(mc.maxBoostSpeed, mc.maxSpeed);
+            game.Run("frames 300");
+            Assert.False(flash.isActive);
+            Assert.Equal(speed, mc.maxSpeed);
+
+            PickUp(game, "Shield");
+            Assert.True(shield.isShieldActive);
+            life.die();
+            Assert.False(shield.isShieldActive);
+            Assert.False(life.dead);
+            life.die();
+            Assert.True(life.dead);
+        }
+
+        [Fact]
+        public void InstantPickupsRaiseTheTerrainRenewTheChallengeOrDestroyAPiece()
+        {
+            using var game = new Game("game");
+            game.Run("frames 60");
+            PickUp(game, "Levels");
+            Assert.Equal(1, Level.terrain.maxFloor);
+            PickUp(game, "Challenge");
+            Assert.Equal(ChallengeManager.ChallengeState.HaveChallenge, ChallengeManager.instance.State);
+
+            PartHandler piece = UnityEngine.Object.FindObjectsOfType<PartHandler>().First(h => h.initialized && !h.stay);
+            PickUp(game, "DestroyPiece");
+            game.Run("frames 20");
+            Assert.InRange(Time.timeScale, 0f, 0.01f);
+            game.Run("touch " + ScreenPoint(piece.GetComponent<MeshCollider>().bounds.center), "frames 2", "release");
+            Assert.False(piece.gameObject.activeSelf);
+            game.Run("frames 30");
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(game.Logged("Exception"));
         }
     }
 }

@@ -94,13 +94,12 @@ namespace Bonusator
                 {
                     if (rayStart == null)
                     {
-                        // The piece is taken to be two levels up from the hit collider; the
-                        // collider hierarchy has to keep that depth.
-                        rayStart = hit.collider.transform.parent.parent;
+                        // The piece is the PartHandler the hit collider belongs to.
+                        rayStart = hit.collider.GetComponentInParent<PartHandler>().transform;
                     }
                     else if (rayStart != transform)
                     {
-                        rayEnd = hit.collider.transform.parent.parent;
+                        rayEnd = hit.collider.GetComponentInParent<PartHandler>().transform;
                     }
                 }
                 else
