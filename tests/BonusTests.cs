@@ -140,5 +140,28 @@ namespace Tests
             Assert.Equal(1f, Time.timeScale);
             Assert.False(game.Logged("Exception"));
         }
+
+        [Fact]
+        public void UpgradesFollowTheProductLevelAndAnAffordableOneIsHintedAtTheEnd()
+        {
+            using var game = new Game("game");
+            game.Run("frames 2");
+            BonusSetup shield = Singleton<BonusManager, DestroyOnLoad>.Instance.getBonusById(101).bonus;
+            Assert.Equal(new[] { 5, 2, 100 }, new[] { shield.GetLimit(), shield.GetNextDeltaIncrement(), shield.GetNextPrice() });
+            shield.Upgrade();
+            shield.Upgrade();
+            Assert.Equal(2, Store.StoreManager.Instance.getProduct(101).storedCount);
+            Assert.Equal(new[] { 9, 2, 400 }, new[] { shield.GetLimit(), shield.GetNextDeltaIncrement(), shield.GetNextPrice() });
+            for (int i = 0; i < 5; i++) shield.Upgrade();
+            Assert.False(shield.Increasable());
+            Assert.Equal(15, shield.GetLimit());
+
+            LevelOperations.Instance.call(EndGame.Default);
+            Assert.Empty(LevelLoader.Instance.messages);
+            MoneyManager.addCoins(100, true);
+            LevelOperations.Instance.call(EndGame.Default);
+            Assert.Equal("BONUS_UPDATE", LevelLoader.Instance.messages.Single().key);
+            Assert.Equal("BONUS_UPDATE", EndGameController.instance.variant);
+        }
     }
 }
