@@ -147,5 +147,23 @@ namespace Tests
             Assert.Equal(0.3f, tutorial.leafs[1].GetComponent<SVGImporter.SVGImage>().color.a, 3);
             Assert.Equal(0.3f, tutorial.GetComponent<SVGImporter.SVGImage>().color.a, 3);
         }
+    
+        [Fact]
+        public void EndOfRunHints()
+        {
+            using var game = Start();
+            var messages = Levels.LevelLoader.Instance.messages;
+            messages.Clear();
+            // Trick 3 (gesture 13, price 200) is affordable with this run's trick money.
+            LevelStats.Instance.trickMoney = 200;
+            LevelOperations.Instance.call(EndGame.Default);
+            game.Run("frames 10");
+            Assert.Contains(messages, m => m.key == "TRICK_AVAILABLE" && m.value == 13 && m.priority == 3);
+            // A run scoring 32000 reaches level 5, where gesture 12 unlocks.
+            LevelStats.Instance.score = 32000;
+            LevelOperations.Instance.call(EndGame.Default);
+            game.Run("frames 10");
+            Assert.Contains(messages, m => m.key == "GESTURE_UNLOCKED" && m.value == 12 && m.priority == 5);
+        }
     }
 }

@@ -9,7 +9,8 @@ namespace GamePlayer
     /// The game scene's gesture control (in screen pixels): the runner scene's GesturatorRoot in a
     /// container scaled by the size setting, eight leaves around it (1 up, clockwise to 8), each
     /// growing three sub-leaves (1 to 3, clockwise) from one prefab; its own animator; the
-    /// enabler, the replay state, a gesture playback (off until a replay) and the terrain macros.
+    /// enabler, the replay state, a gesture playback (off until a replay), the terrain macros, the run's stats and the
+    /// end-of-run hints.
     /// </summary>
     public class GesturesScene : SceneSetup
     {
@@ -48,6 +49,8 @@ namespace GamePlayer
             playback.AddComponent<GesturatorPlayback>().leafs = new GesturatorLeaf[0];
 
             new GameObject("GesturatorEnabler").AddComponent<GesturatorEnabler>();
+            new GameObject("LevelStats").AddComponent<LevelStats>();
+            new GameObject("ResolveNewUnlockedGestures").AddComponent<ResolveNewUnlockedGestures>();
             new GameObject("GlobalReplay").AddComponent<GlobalReplay>();
             var macros = new GameObject("TerrainMacroManager").AddComponent<TerrainMacroManager>();
             macros.macros = new[] { new TerrainMacro("step up", "=0=1"), new TerrainMacro("wall", "=0>1") };
