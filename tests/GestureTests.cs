@@ -139,6 +139,7 @@ namespace Tests
             var tutorial = Object.FindObjectOfType<GesturatorTutorialRoot>();
             Assert.Equal(3, tutorial.leafs[1].getGesture());
             Assert.NotNull(tutorial.tutorial);
+            tutorial.gestEnabled = true;
             game.Run("touch 0 0", "frames 10");
             tutorial.mousePosition.position = new Vector3(120f, 0f, 0f);
             game.Run("frames 5", "release", "frames 70");

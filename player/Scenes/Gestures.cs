@@ -87,7 +87,7 @@ namespace GamePlayer
     /// <summary>
     /// The menu's tutorial gesture control: a tutorial root in a container with four leaves (up,
     /// right, down, left) drawn as SVG images, and the tutorial finger whose position is the
-    /// tutorial's pointer.
+    /// tutorial's pointer. It takes no touches until it is enabled.
     /// </summary>
     public class GestureTutorialScene : SceneSetup
     {
@@ -103,6 +103,8 @@ namespace GamePlayer
             GesturesScene.Hover<SVGImporter.SVGImage>(go.transform);
             var tutorial = go.AddComponent<GesturatorTutorialRoot>();
             tutorial.root = control.transform;
+            // Off until the guide shows it, so menu touches don't draw on it.
+            tutorial.gestEnabled = false;
             tutorial.gAnimator = new GameObject("TutorialAnimator").AddComponent<ValueAnimator.ValAnimator>();
             var finger = new GameObject("TutorialFinger");
             tutorial.mousePosition = (RectTransform)finger.AddComponent<RectTransform>();
