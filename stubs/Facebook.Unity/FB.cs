@@ -25,14 +25,6 @@ namespace Facebook.Unity
         AccessToken AccessToken { get; }
     }
 
-    public class AccessToken
-    {
-        public static AccessToken CurrentAccessToken { get; internal set; }
-        public string TokenString { get; internal set; }
-        public string UserId { get; internal set; }
-        public IEnumerable<string> Permissions { get; internal set; }
-    }
-
     class Result : ILoginResult
     {
         public string Error { get; set; }

@@ -28,9 +28,9 @@ namespace Facebook.Unity
 
         internal static AccessToken LogIn(IEnumerable<string> permissions)
         {
-            var token = new AccessToken { UserId = data.testUser, TokenString = "EAA" + Guid.NewGuid().ToString("N"), Permissions = (permissions ?? new string[0]).ToList() };
+            var token = new AccessToken { UserId = data.testUser, TokenString = "EAA" + Guid.NewGuid().ToString("N") };
             tokens[token.TokenString] = token.UserId;
-            granted[token.UserId] = token.Permissions.ToList();
+            granted[token.UserId] = (permissions ?? new string[0]).ToList();
             return token;
         }
 

@@ -7,6 +7,24 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
+public static partial class NPBinding
+{
+    /// <summary>The scene's notification service, or a new one on its own kept object.</summary>
+    public static VoxelBusters.NativePlugins.NotificationService NotificationService
+    {
+        get
+        {
+            var service = UnityEngine.Object.FindObjectOfType<VoxelBusters.NativePlugins.NotificationService>();
+            if (service == null)
+            {
+                service = new GameObject("NotificationService").AddComponent<VoxelBusters.NativePlugins.NotificationService>();
+                UnityEngine.Object.DontDestroyOnLoad(service.gameObject);
+            }
+            return service;
+        }
+    }
+}
+
 namespace VoxelBusters.NativePlugins
 {
     [Flags]
@@ -30,24 +48,6 @@ namespace VoxelBusters.NativePlugins
 
         /// <summary>The ID the service gave it when it was scheduled (null before).</summary>
         public string GetNotificationID() { return id; }
-    }
-
-    public partial class NPBinding
-    {
-        /// <summary>The scene's notification service, or a new one on its own kept object.</summary>
-        public static NotificationService NotificationService
-        {
-            get
-            {
-                var service = UnityEngine.Object.FindObjectOfType<NotificationService>();
-                if (service == null)
-                {
-                    service = new GameObject("NotificationService").AddComponent<NotificationService>();
-                    UnityEngine.Object.DontDestroyOnLoad(service.gameObject);
-                }
-                return service;
-            }
-        }
     }
 
     public class NotificationService : MonoBehaviour

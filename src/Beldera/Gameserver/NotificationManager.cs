@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Beldera.SerializableEntities; 
 using VoxelBusters.NativePlugins;
 using VoxelBusters.Utility;
 using Newtonsoft.Json;

@@ -1,5 +1,4 @@
 namespace Beldera.Gameserver.Facebook {
-	using PublishAPI;
 	using UnityEngine;
 	using UnityEngine.UI;
 

@@ -298,7 +298,7 @@ namespace Beldera.Gameserver.Facebook
 
             // When offline, sign-in finishes locally with an empty id, and this does not wait for
             // the PlayFab request sent above.
-            if (Singleton<Connection>.Instance.status == Connection.ConnectionStatus.Offline)
+            if (Singleton<Connection>.Instance.status == Status.Disconnected)
             {
                 this.LoginOrLinkOperations();
                 successCallBack?.Invoke(string.Empty);
@@ -502,7 +502,7 @@ namespace Beldera.Gameserver.Facebook
 
             // When offline the user counts as authorised and ifAuthorised runs, but the Graph
             // request below is still sent, so ifAuthorised can run twice.
-            if (Connection.Instance.status == Connection.ConnectionStatus.Offline)
+            if (Connection.Instance.status == Status.Disconnected)
             {
                 isUserAuthorised = true;
                 if (ifAuthorised != null) ifAuthorised();
