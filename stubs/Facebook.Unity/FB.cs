@@ -39,15 +39,19 @@ namespace Facebook.Unity
 
     public static class FB
     {
-        public static bool IsInitialized { get; private set; }
-        public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
+        /// <summary>The SDK is set up for one run of the player: a new start begins uninitialised and logged out.</summary>
+        static UnityEngine.GameObject host;
+        public static bool IsInitialized { get { return host != null; } }
+        public static bool IsLoggedIn { get { return IsInitialized && AccessToken.CurrentAccessToken != null; } }
         public static string ClientToken { get { return GraphStandIn.ClientToken; } }
         /// <summary>Times ActivateApp was called (an app-event count the SDK would send).</summary>
         public static int activations;
 
         public static void Init(InitDelegate onInitComplete)
         {
-            IsInitialized = true;
+            host = new UnityEngine.GameObject("FacebookSDK");
+            UnityEngine.Object.DontDestroyOnLoad(host);
+            AccessToken.CurrentAccessToken = null;
             onInitComplete?.Invoke();
         }
 
