@@ -26,9 +26,10 @@ namespace Facebook.Unity
 
         public static string ClientToken { get { return data.clientToken; } }
 
+        /// <summary>The user at the device: FACEBOOK_TEST_USER if set, else the file's test user.</summary>
         internal static AccessToken LogIn(IEnumerable<string> permissions)
         {
-            var token = new AccessToken { UserId = data.testUser, TokenString = "EAA" + Guid.NewGuid().ToString("N") };
+            var token = new AccessToken { UserId = Environment.GetEnvironmentVariable("FACEBOOK_TEST_USER") ?? data.testUser, TokenString = "EAA" + Guid.NewGuid().ToString("N") };
             tokens[token.TokenString] = token.UserId;
             granted[token.UserId] = (permissions ?? new string[0]).ToList();
             return token;
