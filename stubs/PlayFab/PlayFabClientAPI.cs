@@ -26,7 +26,7 @@ namespace PlayFab
         public object CustomData;
     }
 
-    public static class PlayFabClientAPI
+    public static partial class PlayFabClientAPI
     {
         public static bool IsClientLoggedIn() { return PlayFabServer.Session(PlayFabHttp.AuthKey) != null; }
 

@@ -13,7 +13,7 @@ using UnityEngine;
 
 namespace PlayFab
 {
-    internal static class PlayFabServer
+    internal static partial class PlayFabServer
     {
         internal class Failure : Exception
         {

@@ -7,7 +7,7 @@ using System.Linq;
 using UnityEngine;
 using VoxelBusters.NativePlugins;
 
-public static class NPBinding
+public static partial class NPBinding
 {
     static GameServices services;
 

@@ -48,6 +48,8 @@ namespace VoxelBusters.NativePlugins
 
         /// <summary>The ID the service gave it when it was scheduled (null before).</summary>
         public string GetNotificationID() { return id; }
+
+        internal CrossPlatformNotification Copy() { return (CrossPlatformNotification)MemberwiseClone(); }
     }
 
     public class NotificationService : MonoBehaviour
@@ -104,8 +106,13 @@ namespace VoxelBusters.NativePlugins
             foreach (var n in scheduled.Where(n => n.FireDate <= now).ToList())
             {
                 delivered.Add(n);
-                if (n.RepeatInterval == eNotificationRepeatInterval.NONE) scheduled.Remove(n);
-                else n.FireDate = Next(n.FireDate, n.RepeatInterval);
+                scheduled.Remove(n);
+                if (n.RepeatInterval != eNotificationRepeatInterval.NONE)
+                {
+                    var next = n.Copy();
+                    next.FireDate = Next(n.FireDate, n.RepeatInterval);
+                    scheduled.Add(next);
+                }
                 DidReceiveLocalNotificationEvent?.Invoke(n);
             }
         }

@@ -18,22 +18,9 @@ namespace Beldera.Persist
     /// The player's persisted values (kept in PlayerPrefs as JSON); subscribers of a key hear each
     /// change with its Source.
     /// </summary>
-    public class PersistData
+    public class PersistData : Singleton<PersistData, DontDestroyOnLoad>
     {
         private const string Prefix = "persist_";
-
-        private static PersistData instance;
-        public static PersistData Instance
-        {
-            get
-            {
-                if (instance == null)
-                {
-                    instance = new PersistData();
-                }
-                return instance;
-            }
-        }
 
         private static readonly Dictionary<string, List<Action<Source>>> subscribers = new Dictionary<string, List<Action<Source>>>();
 
