@@ -1,5 +1,7 @@
 using System.Linq;
 using Beldera.Gameserver;
+using Beldera.Money;
+using Beldera.Persist;
 using UnityEngine;
 using VoxelBusters.NativePlugins;
 using Xunit;
@@ -8,6 +10,23 @@ namespace Tests
 {
     public class FacebookTests
     {
+        [Fact]
+        public void SignInLinksFacebookPushesTheProfileAndPaysTheLinkBonusOnce()
+        {
+            using var game = new Game("menu");
+            game.Run("frames 3", "call FacebookDebug.Login", "frames 3");
+            var user = GameserverManager.LocalUser;
+            Assert.Equal("Tess Tester", user.name);
+            Assert.Equal("https://graph.example/1001.jpg", user.icon);
+            Assert.Equal("1001", user.platformData[Platform.Facebook].id);
+            Assert.True(game.Logged("perform signed in platform Facebook"));
+            Assert.True(game.Logged("loged in"));
+            Assert.Equal(1000, MoneyManager.GetMoneyAmount());
+
+            game.Run("call FacebookDebug.Login", "frames 3");
+            Assert.Equal(1000, MoneyManager.GetMoneyAmount());
+        }
+
         [Fact]
         public void RemindersAreScheduledRoutedAndThePushTokenIsRegisteredOnSignIn()
         {

@@ -1,4 +1,8 @@
+using System;
+using System.Collections;
+using System.Reflection;
 using Beldera.Gameserver;
+using Beldera.Gameserver.Facebook;
 using UnityEngine;
 
 namespace GamePlayer
@@ -7,6 +11,8 @@ namespace GamePlayer
     /// Facebook sign-in and notifications in the menu: the Facebook debug panel (its Login signs in with
     /// Facebook), the notification manager with an action for the reminders' "gameReminder" key whose events
     /// a scene would wire to the game (here they log), and the connector that registers for push on sign-in.
+    /// Built before the game server objects, so on a new start of the player the Facebook sign-in's static
+    /// state is as at launch before GameserverManager.init starts it.
     /// </summary>
     public class FacebookScene : SceneSetup
     {
@@ -14,6 +20,9 @@ namespace GamePlayer
 
         public override void Build()
         {
+            if (UnityEngine.Object.FindObjectOfType<Connection>() == null) NewRun();
+
+            new GameObject("FacebookDebug").AddComponent<FacebookDebug>();
 
             var action = new NotificationManager.NotificationAction
             {
@@ -26,6 +35,16 @@ namespace GamePlayer
             new GameObject("NotificationManager").AddComponent<NotificationManager>().notificationActions = new[] { action };
 
             new GameObject("NotificationRegistrationConnector").AddComponent<NotificationRegistrationConnector>();
+        }
+
+        static void NewRun()
+        {
+            foreach (var f in typeof(FacebookPlatformManager).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+            {
+                if (f.IsInitOnly) ((IDictionary)f.GetValue(null)).Clear();
+                else if (!f.IsLiteral) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+            }
+            typeof(FacebookPlatformManager).GetField("data", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, new FacebookData());
         }
     }
 }
