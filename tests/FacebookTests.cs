@@ -1,9 +1,16 @@
+using System;
+using System.IO;
 using System.Linq;
 using Beldera.Gameserver;
+using Beldera.Gameserver.Facebook;
+using Beldera.Gameserver.Model;
+using VoxelBusters.NativePlugins;
+using User = Beldera.Gameserver.Model.User;
+using Facebook.Unity;
 using Beldera.Money;
 using Beldera.Persist;
 using UnityEngine;
-using VoxelBusters.NativePlugins;
+
 using Xunit;
 
 namespace Tests
@@ -25,6 +32,60 @@ namespace Tests
 
             game.Run("call FacebookDebug.Login", "frames 3");
             Assert.Equal(1000, MoneyManager.GetMoneyAmount());
+        }
+
+        /// <summary>Friend 1002 signs in on another device; then 1001 links Facebook; the next session pays for the new friend.</summary>
+        [Fact]
+        public void NewFriendIsPaidNextSessionAndPicturesAuthorisationAndSignOutAnswer()
+        {
+            Environment.SetEnvironmentVariable("FACEBOOK_TEST_USER", "1002");
+            string folder = Directory.CreateTempSubdirectory("game-test").FullName;
+            using (var friend = new Game("menu"))
+            {
+                friend.Run("frames 3", "call FacebookDebug.Login", "frames 3");
+                File.Copy(Path.Combine(friend.DataPath, "playfab-server.json"), Path.Combine(folder, "playfab-server.json"));
+            }
+            Environment.SetEnvironmentVariable("FACEBOOK_TEST_USER", null);
+            using (var first = new Game("menu", folder))
+                first.Run("frames 3", "call FacebookDebug.Login", "frames 3");
+
+            using var game = new Game("menu", folder);
+            game.Run("frames 5");
+            Assert.True(game.Logged("Friends joined!: 1 friend(s) joined the game. You got ^ 100 bonus!"));
+            Assert.Equal(1100, MoneyManager.GetMoneyAmount());
+
+            var facebook = GameserverManager.platform[Platform.Facebook];
+            string url = null, none = null, silhouette = null;
+            var friendUser = new User();
+            friendUser.platformData[Platform.Facebook] = new FacebookData { id = "1002" };
+            facebook.GetProfileImageUrl(friendUser, u => url = u);
+            facebook.GetProfileImageUrl(new User(), u => none = u);
+            FacebookPlatformManager.GetProfileImageUrl("1003", u => silhouette = u);
+            Assert.Equal("https://graph.example/1002.jpg", url);
+            Assert.Equal("", none);
+            Assert.Equal("", silhouette);
+
+            game.Run("call FacebookDebug.Login", "frames 3");
+            Assert.True(facebook.CanBeAuthorised());
+            Assert.False(facebook.IsUserAuthorised());
+            GameserverManager.LocalUser.userData["fb_id"] = "1001";
+            facebook.CheckIfUserIsAuthorised(null);
+            Assert.True(facebook.IsUserAuthorised());
+
+            bool signedOut = false;
+            GameserverManager.SignOut(Platform.Facebook, () => signedOut = true);
+            Assert.True(signedOut && !facebook.IsSigned && !FB.IsLoggedIn);
+            Assert.True(game.Logged("perform signed out platform Facebook"));
+        }
+
+        [Fact]
+        public void ForceLinkWithNobodySignedInToFacebookDoesNothing()
+        {
+            using var game = new Game("menu");
+            game.Run("frames 3");
+            GameserverManager.platform[Platform.Facebook].ForceLinkAcount();
+            game.Run("frames 2");
+            Assert.False(GameserverManager.LocalUser.platformData.ContainsKey(Platform.Facebook));
         }
 
         [Fact]

@@ -4,7 +4,7 @@ namespace Beldera.Gameserver.Facebook {
         override
         public string accessToken {
             get {
-                return global::Facebook.Unity.AccessToken.CurrentAccessToken.TokenString;
+                return global::Facebook.Unity.AccessToken.CurrentAccessToken?.TokenString;
             }
         }
 

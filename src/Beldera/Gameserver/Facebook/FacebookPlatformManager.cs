@@ -372,8 +372,8 @@ namespace Beldera.Gameserver.Facebook
         {
             signed = false;
             FB.LogOut();
-            // Reports GameService as signed out, not Facebook.
-            GameserverManager.PerformSignedOut(Platform.GameService);
+            GameserverManager.PerformSignedOut(Platform);
+            successCallBack?.Invoke();
         }
 
         public void GetLocalUserInfo()
