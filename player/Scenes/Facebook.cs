@@ -18,9 +18,15 @@ namespace GamePlayer
     {
         public override string[] Scenes { get { return new[] { "menu" }; } }
 
+        public override int Order { get { return -20; } }
+
+        /// <summary>This run's kept notification manager: gone after a new start of the player.</summary>
+        static NotificationManager notifications;
+
         public override void Build()
         {
-            if (UnityEngine.Object.FindObjectOfType<Connection>() == null) NewRun();
+            bool newRun = notifications == null;
+            if (newRun) NewRun();
 
             new GameObject("FacebookDebug").AddComponent<FacebookDebug>();
 
@@ -32,7 +38,9 @@ namespace GamePlayer
             };
             action.onNotificationReceived.AddListener(value => Debug.Log("reminder received: " + value));
             action.onNotificationClicked.AddListener(value => Debug.Log("reminder opened: " + value));
-            new GameObject("NotificationManager").AddComponent<NotificationManager>().notificationActions = new[] { action };
+            var manager = new GameObject("NotificationManager").AddComponent<NotificationManager>();
+            manager.notificationActions = new[] { action };
+            if (newRun) notifications = manager;
 
             new GameObject("NotificationRegistrationConnector").AddComponent<NotificationRegistrationConnector>();
         }

@@ -25,6 +25,11 @@ namespace Facebook.Unity
         AccessToken AccessToken { get; }
     }
 
+    public partial class AccessToken
+    {
+        public string UserId { get; set; }
+    }
+
     class Result : ILoginResult
     {
         public string Error { get; set; }
