@@ -8,9 +8,6 @@ using VoxelBusters.NativePlugins;
 using User = Beldera.Gameserver.Model.User;
 using Facebook.Unity;
 using Beldera.Money;
-using Beldera.Persist;
-using UnityEngine;
-
 using Xunit;
 
 namespace Tests
@@ -64,9 +61,14 @@ namespace Tests
             Assert.Equal("https://graph.example/1002.jpg", url);
             Assert.Equal("", none);
             Assert.Equal("", silhouette);
+            FacebookPlatformManager.GetProfileImageUrl("404", u => url = u);
+            Assert.Equal("https://graph.example/1002.jpg", url);
 
             game.Run("call FacebookDebug.Login", "frames 3");
             Assert.True(facebook.CanBeAuthorised());
+            Assert.False(facebook.IsUserAuthorised());
+            GameserverManager.LocalUser.userData["fb_id"] = "1003";
+            facebook.CheckIfUserIsAuthorised(null);
             Assert.False(facebook.IsUserAuthorised());
             GameserverManager.LocalUser.userData["fb_id"] = "1001";
             facebook.CheckIfUserIsAuthorised(null);

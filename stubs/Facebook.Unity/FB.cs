@@ -76,6 +76,8 @@ namespace Facebook.Unity
         {
             string error;
             string raw = GraphStandIn.Get(query, out error);
+            // A refused request answers with Graph's error object as its body.
+            if (error != null) raw = JsonConvert.SerializeObject(new { error = new { message = error, type = "GraphMethodException", code = 100 } });
             callback?.Invoke(new Result { RawResult = raw, Error = error });
         }
 
