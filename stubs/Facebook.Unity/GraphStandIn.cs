@@ -56,7 +56,7 @@ namespace Facebook.Unity
             return new JObject { ["data"] = new JObject { ["is_silhouette"] = string.IsNullOrEmpty(u.picture), ["url"] = u.picture ?? "" } };
         }
 
-        /// <summary>Answers a Graph GET: /me or /{id}, optionally /picture or /friends, with ?fields=.</summary>
+        /// <summary>Answers a Graph GET: /me or /{id}, or its /picture, with ?fields=.</summary>
         internal static string Get(string query, out string error)
         {
             error = null;
@@ -73,8 +73,6 @@ namespace Facebook.Unity
             var user = Find(id);
             if (user == null) { error = "Unsupported get request. Object with ID '" + id + "' does not exist."; return null; }
             if (path.Length > 1 && path[1] == "picture") return Picture(user).ToString(Formatting.None);
-            if (path.Length > 1 && path[1] == "friends")
-                return new JObject { ["data"] = new JArray(user.friends.Select(Find).Where(f => f != null).Select(f => new JObject { ["id"] = f.id, ["name"] = f.name })) }.ToString(Formatting.None);
 
             var answer = new JObject { ["id"] = user.id };
             string fields;

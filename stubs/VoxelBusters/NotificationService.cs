@@ -1,6 +1,6 @@
 // Stand-in for VoxelBusters Native Plugins' notification service (NPBinding.NotificationService) and the
 // device under it: keeps the scheduled local notifications, delivers them when the device clock passes
-// their fire date (repeating ones are scheduled again), hands out a push token, and raises the static events.
+// their fire date (weekly ones are scheduled again), hands out a push token, and raises the static events.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -30,7 +30,7 @@ namespace VoxelBusters.NativePlugins
     [Flags]
     public enum NotificationType { None = 0, Badge = 1, Sound = 2, Alert = 4 }
 
-    public enum eNotificationRepeatInterval { NONE, MINUTE, DAY, WEEK, MONTH, YEAR }
+    public enum eNotificationRepeatInterval { NONE, WEEK }
 
     public class CrossPlatformNotification
     {
@@ -110,22 +110,10 @@ namespace VoxelBusters.NativePlugins
                 if (n.RepeatInterval != eNotificationRepeatInterval.NONE)
                 {
                     var next = n.Copy();
-                    next.FireDate = Next(n.FireDate, n.RepeatInterval);
+                    next.FireDate = n.FireDate.AddDays(7);
                     scheduled.Add(next);
                 }
                 DidReceiveLocalNotificationEvent?.Invoke(n);
-            }
-        }
-
-        static DateTime Next(DateTime d, eNotificationRepeatInterval r)
-        {
-            switch (r)
-            {
-                case eNotificationRepeatInterval.MINUTE: return d.AddMinutes(1);
-                case eNotificationRepeatInterval.DAY: return d.AddDays(1);
-                case eNotificationRepeatInterval.WEEK: return d.AddDays(7);
-                case eNotificationRepeatInterval.MONTH: return d.AddMonths(1);
-                default: return d.AddYears(1);
             }
         }
     }
