@@ -26,6 +26,10 @@ namespace Tests
             Assert.True(game.Logged("perform signed in platform Facebook"));
             Assert.True(game.Logged("loged in"));
             Assert.Equal(1000, MoneyManager.GetMoneyAmount());
+            User onServer = null;
+            API.GetUserInfo(user.id, u => onServer = u);
+            game.Run("frames 2");
+            Assert.Equal(("Tess Tester", user.icon), (onServer.name, onServer.icon));
 
             game.Run("call FacebookDebug.Login", "frames 3");
             Assert.Equal(1000, MoneyManager.GetMoneyAmount());

@@ -9,8 +9,8 @@ namespace Facebook.Unity
     public delegate void InitDelegate();
     public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
-    public enum HttpMethod { GET, POST, DELETE }
-    public enum ShareDialogMode { AUTOMATIC, NATIVE, WEB, FEED }
+    public enum HttpMethod { GET }
+    public enum ShareDialogMode { NATIVE }
 
     public interface IResult
     {
