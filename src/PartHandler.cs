@@ -5,7 +5,6 @@ using System;
 using AdvancedInspector;
 using Beldera;
 
-using cakeslice;
 
 public class PartTouched : BelderaEvent<PartTouched> {
     public PartHandler part;
@@ -172,6 +171,7 @@ public class PartHandler : MonoBehaviour, ITouchable {
 	public void init(TerrainGenerator terrainGenerator, int destinationY, Part part, int rotation, int position, int[] terrainAfter, bool upside) {
         convertedToLine = false;
         renderer.enabled = true;
+        gameObject.layer = fallingLayer;
         this.upside = upside;
 
         this.terrainGenerator = terrainGenerator;
