@@ -54,6 +54,15 @@ namespace Tests
             Assert.True(Code(12).resolveLocked());
             Assert.False(Code(12).isAllowed);
             Assert.True(Code(13).isAllowed);
+            // On the debug terrain (heights 1 1 2 going right) the runner may climb one step ahead
+            // (11: "=0=1" from the ground); 5 needs more than 2 to the obstacle.
+            game.Run("call Terrain.placeDebug", "frames 20");
+            Assert.True(Code(11).isAllowed);
+            Assert.Equal(1, Code(11).stepAfterState);
+            Assert.False(Code(5).isAllowed);
+            Level.Instance.Mc.direction = MotionControl.Direction.Left;
+            game.Run("frames 2");
+            Assert.False(Code(11).isAllowed);
             // 72 is removed while the runner stands.
             Assert.True(Code(72).isAllowed);
             Level.Instance.Mc.GetComponent<Animator>().Play("Stand");
