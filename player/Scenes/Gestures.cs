@@ -9,8 +9,8 @@ namespace GamePlayer
     /// The game scene's gesture control (in screen pixels): the runner scene's GesturatorRoot in a
     /// container scaled by the size setting, eight leaves around it (1 up, clockwise to 8), each
     /// growing three sub-leaves (1 to 3, clockwise) from one prefab; its own animator; the
-    /// enabler, the replay state, a gesture playback (off until a replay), the terrain macros, the run's stats and the
-    /// end-of-run hints.
+    /// enabler, the replay state, a gesture playback (off until a replay), the terrain macros,
+    /// the run's stats and the end-of-run hints.
     /// </summary>
     public class GesturesScene : SceneSetup
     {
@@ -22,7 +22,7 @@ namespace GamePlayer
 
         public override void Build()
         {
-            var gesturator = Object.FindObjectOfType<GesturatorRoot>();
+            var gesturator = Object.FindObjectOfType<GesturatorRoot>() ?? new GameObject("Gesturator").AddComponent<GesturatorRoot>();
             var control = new GameObject("GesturatorControl");
             control.AddComponent<RectTransform>();
             control.AddComponent<GesturatorScaler>();
