@@ -35,6 +35,7 @@ namespace Gesturator
         public bool isnew;
         public int lastGestureDirection;
 
+        /// <summary>The depth of the leaf tree (the root is level 0).</summary>
         int maxLevel;
 
         void Start()
