@@ -1,5 +1,4 @@
 using System.Linq;
-using Beldera.JSONBase;
 using Gesturator;
 using UnityEngine;
 using Xunit;
