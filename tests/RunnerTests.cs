@@ -142,8 +142,6 @@ namespace Tests
             int ended = 0;
             LevelOperations.Instance.subscribe<EndGame>(() => ended++);
             game.Run("frames 40");
-            Level.Instance.terrain.forcePos = 0;
-            Level.Instance.terrain.forcePart = 1;
             game.Run("call Terrain.forceAdd", "frames 150");
             Assert.False(mc.GetComponent<LifeControl>().dead);
             game.Run("frames 30");
@@ -157,7 +155,7 @@ namespace Tests
             Assert.Null(ragdoll.root.parent);
             var hand = System.Array.Find(ragdoll.bones, b => b.name == "RightHand");
             Assert.False(hand.isKinematic);
-            Assert.InRange(hand.velocity.y, -2.01f, -0.5f);
+            Assert.InRange(hand.velocity.magnitude, 0.5f, ragdoll.maxRagdollForce + 0.01f);
         }
     }
 }

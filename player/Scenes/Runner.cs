@@ -53,6 +53,8 @@ namespace GamePlayer
             // The terrain's debug layout (placeDebug): the runner's column and the next one to the
             // right (steps count down to the right) a block high, then a wall of two.
             level.terrain.terrainToGenerate = "1" + new string('0', level.circleSteps - 3) + "21";
+            // The debug spawn (forceAdd): a single block over the runner's column.
+            level.terrain.forcePart = 1;
             mc.foots = new[] { leftFoot, rightFoot };
             mc.head = head;
             mc.reference = reference;

@@ -66,14 +66,14 @@ namespace UnityEngine
             return GetComponentsInChildren<Transform>().FirstOrDefault(t => t.name == bone.ToString());
         }
 
-        public float GetFloat(int id) { return floats.TryGetValue(id, out float v) ? v : 0f; }
+        // The by-name forms come first: the player's call command takes the first method of a name.
+        public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
+        public bool GetBool(string name) { return GetBool(StringToHash(name)); }
         public void SetFloat(int id, float value) { floats[id] = value; }
         public int GetInteger(int id) { return ints.TryGetValue(id, out int v) ? v : 0; }
-        public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
-        public void SetInteger(int id, int value) { ints[id] = value; }
         public void SetInteger(string name, int value) { SetInteger(StringToHash(name), value); }
+        public void SetInteger(int id, int value) { ints[id] = value; }
         public bool GetBool(int id) { return bools.TryGetValue(id, out bool v) && v; }
-        public bool GetBool(string name) { return GetBool(StringToHash(name)); }
         public void SetBool(int id, bool value) { bools[id] = value; }
         /// <summary>A trigger is a bool that stays set until reset (no transition consumes it).</summary>
         public void SetTrigger(int id) { bools[id] = true; }
@@ -104,9 +104,9 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        public Vector3 velocity;
-        public Vector3 angularVelocity;
-        public bool isKinematic;
+        public Vector3 velocity { get; set; }
+        public Vector3 angularVelocity { get; set; }
+        public bool isKinematic { get; set; }
         public float mass = 1f;
         public Vector3 centerOfMass;
         public Vector3 worldCenterOfMass { get { return transform.TransformPoint(centerOfMass); } }
