@@ -23,6 +23,12 @@ namespace Tests
         {
             if (server)
             {
+                // A free port of this machine, so that test runs side by side don't meet.
+                var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+                probe.Start();
+                int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+                Beldera.Gameserver.Debugger.DebuggerSettings.Instance.serverAddress = "http://127.0.0.1:" + port;
                 Server = new DebugServer.Server(Path.Combine(AppContext.BaseDirectory, "DebugServer.json"));
                 Server.Start(Beldera.Gameserver.Debugger.DebuggerSettings.Instance.serverAddress);
             }
