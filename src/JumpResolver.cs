@@ -1,9 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// Turns a jump gesture into a jump when the runner stands on the ground: the Animator gets the
-/// height of the column ahead (jumpHeight) and the jump trigger. In the air the jump waits, and
-/// a new gesture drops the waiting one (resetWaiting).
+/// Turns a jump gesture into a jump when the runner stands on the ground and the column ahead is
+/// low enough: the Animator gets its height (jumpHeight) and the jump trigger. A jump asked in the
+/// air is not set and is marked waiting until the next gesture (resetWaiting).
 /// </summary>
 public class JumpResolver : MonoBehaviour
 {

@@ -157,5 +157,44 @@ namespace Tests
             Assert.False(hand.isKinematic);
             Assert.InRange(hand.velocity.magnitude, 0.5f, ragdoll.maxRagdollForce + 0.01f);
         }
+
+        [Fact]
+        public void ResolverPushesPointsOutOfTheColumns()
+        {
+            using var game = OnDebugTerrain(out var mc);
+            game.Run("frames 1");
+            var col = Object.FindObjectOfType<CollisionResolver>();
+            CollisionResolver.CorrectedData Align(float angle, float height, float bodyAngle, CollisionResolver.mode force = CollisionResolver.mode.all)
+            {
+                return col.alignPosition2(CollisionResolver.toWorldPos(angle, height), default,
+                    new CollisionResolver.CorrectionDirection { angle = bodyAngle, height = 1 }, force);
+            }
+
+            // Step 28 (24 degrees) is two high, 29 (12 degrees) and 0 one high, 27 (36 degrees) empty.
+            Assert.True(col.isOnTerrain(0, 1));
+            Assert.False(col.isOnTerrain(0, 0));
+            Assert.True(col.isInTerrain(28, 1));
+            Assert.False(col.isInTerrain(28, 2));
+            Assert.Equal(1f, col.getVDistanceFromTerrain(3, 28), 3);
+
+            var up = Align(24, 1.8f, 36);
+            Assert.Equal(CollisionResolver.mode.vertical, up.mode);
+            Assert.Equal(2f, up.correctedPosition.y, 3);
+
+            var side = Align(24, 1.2f, 36);
+            Assert.Equal(CollisionResolver.mode.horizontalActive, side.mode);
+            Assert.Equal(27, side.step);
+            Assert.Equal(1.2f, side.correctedPosition.y, 3);
+            Assert.Equal(CollisionResolver.mode.horizontalActive, Align(24, 1.8f, 36, CollisionResolver.mode.horizontalActive).mode);
+
+            var corner = Align(24, 0.5f, 12);
+            Assert.Equal(CollisionResolver.mode.diagonal, corner.mode);
+            Assert.Equal(29, corner.step);
+            Assert.Equal(1f, corner.correctedPosition.y, 3);
+
+            var free = Align(36, 0.5f, 12);
+            Assert.False(free.corrected);
+            Assert.Equal(CollisionResolver.mode.all, free.mode);
+        }
     }
 }
