@@ -41,6 +41,7 @@ namespace Tests
         {
             using var game = new Game("game");
             game.Run("frames 30");
+            float fixedStep = Time.fixedDeltaTime;
             var heard = new List<string>();
             LevelOperations.Instance.subscribe<TimeScaleStart>(e => heard.Add("start " + e.endTime));
             LevelOperations.Instance.subscribe<TimeScaleEnd>(() => heard.Add("end"));
@@ -48,7 +49,7 @@ namespace Tests
             Assert.InRange(Time.timeScale, 0.6f, 0.9f);
             game.Run("frames 31");
             Assert.Equal(0.5f, Time.timeScale);
-            Assert.Equal(Time.FrameStep * 0.5f, Time.fixedDeltaTime, 5);
+            Assert.Equal(fixedStep * 0.5f, Time.fixedDeltaTime, 5);
             Assert.Equal(new[] { "start 0.5", "end" }, heard);
 
             TimeScaler.setTerrainSpeed(0);
@@ -60,7 +61,7 @@ namespace Tests
             TimeScaler.resetToGameTime(0.2f);
             game.Run("frames 15");
             Assert.Equal(1f, Time.timeScale);
-            Assert.Equal(Time.FrameStep, Time.fixedDeltaTime, 5);
+            Assert.Equal(fixedStep, Time.fixedDeltaTime, 5);
         }
 
         [Fact]

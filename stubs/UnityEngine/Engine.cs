@@ -274,9 +274,9 @@ namespace UnityEngine
                 catch (Exception e) { Debug.LogException(e); more = false; co.stack.Clear(); break; }
                 if (!more) { co.stack.Pop(); continue; }
                 object y = top.Current;
-                if (y is IEnumerator nested && !(y is CustomYieldInstruction)) { co.stack.Push(nested); continue; }
-                if (y is WaitForSeconds s) s.until = Time.time + s.seconds;
                 if (y is WaitForSecondsRealtime r) r.until = Time.realtimeSinceStartup + r.seconds;
+                if (y is IEnumerator nested) { co.stack.Push(nested); continue; }
+                if (y is WaitForSeconds s) s.until = Time.time + s.seconds;
                 co.waiting = y;
                 return;
             }
