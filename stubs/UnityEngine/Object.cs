@@ -103,8 +103,8 @@ namespace UnityEngine
         {
             this.name = name;
             Engine.Register(this);
-            AddComponentInternal(typeof(Transform));
-            foreach (Type t in componentTypes) AddComponent(t);
+            AddComponentInternal(Array.Find(componentTypes, typeof(Transform).IsAssignableFrom) ?? typeof(Transform));
+            foreach (Type t in componentTypes) if (!typeof(Transform).IsAssignableFrom(t)) AddComponent(t);
         }
 
         public Transform transform { get { return (Transform)components[0]; } }

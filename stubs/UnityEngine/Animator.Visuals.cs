@@ -1,0 +1,24 @@
+// Stand-in for the engine's Animator as the sound and setup scripts use it: named float parameters
+// and the name-to-hash rule.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Animator : Behaviour
+    {
+        readonly Dictionary<int, float> floats = new Dictionary<int, float>();
+
+        public static int StringToHash(string name)
+        {
+            unchecked
+            {
+                int h = (int)2166136261;
+                foreach (char c in name) h = (h ^ c) * 16777619;
+                return h;
+            }
+        }
+
+        public float GetFloat(string name) { return floats.TryGetValue(StringToHash(name), out float v) ? v : 0f; }
+        public void SetFloat(string name, float value) { floats[StringToHash(name)] = value; }
+    }
+}

@@ -1,0 +1,157 @@
+// Stand-in for the engine's rendering side as the visual scripts use it: Shader (property ids and
+// global values), Material (keeps its properties), Renderer (materials; visible while enabled and
+// active), Light, Camera (main), Texture2D (pixels), Sprite (a rect of a texture), Gizmos and GUI
+// (editor and debug drawing: nothing is drawn). UnityException is what an unreadable texture throws.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class UnityException : Exception
+    {
+        public UnityException(string message) : base(message) { }
+    }
+
+    public class Shader : Object
+    {
+        static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
+        static readonly Dictionary<int, object> globals = new Dictionary<int, object>();
+
+        public static int PropertyToID(string name)
+        {
+            if (!ids.TryGetValue(name, out int id)) ids[name] = id = ids.Count + 1;
+            return id;
+        }
+
+        public static void SetGlobalFloat(string name, float value) { globals[PropertyToID(name)] = value; }
+        public static void SetGlobalColor(string name, Color value) { globals[PropertyToID(name)] = value; }
+        public static float GetGlobalFloat(string name) { return globals.TryGetValue(PropertyToID(name), out var v) ? (float)v : 0f; }
+        public static Color GetGlobalColor(string name) { return globals.TryGetValue(PropertyToID(name), out var v) ? (Color)v : default(Color); }
+    }
+
+    public class Material : Object
+    {
+        readonly Dictionary<int, object> properties = new Dictionary<int, object>();
+        public Shader shader;
+        public Texture mainTexture;
+
+        public Material() { }
+        public Material(Shader shader) { this.shader = shader; }
+        public Material(Material source)
+        {
+            shader = source.shader; mainTexture = source.mainTexture; name = source.name;
+            foreach (var p in source.properties) properties[p.Key] = p.Value;
+        }
+
+        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
+
+        public void SetColor(string name, Color value) { SetColor(Shader.PropertyToID(name), value); }
+        public void SetColor(int id, Color value) { properties[id] = value; }
+        public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }
+        public void SetFloat(int id, float value) { properties[id] = value; }
+        public void SetVector(string name, Vector4 value) { SetVector(Shader.PropertyToID(name), value); }
+        public void SetVector(int id, Vector4 value) { properties[id] = value; }
+        public Color GetColor(string name) { return properties.TryGetValue(Shader.PropertyToID(name), out var v) ? (Color)v : default(Color); }
+        public float GetFloat(string name) { return properties.TryGetValue(Shader.PropertyToID(name), out var v) ? (float)v : 0f; }
+        public Vector4 GetVector(string name) { return properties.TryGetValue(Shader.PropertyToID(name), out var v) ? (Vector4)v : default(Vector4); }
+    }
+
+    public class Renderer : Component
+    {
+        public bool enabled = true;
+        public Material[] sharedMaterials = new Material[0];
+        bool instanced;
+
+        public Material sharedMaterial
+        {
+            get { return sharedMaterials.Length > 0 ? sharedMaterials[0] : null; }
+            set { sharedMaterials = new[] { value }; instanced = false; }
+        }
+
+        /// <summary>The renderer's own copy of its first material, made on first use.</summary>
+        public Material material
+        {
+            get
+            {
+                if (!instanced && sharedMaterial != null) { sharedMaterials = sharedMaterials.ToArray(); sharedMaterials[0] = new Material(sharedMaterials[0]); }
+                instanced = true;
+                return sharedMaterial;
+            }
+            set { sharedMaterial = value; instanced = true; }
+        }
+
+        public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
+    }
+
+    public class Light : Behaviour { }
+
+    public class Camera : Behaviour
+    {
+        public static Camera main
+        {
+            get { return FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera")); }
+        }
+    }
+
+    public class Texture : Object
+    {
+        public int width { get; protected set; }
+        public int height { get; protected set; }
+    }
+
+    public class Texture2D : Texture
+    {
+        Color[] pixels = new Color[0];
+        public bool isReadable { get; private set; }
+
+        public Texture2D() { }
+        public Texture2D(int width, int height)
+        {
+            this.width = width; this.height = height;
+            pixels = new Color[width * height];
+            isReadable = true;
+        }
+
+        /// <summary>Outside the texture the edge pixel is read (clamp).</summary>
+        public Color GetPixel(int x, int y)
+        {
+            if (!isReadable) throw new UnityException("Texture '" + name + "' is not readable, the texture memory can not be accessed from scripts.");
+            return pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
+        }
+
+        public void SetPixel(int x, int y, Color color)
+        {
+            if (!isReadable) throw new UnityException("Texture '" + name + "' is not readable, the texture memory can not be accessed from scripts.");
+            pixels[y * width + x] = color;
+        }
+
+        public void Apply() { }
+    }
+
+    public class Sprite : Object
+    {
+        public Texture2D texture { get; private set; }
+        public Rect textureRect { get; private set; }
+        public Vector4 border { get; private set; }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f, 0, 0, Vector4.zero); }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, int meshType, Vector4 border)
+        {
+            return new Sprite { texture = texture, textureRect = rect, border = border, name = texture.name };
+        }
+    }
+
+    public static class Gizmos
+    {
+        public static Color color { get; set; }
+        public static void DrawWireSphere(Vector3 center, float radius) { }
+        public static void DrawWireCube(Vector3 center, Vector3 size) { }
+    }
+
+    public static class GUI
+    {
+        public static string TextArea(Rect position, string text) { return text; }
+    }
+}

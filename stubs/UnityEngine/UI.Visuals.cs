@@ -1,0 +1,79 @@
+// Stand-in for the engine's UI as the visual scripts use it: RectTransform (size, pivot, rect),
+// RectTransformUtility, ICanvasRaycastFilter, UnityEngine.UI's Image, Button and ScrollRect (moves
+// its content by its velocity each frame), and UnityEngine.EventSystems' IPointerDownHandler.
+// Nothing is drawn: a screen point is a point in the canvas's world space.
+using UnityEngine.Events;
+
+namespace UnityEngine
+{
+    public class RectTransform : Transform
+    {
+        public Vector2 sizeDelta;
+        public Vector2 pivot = new Vector2(0.5f, 0.5f);
+
+        /// <summary>The rectangle in local space: its size around the pivot.</summary>
+        public Rect rect { get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }
+    }
+
+    public static class RectTransformUtility
+    {
+        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+        {
+            Vector3 p = rect.InverseTransformPoint(new Vector3(screenPoint.x, screenPoint.y, rect.position.z));
+            localPoint = new Vector2(p.x, p.y);
+            return true;
+        }
+    }
+
+    public interface ICanvasRaycastFilter
+    {
+        bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera);
+    }
+}
+
+namespace UnityEngine.EventSystems
+{
+    public class PointerEventData
+    {
+        public Vector2 position;
+    }
+
+    public interface IPointerDownHandler
+    {
+        void OnPointerDown(PointerEventData eventData);
+    }
+}
+
+namespace UnityEngine.UI
+{
+    public class Image : MonoBehaviour
+    {
+        public enum Type { Simple, Sliced, Tiled, Filled }
+        public Type type;
+        public Sprite sprite;
+    }
+
+    public class Button : MonoBehaviour
+    {
+        public class ButtonClickedEvent : UnityEvent { }
+        public ButtonClickedEvent onClick = new ButtonClickedEvent();
+        public bool interactable = true;
+
+        public bool IsInteractable() { return interactable; }
+    }
+
+    public class ScrollRect : MonoBehaviour
+    {
+        public RectTransform content;
+        public Vector2 velocity;
+        public float verticalNormalizedPosition = 1f;
+
+        /// <summary>Content moving up at velocity.y shows what lies below: the position (1 top, 0 bottom) goes down.</summary>
+        void LateUpdate()
+        {
+            float scrollable = content == null ? 0f : content.sizeDelta.y - ((RectTransform)transform).sizeDelta.y;
+            if (scrollable <= 0f) return;
+            verticalNormalizedPosition = Mathf.Clamp01(verticalNormalizedPosition - velocity.y * Time.unscaledDeltaTime / scrollable);
+        }
+    }
+}
