@@ -29,10 +29,9 @@ public class Spawner : ScenePart
     {
         if (!ending)
         {
-            // counter never advances here, so every spawn reuses the first object.
             if (lastSpawn + rate < Time.timeSinceLevelLoad)
             {
-                Transform relatedObject = objects[counter];
+                Transform relatedObject = objects[counter++ % objects.Length];
                 relatedObject.localPosition = spawnArea.center + new Vector3(
                                             UnityEngine.Random.Range(-spawnArea.extents.x, spawnArea.extents.x),
                                             UnityEngine.Random.Range(-spawnArea.extents.y, spawnArea.extents.y),

@@ -25,11 +25,11 @@ public class AudioProcessor : MonoBehaviour
     {
         AudioListener.GetOutputData(samples, 0);
         float energy = samples.Sum(s => s * s) / samples.Length;
-        if (energy <= 0f) return;
-
         float average = history.Count == 0 ? 0f : history.Average();
         history.Enqueue(energy);
         if (history.Count > 60) history.Dequeue();
+        if (energy <= 0f) return;
+
         if (energy > threshold * average && Time.unscaledTime - lastBeat >= minBeatGap)
         {
             lastBeat = Time.unscaledTime;

@@ -1,7 +1,8 @@
 // Stand-in for the engine's audio: AudioClip (a blank placeholder unless samples are set),
 // AudioSource (keeps clip, loop, volume, pitch; its time advances by real time times pitch while
-// it plays), AudioListener.GetOutputData (the mix of the playing sources' samples) and
-// UnityEngine.Audio's AudioMixerGroup. Nothing reaches a sound device; each Play is logged.
+// it plays; a blank clip has no length, so it ends at once unless it loops),
+// AudioListener.GetOutputData (the mix of the playing sources' samples) and UnityEngine.Audio's
+// AudioMixerGroup. Nothing reaches a sound device; each Play is logged.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -73,10 +74,8 @@ namespace UnityEngine
             {
                 s.time += Time.unscaledDeltaTime * s.pitch;
                 float len = s.clip == null ? 0f : s.clip.length;
-                if (len > 0f && s.time >= len)
-                {
-                    if (s.loop) s.time %= len; else s.Stop();
-                }
+                if (s.time >= len && !s.loop) s.Stop();
+                else if (len > 0f && s.time >= len) s.time %= len;
             }
         }
 

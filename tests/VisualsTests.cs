@@ -1,0 +1,141 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    public class VisualsTests
+    {
+        static T Get<T>(string name) { return GameObject.Find(name).GetComponent<T>(); }
+
+        [Fact]
+        public void SoundEffectPlaysByKeyWithItsVolumeRulePauseAndRandomClip()
+        {
+            using var game = new Game("game");
+            game.Run("frames 15", "call SoundEffectPlayer.play footStep 0.5", "call SoundEffectPlayer.play footStep 1",
+                "call SoundEffectPlayer.play bonus 2", "call SoundEffectPlayer.play nope");
+            // volumeOffset 0.2 + 0.5 * strengthScale 0.5; the second step falls inside minPause 0.2 s.
+            Assert.Single(game.Log, l => l.Contains("plays step") && l.Contains("vol 0.45 pitch 1"));
+            Assert.DoesNotContain(game.Log, l => l.Contains("vol 0.7 pitch 1"));
+            Assert.True(game.Logged("plays bonus at 0 vol 1.5 pitch 1.2"));
+            Assert.True(game.Logged("Effect with key nope not found."));
+            for (int i = 0; i < 8; i++) game.Run("frames 15", "call SoundEffectPlayer.play footStep");
+            Assert.True(game.Log.Where(l => l.Contains("plays step")).Select(l => l.Split(' ')[4]).Distinct().Count() > 1);
+        }
+
+        [Fact]
+        public void SyncedEffectWaitsForItsBeat()
+        {
+            using var game = new Game("game");
+            game.Run("frames 20", "call SoundEffectPlayer.play levelUp", "call SoundEffectPlayer.play drum");
+            Assert.False(game.Logged("plays levelUp"));
+            // 120 bpm, counted in half beats of 0.25 s: beats on odd counts, so levelUp (any beat) plays at
+            // count 3 (0.75 s); drum waits for beat 1 of the 4-beat bar, at count 9 (2.25 s).
+            game.Run("frames 30");
+            Assert.True(game.Logged("plays levelUp"));
+            Assert.False(game.Logged("plays drum"));
+            game.Run("frames 90");
+            Assert.Contains(game.Log, l => l.StartsWith("Log: audio: SoundEffectPlayer plays drum"));
+        }
+
+        [Fact]
+        public void SoundTriggersPlayTheirKeys()
+        {
+            using var game = new Game("game");
+            game.Run("frames 15");
+            Get<Button>("SoundButton").onClick.Invoke();
+            Get<Button>("SoundButton").interactable = false;
+            Get<SoundEffectButton>("SoundButton").OnPointerDown(null);
+            Assert.True(game.Logged("plays click at 0 vol 1 pitch 1"));
+            Assert.True(game.Logged("plays clickDisabled at 0 vol 0.8 pitch 0.8"));
+
+            Get<Animator>("SoundHandler").SetFloat("Speed", 0.4f);
+            game.Run("call SoundHandler.Play bonus;0.5", "frames 10", "call SoundHandler.Play bonus;Speed", "frames 10",
+                "call SoundHandler.Play bonus");
+            Assert.True(game.Logged("plays bonus at 0 vol 0.75"));
+            Assert.True(game.Logged("plays bonus at 0 vol 0.7 "));
+            Assert.True(game.Logged("plays bonus at 0 vol 1 "));
+
+            Get<Renderer>("SoundHandler").enabled = false;
+            game.Run("frames 10", "call SoundHandler.Play footStep");
+            Assert.False(game.Logged("plays step"));
+        }
+
+        [Fact]
+        public void ShaderDriversSetTheirPropertiesOverFrames()
+        {
+            using var game = new Game("game");
+            game.Run("frames 30");
+            Material glow = Get<PopEffect>("PopEffect").mat;
+            Assert.Equal(Time.realtimeSinceStartup, Shader.GetGlobalFloat("_GameTime"));
+            // Half way through the 2 s black-to-white loop and the 1 s rising curve.
+            Assert.Equal(0.25f, glow.GetColor("_GlowColor").r, 2);
+            Assert.Equal(0.5f, glow.GetFloat("_Wave"), 2);
+            // Light turned 90° about y: 10 units back along its -z is -10 on x.
+            Assert.Equal(-10f, glow.GetVector("_LightSource").x, 3);
+            Assert.Equal(0.3f, Shader.GetGlobalColor("_GlobalFogColor").g, 3);
+            // Near at 5 and far at 20 from the camera, less offset.x 1 and plus offset.y 2; only the Fade shader's material.
+            Assert.Equal(4f, glow.GetFloat("_FadeStart"), 3);
+            Assert.Equal(22f, glow.GetFloat("_FadeEnd"), 3);
+            Assert.Equal(0f, Get<Renderer>("DistanceFade").sharedMaterials[1].GetFloat("_FadeStart"));
+
+            game.Run("call PopEffect.pop", "frames 15");
+            Assert.Equal(0.1f, glow.GetFloat("_Outline"), 2);
+            game.Run("frames 20");
+            Assert.Equal(0f, glow.GetFloat("_Outline"));
+            Assert.False(Get<PopEffect>("PopEffect").enabled);
+
+            for (int i = 0; i < 60; i++) game.Run("key UpArrow");
+            Assert.Equal(1f, Get<Renderer>("BlurControl").material.GetFloat("_blurSizeXY"), 2);
+        }
+
+        [Fact]
+        public void UiHelpersHitOpaquePixelsScrollAndKeepOnePanel()
+        {
+            using var game = new Game("game");
+            game.Run("frames 2");
+            // The masks' rect spans 50..150; the sprite is opaque on its left half.
+            foreach (string name in new[] { "RaycastMask", "RaycastSpriteMask", "RaycastSVGMask" })
+            {
+                var filter = Get<ICanvasRaycastFilter>(name);
+                Assert.True(filter.IsRaycastLocationValid(new Vector2(70, 100), null));
+                Assert.False(filter.IsRaycastLocationValid(new Vector2(130, 100), null));
+            }
+
+            var scroll = Get<ScrollRect>("ScrollView");
+            float before = scroll.verticalNormalizedPosition;
+            game.Run("frames 120");
+            Assert.InRange(scroll.velocity.y, 39f, 40f);
+            Assert.InRange(before - scroll.verticalNormalizedPosition, 0.15f, 0.2f);
+
+            Assert.True(GameObject.Find("PanelA").activeSelf);
+            Assert.Null(GameObject.Find("PanelB"));
+            Assert.True(OnlyOneActive.IsActive("panels"));
+        }
+
+        [Fact]
+        public void ExampleLogsTheProcessorsBeats()
+        {
+            using var game = new Game("game");
+            game.Run("frames 130");
+            // The click track pulses every half second.
+            Assert.Equal(5, game.Log.Count(l => l == "Log: Beat!!!"));
+        }
+
+        [Fact]
+        public void SpawnerShowsItsObjectsInTurn()
+        {
+            using var game = new Game("game");
+            var spawner = Engine.AllGameObjects().First(g => g.name == "Spawner").GetComponent<Spawner>();
+            game.Run("call Spawner.show");
+            var shown = new System.Collections.Generic.HashSet<string>();
+            for (int i = 0; i < 240; i++)
+            {
+                game.Run("frames 1");
+                foreach (var t in spawner.objects) if (t.gameObject.activeSelf) shown.Add(t.name);
+            }
+            Assert.Equal(3, shown.Count);
+        }
+    }
+}
