@@ -1,12 +1,7 @@
-// Stand-in for the SVGImporter asset's SVGImage: a UI graphic drawn from a vector asset; the scripts
-// read only its draw type.
-using UnityEngine;
-
+// Stand-in for the SVG importer asset's UI image: its colour (nothing is drawn).
 namespace SVGImporter
 {
-    public class SVGImage : MonoBehaviour
+    public partial class SVGImage : UnityEngine.UI.Graphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-        public Type type;
     }
 }

@@ -86,7 +86,7 @@ namespace UnityEngine
 
     public class Light : Behaviour { }
 
-    public class Camera : Behaviour
+    public partial class Camera
     {
         public static Camera main
         {
@@ -143,9 +143,8 @@ namespace UnityEngine
         }
     }
 
-    public static class Gizmos
+    public static partial class Gizmos
     {
-        public static Color color { get; set; }
         public static void DrawWireSphere(Vector3 center, float radius) { }
         public static void DrawWireCube(Vector3 center, Vector3 size) { }
     }

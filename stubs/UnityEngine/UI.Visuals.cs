@@ -1,16 +1,13 @@
-// Stand-in for the engine's UI as the visual scripts use it: RectTransform (size, pivot, rect),
-// RectTransformUtility, ICanvasRaycastFilter, UnityEngine.UI's Image, Button and ScrollRect (moves
+// Stand-in for the engine's UI as the visual scripts use it: RectTransform's rect,
+// RectTransformUtility, ICanvasRaycastFilter, UnityEngine.UI's Image type, Button and ScrollRect (moves
 // its content by its velocity each frame), and UnityEngine.EventSystems' IPointerDownHandler.
 // Nothing is drawn: a screen point is a point in the canvas's world space.
 using UnityEngine.Events;
 
 namespace UnityEngine
 {
-    public class RectTransform : Transform
+    public partial class RectTransform
     {
-        public Vector2 sizeDelta;
-        public Vector2 pivot = new Vector2(0.5f, 0.5f);
-
         /// <summary>The rectangle in local space: its size around the pivot.</summary>
         public Rect rect { get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }
     }
@@ -46,7 +43,7 @@ namespace UnityEngine.EventSystems
 
 namespace UnityEngine.UI
 {
-    public class Image : MonoBehaviour
+    public partial class Image
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
         public Type type;
