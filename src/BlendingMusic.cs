@@ -233,9 +233,9 @@ public class BlendingMusic : MonoBehaviour
         // The new track starts at the current playback time so tracks of matching tempo stay
         // aligned.
         nextSource.time = currentSource.time;
-        nextSource.Play();
         //next source to fadein.
         nextSource.enabled = true;
+        nextSource.Play();
 
         animator.addAnimation(transform,
           (data) =>

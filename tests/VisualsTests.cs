@@ -124,7 +124,7 @@ namespace Tests
         }
 
         [Fact]
-        public void SpawnerShowsItsObjectsInTurn()
+        public void DecorationsSpawnInTurnAndFadeTheirColour()
         {
             using var game = new Game("game");
             var spawner = Engine.AllGameObjects().First(g => g.name == "Spawner").GetComponent<Spawner>();
@@ -136,6 +136,45 @@ namespace Tests
                 foreach (var t in spawner.objects) if (t.gameObject.activeSelf) shown.Add(t.name);
             }
             Assert.Equal(3, shown.Count);
+
+            game.Run("call SceneColorBlend.show", "frames 30");
+            var blend = Get<SceneColorBlend>("SceneColorBlend");
+            Assert.InRange(blend.material.color.b, 0.4f, 0.6f);
+            game.Run("frames 40");
+            Assert.Equal(Color.blue, blend.material.color);
+            game.Run("call SceneColorBlend.hide", "frames 70");
+            Assert.Equal(Color.black, blend.material.color);
+            Assert.False(blend.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void MusicCrossFadesFromTheSameTimeEasesPitchAndGoesWithAnotherScene()
+        {
+            using var game = new Game("game");
+            var sources = Get<BlendingMusic>("Music").GetComponents<AudioSource>();
+            game.Run("frames 5");
+            Assert.True(sources[0].isPlaying && sources[0].loop && sources[1].loop);
+            Assert.Equal("game", sources[0].clip.name);
+            Assert.False(sources[1].enabled);
+
+            game.Run("call Music.SwitchToId 1", "frames 30");
+            Assert.True(sources[1].isPlaying);
+            Assert.Equal("city", sources[1].clip.name);
+            Assert.Equal(sources[0].time, sources[1].time, 3);
+            Assert.InRange(sources[1].volume, 0.4f, 0.6f);
+            game.Run("frames 35");
+            Assert.False(sources[0].enabled);
+            Assert.Equal(1f, sources[1].volume);
+
+            game.Run("call Music.SetPitch 0.8", "frames 15");
+            Assert.InRange(sources[1].pitch, 0.85f, 0.95f);
+            game.Run("frames 20");
+            Assert.Equal(0.8f, sources[1].pitch, 3);
+
+            game.Run("scene menu", "frames 30");
+            Assert.InRange(sources[1].volume, 0.4f, 0.6f);
+            game.Run("frames 35");
+            Assert.False(BlendingMusic.Instance);
         }
     }
 }

@@ -31,6 +31,15 @@ namespace GamePlayer
             music.Play();
             bpm.AddComponent<BPMDetector>().music = music;
 
+            // Music: the game's tracks, cross-faded by id.
+            var musicObject = new GameObject("Music");
+            musicObject.SetActive(false);
+            var bm = musicObject.AddComponent<BlendingMusic>();
+            bm.setup = Resources.Load<BlendingMusicList>("MusicList");
+            bm.firstAudioClip = Resources.Load<AudioClip>("Music/game");
+            bm.blendDuration = 1f; bm.pitchChangeDuration = 0.5f; bm.destroyFadeOutDuration = 1f;
+            musicObject.SetActive(true);
+
             // Sound triggers: a UI button and an animation-event handler with a renderer.
             var button = new GameObject("SoundButton", typeof(RectTransform));
             var sb = button.AddComponent<SoundEffectButton>();
@@ -88,6 +97,11 @@ namespace GamePlayer
                 sp.objects[i].SetParent(spawner.transform, false);
                 sp.objects[i].gameObject.SetActive(false);
             }
+
+            var colorBlend = new GameObject("SceneColorBlend");
+            colorBlend.SetActive(false);
+            var cb = colorBlend.AddComponent<SceneColorBlend>();
+            cb.material = new Material { name = "Sky" }; cb.endColor = Color.black; cb.activeColor = Color.blue; cb.blendTime = 1f;
 
             // UI: pixel hit tests on a 100x100 rect at (100, 100) whose sprite is opaque on its left half.
             var sprite = HalfOpaqueSprite();
