@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Animator : Behaviour
+    public partial class Animator : Behaviour
     {
         readonly Dictionary<int, float> floats = new Dictionary<int, float>();
 
