@@ -94,13 +94,15 @@ namespace Tests
         public void UiHelpersHitOpaquePixelsScrollAndKeepOnePanel()
         {
             using var game = new Game("game");
-            game.Run("frames 2");
-            // The masks' rect spans 50..150; the sprite is opaque on its left half.
-            foreach (string name in new[] { "RaycastMask", "RaycastSpriteMask", "RaycastSVGMask" })
+            game.Run("frames 15");
+            // Each button's rect spans x-50..x+50; its sprite is opaque on its left half.
+            foreach (int x in new[] { 100, 300, 500 })
             {
-                var filter = Get<ICanvasRaycastFilter>(name);
-                Assert.True(filter.IsRaycastLocationValid(new Vector2(70, 100), null));
-                Assert.False(filter.IsRaycastLocationValid(new Vector2(130, 100), null));
+                game.Run($"touch {x + 30} 100", "release");
+                Assert.DoesNotContain(game.Log, l => l.Contains("plays click"));
+                game.Run($"touch {x - 30} 100", "release", "frames 5");
+                Assert.Single(game.Log, l => l.Contains("plays click"));
+                game.Log.Clear();
             }
 
             var scroll = Get<ScrollRect>("ScrollView");

@@ -40,10 +40,7 @@ namespace GamePlayer
             bm.blendDuration = 1f; bm.pitchChangeDuration = 0.5f; bm.destroyFadeOutDuration = 1f;
             musicObject.SetActive(true);
 
-            // Sound triggers: a UI button and an animation-event handler with a renderer.
-            var button = new GameObject("SoundButton", typeof(RectTransform));
-            var sb = button.AddComponent<SoundEffectButton>();
-            sb.soundKey = "button"; sb.soundKeyDisabled = "buttonDisabled";
+            // Sound triggers: the UI buttons (below) and an animation-event handler with a renderer.
             var handler = new GameObject("SoundHandler", typeof(Renderer), typeof(Animator));
             var sh = handler.AddComponent<SoundEffectHandler>();
             sh.rendererReference = handler.GetComponent<Renderer>();
@@ -103,18 +100,15 @@ namespace GamePlayer
             var cb = colorBlend.AddComponent<SceneColorBlend>();
             cb.material = new Material { name = "Sky" }; cb.endColor = Color.black; cb.activeColor = Color.blue; cb.blendTime = 1f;
 
-            // UI: pixel hit tests on a 100x100 rect at (100, 100) whose sprite is opaque on its left half.
+            // UI: buttons with pixel hit tests, 100x100 rects whose sprite is opaque on its left half.
+            new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
             var sprite = HalfOpaqueSprite();
-            var mask = UiRect("RaycastMask", new Vector2(100, 100), new Vector2(100, 100));
-            mask.AddComponent<Image>().sprite = sprite;
-            mask.AddComponent<RaycastMask>();
-            var spriteMask = UiRect("RaycastSpriteMask", new Vector2(100, 100), new Vector2(100, 100));
-            spriteMask.AddComponent<RaycastSpriteMask>().sprite = sprite;
-            var svgMask = UiRect("RaycastSVGMask", new Vector2(100, 100), new Vector2(100, 100));
-            svgMask.AddComponent<SVGImage>();
-            svgMask.AddComponent<RaycastSVGMask>().sprite = sprite;
+            var mask = UiButton("SoundButton", new Vector2(100, 100), typeof(Image), typeof(RaycastMask));
+            mask.GetComponent<Image>().sprite = sprite;
+            UiButton("SpriteMaskButton", new Vector2(300, 100), typeof(Image), typeof(RaycastSpriteMask)).GetComponent<RaycastSpriteMask>().sprite = sprite;
+            UiButton("SVGMaskButton", new Vector2(500, 100), typeof(SVGImage), typeof(RaycastSVGMask)).GetComponent<RaycastSVGMask>().sprite = sprite;
 
-            var scroll = UiRect("ScrollView", new Vector2(300, 100), new Vector2(100, 100));
+            var scroll = UiRect("ScrollView", new Vector2(300, 400), new Vector2(100, 100));
             scroll.AddComponent<ScrollRect>().content = (RectTransform)UiRect("Content", Vector2.zero, new Vector2(100, 500)).transform;
             scroll.AddComponent<GuiAutoScroller>();
 
@@ -127,6 +121,16 @@ namespace GamePlayer
             var t = new GameObject(name).transform;
             t.position = position;
             return t;
+        }
+
+        static GameObject UiButton(string name, Vector2 position, System.Type graphic, System.Type mask)
+        {
+            var go = UiRect(name, position, new Vector2(100, 100));
+            go.AddComponent(graphic);
+            go.AddComponent(mask);
+            var sb = go.AddComponent<SoundEffectButton>();
+            sb.soundKey = "button"; sb.soundKeyDisabled = "buttonDisabled";
+            return go;
         }
 
         static GameObject UiRect(string name, Vector2 position, Vector2 size)

@@ -1,7 +1,9 @@
 // Stand-in for the engine's UI as the visual scripts use it: RectTransform's rect,
 // RectTransformUtility, ICanvasRaycastFilter, UnityEngine.UI's Image type, Button and ScrollRect (moves
-// its content by its velocity each frame), and UnityEngine.EventSystems' IPointerDownHandler.
+// its content by its velocity each frame), and UnityEngine.EventSystems' IPointerDownHandler and
+// EventSystem (pointer presses and clicks to the UI).
 // Nothing is drawn: a screen point is a point in the canvas's world space.
+using System.Linq;
 using UnityEngine.Events;
 
 namespace UnityEngine
@@ -38,6 +40,40 @@ namespace UnityEngine.EventSystems
     public interface IPointerDownHandler
     {
         void OnPointerDown(PointerEventData eventData);
+    }
+
+    /// <summary>
+    /// The pointer's way into the UI: a press goes to the topmost graphic under the pointer whose
+    /// raycast filters let it through (OnPointerDown); a release over the same object clicks its
+    /// Button if it is interactable.
+    /// </summary>
+    public class EventSystem : MonoBehaviour
+    {
+        GameObject pressed;
+
+        void Update()
+        {
+            Vector2 p = Input.mousePosition;
+            if (Input.GetMouseButtonDown(0))
+            {
+                pressed = Hit(p);
+                if (pressed != null)
+                    foreach (var h in pressed.GetComponents<IPointerDownHandler>()) h.OnPointerDown(new PointerEventData { position = p });
+            }
+            if (Input.GetMouseButtonUp(0))
+            {
+                var button = pressed != null && Hit(p) == pressed ? pressed.GetComponent<UI.Button>() : null;
+                pressed = null;
+                if (button != null && button.IsInteractable()) button.onClick.Invoke();
+            }
+        }
+
+        static GameObject Hit(Vector2 p)
+        {
+            return FindObjectsOfType<UI.Graphic>().Select(g => g.transform as RectTransform).LastOrDefault(rt => rt != null
+                && rt.rect.Contains(rt.InverseTransformPoint(p))
+                && rt.GetComponents<ICanvasRaycastFilter>().All(f => f.IsRaycastLocationValid(p, null)))?.gameObject;
+        }
     }
 }
 
