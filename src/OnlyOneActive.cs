@@ -19,7 +19,6 @@ public class OnlyOneActive : MonoBehaviour {
             if (agresiveMode)
             {
                 activeGroups[groupName].gameObject.SetActive(false);
-                return;
             }
             else
             {

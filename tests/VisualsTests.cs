@@ -114,6 +114,12 @@ namespace Tests
             Assert.True(GameObject.Find("PanelA").activeSelf);
             Assert.Null(GameObject.Find("PanelB"));
             Assert.True(OnlyOneActive.IsActive("panels"));
+            // An aggressive newcomer turns the holder off and takes the group.
+            var b = Engine.AllGameObjects().First(g => g.name == "PanelB");
+            b.GetComponent<OnlyOneActive>().agresiveMode = true;
+            b.SetActive(true);
+            Assert.False(Engine.AllGameObjects().First(g => g.name == "PanelA").activeSelf);
+            Assert.Same(b.GetComponent<OnlyOneActive>(), OnlyOneActive.activeGroups["panels"]);
         }
 
         [Fact]
