@@ -34,13 +34,12 @@ namespace UnityEngine
     {
         readonly Dictionary<int, object> properties = new Dictionary<int, object>();
         public Shader shader;
-        public Texture mainTexture;
 
         public Material() { }
         public Material(Shader shader) { this.shader = shader; }
         public Material(Material source)
         {
-            shader = source.shader; mainTexture = source.mainTexture; name = source.name;
+            shader = source.shader; name = source.name;
             foreach (var p in source.properties) properties[p.Key] = p.Value;
         }
 
@@ -78,7 +77,6 @@ namespace UnityEngine
                 instanced = true;
                 return sharedMaterial;
             }
-            set { sharedMaterial = value; instanced = true; }
         }
 
         public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
@@ -135,11 +133,9 @@ namespace UnityEngine
         public Rect textureRect { get; private set; }
         public Vector4 border { get; private set; }
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f, 0, 0, Vector4.zero); }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, int meshType, Vector4 border)
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, textureRect = rect, border = border, name = texture.name };
+            return new Sprite { texture = texture, textureRect = rect, name = texture.name };
         }
     }
 
