@@ -1,7 +1,8 @@
 // Stand-in for the engine's rendering side as the visual scripts use it: Shader (property ids and
 // global values), Material (keeps its properties), Renderer (materials; visible while enabled and
-// active), Light, Camera (main), Texture2D (pixels), Sprite (a rect of a texture), Gizmos and GUI
-// (editor and debug drawing: nothing is drawn). UnityException is what an unreadable texture throws.
+// active), Light, Camera (main), Texture2D's pixels with alpha, Sprite (a rect of a texture),
+// Gizmos and GUI (editor and debug drawing: nothing is drawn). UnityException is what an unreadable
+// texture would throw; every texture here is readable.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -92,39 +93,30 @@ namespace UnityEngine
         }
     }
 
-    public class Texture : Object
+    public partial class Texture2D
     {
-        public int width { get; protected set; }
-        public int height { get; protected set; }
-    }
+        /// <summary>The alpha of each pixel of an RGBA32 texture; an RGB24 one is opaque.</summary>
+        byte[] alpha;
 
-    public class Texture2D : Texture
-    {
-        Color[] pixels = new Color[0];
-        public bool isReadable { get; private set; }
-
-        public Texture2D() { }
-        public Texture2D(int width, int height)
+        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true)
         {
-            this.width = width; this.height = height;
-            pixels = new Color[width * height];
-            isReadable = true;
+            alpha = new byte[width * height];
         }
 
         /// <summary>Outside the texture the edge pixel is read (clamp).</summary>
         public Color GetPixel(int x, int y)
         {
-            if (!isReadable) throw new UnityException("Texture '" + name + "' is not readable, the texture memory can not be accessed from scripts.");
-            return pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
+            int i = Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1);
+            return new Color32(pixels[3 * i], pixels[3 * i + 1], pixels[3 * i + 2], alpha == null ? (byte)255 : alpha[i]);
         }
 
         public void SetPixel(int x, int y, Color color)
         {
-            if (!isReadable) throw new UnityException("Texture '" + name + "' is not readable, the texture memory can not be accessed from scripts.");
-            pixels[y * width + x] = color;
+            int i = y * width + x;
+            Color32 c = color;
+            pixels[3 * i] = c.r; pixels[3 * i + 1] = c.g; pixels[3 * i + 2] = c.b;
+            if (alpha != null) alpha[i] = c.a;
         }
-
-        public void Apply() { }
     }
 
     public class Sprite : Object

@@ -86,13 +86,15 @@ namespace UnityEngine.UI
         public Sprite sprite;
     }
 
-    public class Button : MonoBehaviour
+    public partial class Selectable
+    {
+        public bool IsInteractable() { return interactable; }
+    }
+
+    public partial class Button
     {
         public class ButtonClickedEvent : UnityEvent { }
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
-        public bool interactable = true;
-
-        public bool IsInteractable() { return interactable; }
     }
 
     public class ScrollRect : MonoBehaviour
