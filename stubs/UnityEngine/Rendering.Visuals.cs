@@ -14,7 +14,7 @@ namespace UnityEngine
         public UnityException(string message) : base(message) { }
     }
 
-    public class Shader : Object
+    public partial class Shader : Object
     {
         static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
         static readonly Dictionary<int, object> globals = new Dictionary<int, object>();
@@ -31,7 +31,7 @@ namespace UnityEngine
         public static Color GetGlobalColor(string name) { return globals.TryGetValue(PropertyToID(name), out var v) ? (Color)v : default(Color); }
     }
 
-    public class Material : Object
+    public partial class Material : Object
     {
         readonly Dictionary<int, object> properties = new Dictionary<int, object>();
         public Shader shader;
@@ -57,7 +57,7 @@ namespace UnityEngine
         public Vector4 GetVector(string name) { return properties.TryGetValue(Shader.PropertyToID(name), out var v) ? (Vector4)v : default(Vector4); }
     }
 
-    public class Renderer : Component
+    public partial class Renderer : Component
     {
         public bool enabled = true;
         public Material[] sharedMaterials = new Material[0];
@@ -92,6 +92,8 @@ namespace UnityEngine
             get { return FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera")); }
         }
     }
+
+    public class Texture : Object { }
 
     public partial class Texture2D
     {

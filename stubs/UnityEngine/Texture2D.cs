@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
 
-    public partial class Texture2D : Object
+    public partial class Texture2D : Texture
     {
         public readonly int width, height;
         readonly byte[] pixels;
