@@ -11,14 +11,8 @@ using Xunit;
 namespace Tests
 {
     /// <summary>The debug tool's report screens, as a tester uses them, against the debug server started here.</summary>
-    public class DebuggerReportsTests : IDisposable
+    public class DebuggerReportsTests
     {
-        readonly DebugServer.Server server = new DebugServer.Server(Path.Combine(AppContext.BaseDirectory, "DebugServer.json"));
-
-        public DebuggerReportsTests() { server.Start(DebuggerSettings.Instance.serverAddress); }
-
-        public void Dispose() { server.Stop(); }
-
         static T Find<T>(string name) where T : Component { return GameObject.Find(name).GetComponent<T>(); }
 
         static UIListEntry[] Entries(string list) { return GameObject.Find(list).GetComponentsInChildren<UIListEntry>(); }
@@ -31,7 +25,8 @@ namespace Tests
         public void SendFilesAReportWithItsScreenshotsOrACommentAndNothingWithoutANameOrText()
         {
             using var game = new Game("menu");
-            game.Run("frames 1", "call CategoryList/2.Open", "frames 1", "call Category.ShowAdd", "frames 1");
+            var server = game.Server;
+            game.Run("frames 150", "call CategoryList/2.Open", "frames 1", "call Category.ShowAdd", "frames 1");
             Assert.Equal("Add report to Graphics", Find<TMP_Text>("PopupHeader").text);
             game.Run("call ReportAdd.Send", "frames 1");
             Assert.Empty(server.reports);
@@ -40,7 +35,7 @@ namespace Tests
             game.Run("call ReportAdd.MakeScreenshot", "frames 2", "call ReportAdd.Send", "frames 61");
             var report = server.reports.Single();
             Assert.Equal(("Falls through floor", "At level 3", Author, 2), (report.name, report.text, report.author, report.category));
-            Assert.Equal(new[] { "http://127.0.0.1:8765/debug/screenshot/1" }, report.screenshots);
+            Assert.Equal(new[] { DebuggerSettings.Instance.serverAddress + "/debug/screenshot/1" }, report.screenshots);
             Assert.Equal(new byte[] { 137, 80, 78, 71 }, server.screenshots[1].Take(4));
             Assert.Equal("Graphics", Find<TMP_Text>("PopupHeader").text);
 
@@ -64,7 +59,8 @@ namespace Tests
         public void BrowsesCategoriesReportsAndCommentsAndAVoteTogglesOnce()
         {
             using var game = new Game("menu");
-            game.Run("frames 1");
+            var server = game.Server;
+            game.Run("frames 150");
             Assert.Equal(new[] { "Gameplay", "Graphics", "Crashes" }, Entries("CategoryList").Select(e => e.text));
             Debugger.Instance.SendReport("Slow menu", "Menu &amp; shop lag", "Ann", 1);
             game.Run("frames 1", "call CategoryList/1.Open", "frames 1");

@@ -33,9 +33,9 @@ namespace Tests
         [Fact]
         public void ADeviceNotAdmittedOrNoServerQuitsAfterOneSecond()
         {
-            SystemInfo.deviceUniqueIdentifier = "device-9";
             using (var game = new Game("menu"))
             {
+                SystemInfo.deviceUniqueIdentifier = "device-9";
                 game.Run("frames 50");
                 Assert.True(game.Logged("Error: Device device-9 is not on the testers list"));
                 Assert.False(Application.quitRequested);

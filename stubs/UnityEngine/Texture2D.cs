@@ -10,8 +10,10 @@ namespace UnityEngine
 
     public partial class Texture2D : Texture
     {
-        public readonly int width, height;
+        public int width, height;
         readonly byte[] pixels;
+
+        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, false) { }
 
         public Texture2D(int width, int height, TextureFormat format, bool mipChain)
         {

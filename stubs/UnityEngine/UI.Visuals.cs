@@ -83,7 +83,6 @@ namespace UnityEngine.UI
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
         public Type type;
-        public Sprite sprite;
     }
 
     public partial class Selectable
