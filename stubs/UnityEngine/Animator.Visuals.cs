@@ -1,5 +1,4 @@
-// Stand-in for the engine's Animator as the sound and setup scripts use it: named float parameters
-// (the name-to-hash rule is in Animator.Gameserver.cs).
+// Stand-in for the engine's Animator as the sound and setup scripts use it: named float parameters.
 using System.Collections.Generic;
 
 namespace UnityEngine

@@ -1,6 +1,6 @@
 // Stand-in for the engine's rendering side as the visual scripts use it: Shader (property ids and
 // global values), Material (keeps its properties), Renderer (materials; visible while enabled and
-// active), Light, Camera (main), Texture2D's pixels with alpha,
+// active), Light, Camera (main), Texture2D's pixels with alpha, Sprite's rect of its texture,
 // Gizmos and GUI (editor and debug drawing: nothing is drawn). UnityException is what an unreadable
 // texture would throw; every texture here is readable.
 using System;
@@ -97,7 +97,7 @@ namespace UnityEngine
 
     public partial class Texture2D
     {
-        /// <summary>The alpha of each pixel of an RGBA32 texture; an RGB24 one is opaque.</summary>
+        /// <summary>The alpha of each pixel, once one is set; until then the texture is opaque.</summary>
         byte[] alpha;
 
         /// <summary>Outside the texture the edge pixel is read (clamp).</summary>
@@ -112,8 +112,15 @@ namespace UnityEngine
             int i = y * width + x;
             Color32 c = color;
             pixels[3 * i] = c.r; pixels[3 * i + 1] = c.g; pixels[3 * i + 2] = c.b;
-            if (alpha != null) alpha[i] = c.a;
+            if (alpha == null) alpha = new byte[width * height];
+            alpha[i] = c.a;
         }
+    }
+
+    public partial class Sprite
+    {
+        public Rect textureRect { get; private set; }
+        public Vector4 border { get; private set; }
     }
 
     public static partial class Gizmos

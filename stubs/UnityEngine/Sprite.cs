@@ -7,7 +7,7 @@ namespace UnityEngine
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, name = texture == null ? "" : texture.name };
+            return new Sprite { texture = texture, textureRect = rect, name = texture == null ? "" : texture.name };
         }
     }
 }
