@@ -128,9 +128,9 @@ public class TowerSelect : MonoBehaviour
                 return;
             }
             bonusesGui.SetActive(changed);
-            // Maps normalized scroll 0..1 onto tower count; with 4 towers, 0.5 moves the strip by
-            // 2 multipliers.
-            scrolledObject.localPosition = scrollMultiplier * scroll.normalizedPosition.x * ((float)towers.Length);
+            // Maps normalized scroll 0..1 onto the tower indices; with 4 towers, 0.5 moves the strip
+            // by 1.5 multipliers.
+            scrolledObject.localPosition = scrollMultiplier * scroll.normalizedPosition.x * ((float)towers.Length - 1);
             if (!moveStart)
             {
                 this.moveStart = true;

@@ -164,5 +164,26 @@ namespace Tests
             Assert.Equal("BONUS_UPDATE", LevelLoader.Instance.messages.Single().key);
             Assert.Equal("BONUS_UPDATE", EndGameController.instance.variant);
         }
+
+        [Fact]
+        public void TowerMenuShowsTheSavedTowerAndSnapsBackFromALockedOne()
+        {
+            using var game = new Game("menu");
+            game.Run("frames 1", "call TowerSelect.ShowSelectedTowerImmediatelly");
+            var name = GameObject.Find("TowerName").GetComponent<TMPro.TMP_Text>();
+            Transform strip = GameObject.Find("Towers").transform;
+            Assert.Equal("Tety", name.text);
+            Assert.False(GameObject.Find("Towers").transform.Find("next").gameObject.activeSelf);
+
+            game.Run("call TowerScroller.setScreen 1", "frames 30");
+            Assert.Equal("Next tower", name.text);
+            Assert.Equal(-10f, strip.localPosition.x, 3);
+            Assert.Equal(strip.Find("next/BonusPlace1").position, GameObject.Find("BonusButton1").transform.position);
+
+            game.Run("call TowerSelect.ConfirmSelection", "frames 1");
+            Assert.Equal("Tety", name.text);
+            Assert.Equal(0f, strip.localPosition.x, 3);
+            Assert.Equal(0f, GameObject.Find("TowerScroller").GetComponent<UnityEngine.UI.ScrollRect>().normalizedPosition.x);
+        }
     }
 }

@@ -4,6 +4,7 @@ using Bonusator;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Audio;
+using UnityEngine.UI;
 
 namespace GamePlayer
 {
@@ -84,6 +85,49 @@ namespace GamePlayer
             var child = new GameObject(name);
             child.transform.SetParent(parent.transform);
             return child;
+        }
+    }
+    /// <summary>
+    /// The menu's tower choice: a strip of towers (the first one open, the next one locked), each
+    /// with the places of the bonus buttons, scrolled by a snapping ScrollRect that reports the
+    /// tower it stops on.
+    /// </summary>
+    public class TowerMenuScene : SceneSetup
+    {
+        public override string[] Scenes { get { return new[] { "menu" }; } }
+
+        public override void Build()
+        {
+            var strip = new GameObject("Towers");
+            var towers = new[] { new Tower { name = "Tety", sceneName = "tety", selectable = true }, new Tower { name = "Next tower", sceneName = "next" } };
+            for (int i = 0; i < towers.Length; i++)
+            {
+                towers[i].root = new GameObject(towers[i].sceneName);
+                towers[i].root.transform.SetParent(strip.transform);
+                towers[i].root.transform.localPosition = new Vector3(10 * i, 0, 0);
+                towers[i].bonusPoisitions = new Transform[2];
+                for (int b = 0; b < 2; b++)
+                {
+                    towers[i].bonusPoisitions[b] = new GameObject("BonusPlace" + b).transform;
+                    towers[i].bonusPoisitions[b].SetParent(towers[i].root.transform);
+                    towers[i].bonusPoisitions[b].localPosition = new Vector3(0, 2 + 2 * b, 0);
+                }
+            }
+
+            var scroller = new GameObject("TowerScroller");
+            var snap = scroller.AddComponent<ScrollRectSnapHelper>();
+            snap.ScrollRect = scroller.AddComponent<ScrollRect>();
+            snap.screens = towers.Length;
+
+            var select = new GameObject("TowerSelect").AddComponent<TowerSelect>();
+            select.towers = towers;
+            select.snapScroller = snap;
+            select.scrollMultiplier = new Vector3(-10, 0, 0);
+            select.scrolledObject = strip.transform;
+            select.bonusesGui = new GameObject("BonusesGui");
+            select.towerName = new GameObject("TowerName").AddComponent<TMP_Text>();
+            select.bonuses = new[] { new GameObject("BonusButton0").AddComponent<UIBonusButton>(), new GameObject("BonusButton1").AddComponent<UIBonusButton>() };
+            snap.onScreenChanged.AddListener(select.TowerChanged);
         }
     }
 }

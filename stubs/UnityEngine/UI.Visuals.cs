@@ -96,7 +96,7 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
     }
 
-    public class ScrollRect : MonoBehaviour
+    public partial class ScrollRect : MonoBehaviour
     {
         public RectTransform content;
         public Vector2 velocity;
