@@ -14,6 +14,7 @@ namespace Bonusator
 
         public void Spawn()
         {
+            BelderaLogger.CLogger.LogFormat("#bonus# {0} spawned at {1}", info.name, transform.position);
             AfterSpawn();
         }
 
@@ -27,6 +28,7 @@ namespace Bonusator
             Level level = Singleton<Level, DestroyOnLoad>.Instance;
             if (Vector3.Distance(level.playerTr.position, transform.position) < pickupDistance)
             {
+                BelderaLogger.CLogger.LogFormat("#bonus# {0} picked up", info.name);
                 // A pickup is free: the bonus's product keeps its level.
                 info.handler.action(info, false);
                 AfterUsed();
