@@ -139,6 +139,14 @@ namespace Tests
             Assert.False(piece.gameObject.activeSelf);
             game.Run("frames 30");
             Assert.Equal(1f, Time.timeScale);
+
+            var life = Level.Mc.GetComponent<LifeControl>();
+            PickUp(game, "Die");
+            Assert.True(Level.Mc.GetComponent<PointCollisionController>().disablePoints);
+            Assert.False(life.dead);
+            game.Run("frames 15");
+            Assert.True(life.dead);
+            Assert.True(Time.timeScale < 1f);
             Assert.False(game.Logged("Exception"));
         }
 

@@ -28,7 +28,7 @@ namespace GamePlayer
             ("PauseCubes", typeof(PauseCubes), null),
             ("Flash", typeof(ActivateFlash), "Flash"),
             ("Shield", typeof(ActivateShield), "Shield"),
-            //("Die", typeof(DieBonus), null),
+            ("Die", typeof(DieBonus), null),
             ("Challenge", typeof(GetChallenge), null),
             ("Levels", typeof(LevelsAdd), "Levels"),
             ("Random", typeof(RandomBonus), null),
