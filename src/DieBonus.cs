@@ -2,8 +2,8 @@ using UnityEngine;
 using Bonusator;
 
 /// <summary>
-/// Either kills the player at once when the shield is up, or plays a ragdoll, slows time and kills
-/// the player after ragdollTime real seconds.
+/// Either hits the player at once when the shield is up (the shield takes the hit), or plays a
+/// ragdoll, slows time and kills the player after ragdollTime real seconds.
 /// </summary>
 public class DieBonus : BonusHandler
 {

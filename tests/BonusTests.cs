@@ -41,6 +41,7 @@ namespace Tests
         {
             using var game = new Game("game");
             game.Run("frames 30");
+            float fixedStep = Time.fixedDeltaTime;
             var heard = new List<string>();
             LevelOperations.Instance.subscribe<TimeScaleStart>(e => heard.Add("start " + e.endTime));
             LevelOperations.Instance.subscribe<TimeScaleEnd>(() => heard.Add("end"));
@@ -48,7 +49,7 @@ namespace Tests
             Assert.InRange(Time.timeScale, 0.6f, 0.9f);
             game.Run("frames 31");
             Assert.Equal(0.5f, Time.timeScale);
-            Assert.Equal(Time.FrameStep * 0.5f, Time.fixedDeltaTime, 5);
+            Assert.Equal(fixedStep * 0.5f, Time.fixedDeltaTime, 5);
             Assert.Equal(new[] { "start 0.5", "end" }, heard);
 
             TimeScaler.setTerrainSpeed(0);
@@ -60,7 +61,7 @@ namespace Tests
             TimeScaler.resetToGameTime(0.2f);
             game.Run("frames 15");
             Assert.Equal(1f, Time.timeScale);
-            Assert.Equal(Time.FrameStep, Time.fixedDeltaTime, 5);
+            Assert.Equal(fixedStep, Time.fixedDeltaTime, 5);
         }
 
         [Fact]
@@ -138,6 +139,14 @@ namespace Tests
             Assert.False(piece.gameObject.activeSelf);
             game.Run("frames 30");
             Assert.Equal(1f, Time.timeScale);
+
+            var life = Level.Mc.GetComponent<LifeControl>();
+            PickUp(game, "Die");
+            Assert.True(Level.Mc.GetComponent<PointCollisionController>().disablePoints);
+            Assert.False(life.dead);
+            game.Run("frames 15");
+            Assert.True(life.dead);
+            Assert.True(Time.timeScale < 1f);
             Assert.False(game.Logged("Exception"));
         }
 
@@ -162,6 +171,27 @@ namespace Tests
             LevelOperations.Instance.call(EndGame.Default);
             Assert.Equal("BONUS_UPDATE", LevelLoader.Instance.messages.Single().key);
             Assert.Equal("BONUS_UPDATE", EndGameController.instance.variant);
+        }
+
+        [Fact]
+        public void TowerMenuShowsTheSavedTowerAndSnapsBackFromALockedOne()
+        {
+            using var game = new Game("menu");
+            game.Run("frames 1", "call TowerSelect.ShowSelectedTowerImmediatelly");
+            var name = GameObject.Find("TowerName").GetComponent<TMPro.TMP_Text>();
+            Transform strip = GameObject.Find("Towers").transform;
+            Assert.Equal("Tety", name.text);
+            Assert.False(GameObject.Find("Towers").transform.Find("next").gameObject.activeSelf);
+
+            game.Run("call TowerScroller.setScreen 1", "frames 30");
+            Assert.Equal("Next tower", name.text);
+            Assert.Equal(-10f, strip.localPosition.x, 3);
+            Assert.Equal(strip.Find("next/BonusPlace1").position, GameObject.Find("BonusButton1").transform.position);
+
+            game.Run("call TowerSelect.ConfirmSelection", "frames 1");
+            Assert.Equal("Tety", name.text);
+            Assert.Equal(0f, strip.localPosition.x, 3);
+            Assert.Equal(0f, GameObject.Find("TowerScroller").GetComponent<UnityEngine.UI.ScrollRect>().normalizedPosition.x);
         }
     }
 }
