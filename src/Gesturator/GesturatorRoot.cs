@@ -74,13 +74,13 @@ namespace Gesturator
             {
                 begin();
             }
-            else if (phase == GestPhase.DRAW && Input.GetMouseButton(0))
+            // A touch may begin and end in one frame.
+            if (phase == GestPhase.DRAW && (Input.GetMouseButton(0) || Input.GetMouseButtonUp(0)))
             {
                 drag();
             }
-            else if (phase == GestPhase.DRAW && Input.GetMouseButtonUp(0))
+            if (phase == GestPhase.DRAW && Input.GetMouseButtonUp(0))
             {
-                drag();
                 end();
             }
         }
@@ -157,8 +157,9 @@ namespace Gesturator
             for (int i = 0; i < 4; i++)
             {
                 Vector2 a = c[i], b = c[(i + 1) % 4];
-                // The corners go clockwise, so a point inside is right of every edge.
-                if ((b.x - a.x) * (p.y - a.y) - (b.y - a.y) * (p.x - a.x) > 0f)
+                // The corners go clockwise, so a point inside is right of every edge (a hidden,
+                // zero-sized leaf has none).
+                if ((b.x - a.x) * (p.y - a.y) - (b.y - a.y) * (p.x - a.x) >= 0f)
                 {
                     return false;
                 }
