@@ -193,5 +193,18 @@ namespace Tests
             Assert.Equal(0f, strip.localPosition.x, 3);
             Assert.Equal(0f, GameObject.Find("TowerScroller").GetComponent<UnityEngine.UI.ScrollRect>().normalizedPosition.x);
         }
+
+        [Fact]
+        public void RandomPickupRunsAnotherKind()
+        {
+            using var game = new Game("game");
+            game.Run("frames 60");
+            var mc = Level.Mc;
+            PickUp(game, "Random");
+            game.Run("frames 20");
+            Assert.True(!Level.terrain.generate || TimeScaler.Instance.terrainTimeScale < 1 || Time.timeScale < 1
+                || mc.GetComponent<FlashMode>().isActive || mc.GetComponent<ShieldField>().isShieldActive
+                || Level.terrain.maxFloor > 0 || ChallengeManager.instance.State == ChallengeManager.ChallengeState.HaveChallenge);
+        }
     }
 }
