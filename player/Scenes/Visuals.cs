@@ -68,13 +68,13 @@ namespace GamePlayer
             gs.mat = new[] { glow }; gs.lightSource = light.GetComponent<Light>(); gs.pivot = gs.transform; gs.distance = 10;
             gs.overwriteGloabalFog = true; gs.globalFog = new Color(0.2f, 0.3f, 0.4f, 1f);
 
-            var cam = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
-            cam.transform.position = new Vector3(0, 0, -10);
+            // DistanceFade measures from the scene's main camera (the ring's); its two points lie 5 and 20 from it.
+            var cam = Camera.main != null ? Camera.main.gameObject : new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
             var fade = new GameObject("DistanceFade", typeof(Renderer));
             fade.GetComponent<Renderer>().sharedMaterials = new[] { glow, new Material { name = "Other" } };
             var df = fade.AddComponent<DistanceFade>();
             df.applyOnShader = shader; df.offset = new Vector2(1, 2);
-            df.transforms = new[] { Point("Near", new Vector3(0, 0, -5)), Point("Far", new Vector3(0, 0, 10)) };
+            df.transforms = new[] { Point("Near", cam.transform.position + new Vector3(0, 5, 0)), Point("Far", cam.transform.position + new Vector3(0, -20, 0)) };
 
             var pop = new GameObject("PopEffect").AddComponent<PopEffect>();
             pop.mat = glow; pop.startColor = Color.white; pop.endColor = Color.red; pop.size = 0.2f; pop.duration = 0.5f;

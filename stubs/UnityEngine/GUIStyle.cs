@@ -3,5 +3,11 @@ namespace UnityEngine
 {
     public class GUIStyle
     {
+        public GUIStyleState normal = new GUIStyleState();
+    }
+
+    public class GUIStyleState
+    {
+        public Color textColor;
     }
 }

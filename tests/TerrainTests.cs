@@ -1,0 +1,144 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class TerrainTests
+    {
+        static TerrainGenerator Terrain { get { return Level.Instance.terrain; } }
+
+        static PartHandler[] Falling()
+        {
+            return Object.FindObjectsOfType<PartHandler>().Where(h => h.initialized && !h.stay && !h.isPassed()).ToArray();
+        }
+
+        /// <summary>The pointer position over a world point, for the scene's camera.</summary>
+        static string ScreenPoint(Vector3 world)
+        {
+            Transform cam = Camera.main.transform;
+            Vector3 p = Quaternion.Inverse(cam.rotation) * (world - cam.position);
+            float tan = Mathf.Tan(CameraRays.fieldOfView * 0.5f * Mathf.Deg2Rad);
+            float x = (p.x / p.z / (tan * Screen.width / Screen.height) + 1) / 2 * Screen.width;
+            float y = (p.y / p.z / tan + 1) / 2 * Screen.height;
+            return x.ToString(CultureInfo.InvariantCulture) + " " + y.ToString(CultureInfo.InvariantCulture);
+        }
+
+        [Fact]
+        public void PiecesFallLandInTheirColumnsAndCompleteAFloor()
+        {
+            using var game = new Game("game");
+            int landed = 0;
+            var floors = new List<TerrainFloorCompleted>();
+            LevelOperations.Instance.subscribe<PartFalled>(() => landed++);
+            LevelOperations.Instance.subscribe<TerrainFloorCompleted>(floors.Add);
+            game.Run("call FloorFollower.show");
+            for (int i = 0; i < 40 && floors.Count == 0; i++) game.Run("frames 100");
+
+            Assert.True(landed > 10);
+            Assert.Equal(1, floors[0].physicFloor);
+            Assert.Equal(1, Terrain.stayTerrain.Min());
+            foreach (var piece in Object.FindObjectsOfType<PartHandler>().Where(h => h.stay))
+                for (int c = 0; c < piece.part.shapes[piece.rotation].Length; c++)
+                    Assert.True(Terrain.stayTerrain[(piece.position + c) % 30] >= piece.destinationY + piece.part.heights[piece.rotation][c]);
+            var next = GameObject.Find("NextLevelReached");
+            Assert.Equal(1, next.transform.position.y);
+            Assert.True(next.GetComponent<Animation>().isPlaying);
+            Assert.True(game.Logged("move FloorFollower to floor 1"));
+        }
+
+        [Fact]
+        public void RaisingTheTerrainLowersTheGroundAndMergesANewLine()
+        {
+            using var game = new Game("game");
+            int raised = 0;
+            var floors = new List<TerrainFloorCompleted>();
+            LevelOperations.Instance.subscribe<MoveTerrainUp>(() => raised++);
+            LevelOperations.Instance.subscribe<TerrainFloorCompleted>(floors.Add);
+            game.Run("key G", "call Terrain.moveTerrainUp", "frames 150");
+
+            Assert.Equal(1, raised);
+            Assert.Equal(1, Terrain.maxFloor);
+            Assert.Equal(-1, GameObject.Find("Ground").transform.position.y, 3);
+            Assert.NotNull(GameObject.Find("CompleteLinePrefab(Clone)"));
+            Assert.Contains(floors, f => f.floor == 1 && !f.physic);
+
+            // A second raise while its line is still growing.
+            game.Run("call Terrain.moveTerrainUp", "frames 90", "call Terrain.moveTerrainUp", "frames 200");
+            Assert.Equal(-3, GameObject.Find("Ground").transform.position.y, 3);
+            Assert.Equal(3, Object.FindObjectsOfType<TripleSideComponent>().Count(c => c.name == "CompleteLinePrefab(Clone)"));
+            Assert.False(game.Logged("Exception"));
+        }
+
+        [Fact]
+        public void TapSpeedsUpThePieceUnderThePointerOnly()
+        {
+            using var game = new Game("game");
+            int touched = 0;
+            LevelOperations.Instance.subscribe<PartTouched>(() => touched++);
+            game.Run("frames 62");
+            PartHandler piece = Falling().Single();
+            float before = piece.speedMultiplicator;
+            game.Run("touch " + ScreenPoint(piece.GetComponent<MeshCollider>().bounds.center), "call EnviromentTouching.touch");
+
+            Assert.Equal(10, piece.speedMultiplicator);
+            Assert.True(PartTrail.Instance.enabled);
+            Assert.Equal(1, touched);
+
+            game.Run("frames 10");
+            PartHandler other = Falling().Single();
+            float speed = other.speedMultiplicator;
+            game.Run("touch 5 5", "call EnviromentTouching.touch");
+            Assert.False(Object.FindObjectOfType<EnviromentTouching>().touched);
+            Assert.Equal(speed, other.speedMultiplicator);
+            Assert.Equal(1, touched);
+        }
+
+        [Fact]
+        public void DeletedPieceLeavesItsColumnsAndBurstsIntoParticles()
+        {
+            using var game = new Game("game");
+            int destroyed = 0;
+            Terrain.OnCubeDestroyed.AddListener(() => destroyed++);
+            game.Run("frames 62");
+            PartHandler piece = Falling().Single();
+            int cells = piece.part.vectors[piece.rotation].Length;
+            game.Run("call " + piece.name + ".delete");
+
+            Assert.False(piece.gameObject.activeSelf);
+            Assert.All(Terrain.terrain, h => Assert.Equal(0, h));
+            Assert.False(Terrain.activeColumns.isActive(piece.position));
+            Assert.Equal(cells * 3, CubeToParticles.Instance.Particles.particleCount);
+            Assert.Equal(1, destroyed);
+        }
+
+        [Fact]
+        public void GKeyTogglesGeneration()
+        {
+            using var game = new Game("game");
+            game.Run("key G", "frames 200");
+            Assert.False(Terrain.generate);
+            Assert.DoesNotContain(Object.FindObjectsOfType<PartHandler>(), h => h.initialized);
+            game.Run("key G", "frames 70");
+            Assert.True(Terrain.generate);
+            Assert.Single(Object.FindObjectsOfType<PartHandler>(), h => h.initialized);
+        }
+
+        [Fact]
+        public void PieceBehindADeletedOneStillLandsOnItsColumn()
+        {
+            using var game = new Game("game");
+            game.Run("key G");
+            Terrain.generatePart(Parts.Instance.getPart(1), 0, 5);
+            PartHandler deleted = Terrain.generatePart(Parts.Instance.getPart(2), 0, 4);
+            Terrain.generatePart(Parts.Instance.getPart(1), 0, 5);
+            deleted.delete();
+            game.Run("frames 600");
+
+            Assert.Equal(2, Terrain.stayTerrain[5]);
+            Assert.Equal(0, Terrain.stayTerrain[4]);
+        }
+    }
+}
