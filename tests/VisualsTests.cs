@@ -10,6 +10,33 @@ namespace Tests
         static T Get<T>(string name) { return GameObject.Find(name).GetComponent<T>(); }
 
         [Fact]
+        public void PassingALevelsFloorBlendsTheSceneAndSwitchesItsPartsAndMusic()
+        {
+            using var game = new Game("game");
+            game.Run("frames 5");
+            LevelOperations.Instance.call(new TerrainFloorCompleted(6, 6, true));
+            game.Run("frames 2");
+            // Floor 6 passes level 1 (start 5): the desert, reached from the city.
+            Assert.Equal(1.2f, Level.Instance.spawnSpeed);
+            Assert.Equal(1.1f, TimeScaler.Instance.terrainTimeScale);
+            Assert.Equal(new[] { "cityPassed" }, LevelStats.Instance.achievements);
+            Assert.True(GameObject.Find("Spawner") && GameObject.Find("SceneColorBlend"));
+            Assert.True(game.Logged("audio: Music plays city"));
+            var background = Get<BackgroundAnimator2>("Background");
+            Assert.Same(background.animationMaterial, background.background.sharedMaterial);
+
+            game.Run("frames 70");
+            var desert = SceneSet.Instance.scenes[1];
+            Assert.Equal(desert.cubeColors[0], SceneSet.Instance.defMaterial.GetColor("_Color"));
+            Assert.Equal(desert.cubeColors[0], SceneSet.Instance.actualScene.cubeColors[4]);
+            Assert.Same(background.simpleMaterial, background.background.sharedMaterial);
+            Assert.Equal(desert.background, background.simpleMaterial.color);
+            Assert.Equal(desert.fogColor, Shader.GetGlobalColor("_GlobalFogColor"));
+            Assert.Equal(1f, desert.ambientParticles.amount);
+            Assert.InRange(SceneSet.Instance.scenes[0].ambientParticles.amount, 0f, 0.05f);
+        }
+
+        [Fact]
         public void SoundEffectPlaysByKeyWithItsVolumeRulePauseAndRandomClip()
         {
             using var game = new Game("game");
@@ -74,7 +101,6 @@ namespace Tests
             Assert.Equal(0.5f, glow.GetFloat("_Wave"), 2);
             // Light turned 90° about y: 10 units back along its -z is -10 on x.
             Assert.Equal(-10f, glow.GetVector("_LightSource").x, 3);
-            Assert.Equal(0.3f, Shader.GetGlobalColor("_GlobalFogColor").g, 3);
             // Near at 5 and far at 20 from the camera, less offset.x 1 and plus offset.y 2; only the Fade shader's material.
             Assert.Equal(4f, glow.GetFloat("_FadeStart"), 3);
             Assert.Equal(22f, glow.GetFloat("_FadeEnd"), 3);

@@ -66,7 +66,6 @@ namespace GamePlayer
             light.transform.eulerAngles = new Vector3(0, 90, 0);
             var gs = new GameObject("GradientShading").AddComponent<GradientShading>();
             gs.mat = new[] { glow }; gs.lightSource = light.GetComponent<Light>(); gs.pivot = gs.transform; gs.distance = 10;
-            gs.overwriteGloabalFog = true; gs.globalFog = new Color(0.2f, 0.3f, 0.4f, 1f);
 
             // DistanceFade measures from the scene's main camera (the ring's); its two points lie 5 and 20 from it.
             var cam = Camera.main != null ? Camera.main.gameObject : new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
@@ -99,6 +98,32 @@ namespace GamePlayer
             colorBlend.SetActive(false);
             var cb = colorBlend.AddComponent<SceneColorBlend>();
             cb.material = new Material { name = "Sky" }; cb.endColor = Color.black; cb.activeColor = Color.blue; cb.blendTime = 1f;
+
+            // Scene progression: the ring's SceneSet gets the game's scenes and levels, the background,
+            // each scene's ambient particles and parts (the desert: the spawner and the sky colour; space:
+            // the wandering birds), and the run's stats.
+            var sceneSet = Object.FindObjectOfType<SceneSet>() ?? new GameObject("SceneSet").AddComponent<SceneSet>();
+            JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("SceneSet").text, sceneSet);
+            if (sceneSet.defMaterial == null) sceneSet.defMaterial = new Material { name = "cubes" };
+            sceneSet.transparentMaterial = new Material { name = "transparent" };
+            new GameObject("LevelStats").AddComponent<LevelStats>();
+            var background = new GameObject("Background", typeof(Renderer)).AddComponent<BackgroundAnimator2>();
+            background.background = background.GetComponent<Renderer>();
+            background.simpleMaterial = new Material { name = "BackgroundSimple" };
+            background.animationMaterial = new Material { name = "BackgroundAnimated" };
+            var birds = new GameObject("Birds");
+            birds.SetActive(false);
+            var rm = birds.AddComponent<RandomMovement>();
+            rm.localSpeed = new Vector3(0, 0, 2); rm.rotationSpeed = 0.3f; rm.maxDistanceFromCenter = new Vector3(5, 2, 5);
+            rm.spawnArea = new Bounds(Vector3.zero, new Vector3(4, 2, 4)); rm.endArea = new Bounds(new Vector3(0, 20, 0), new Vector3(40, 4, 40));
+            rm.objects = new Transform[3];
+            for (int i = 0; i < 3; i++) (rm.objects[i] = Point("Bird" + i, Vector3.zero)).SetParent(birds.transform, false);
+            var parts = new ScenePart[][] { new ScenePart[0], new ScenePart[] { sp, cb }, new ScenePart[] { rm } };
+            for (int i = 0; i < sceneSet.scenes.Length; i++)
+            {
+                sceneSet.scenes[i].sceneParts = parts[i];
+                sceneSet.scenes[i].ambientParticles = Point(sceneSet.scenes[i].name + "Particles", Vector3.zero).gameObject.AddComponent<AmbientParticle>();
+            }
 
             // UI: buttons with pixel hit tests, 100x100 rects whose sprite is opaque on its left half.
             new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem));

@@ -87,6 +87,10 @@ namespace UnityEngine
             if (target - current > 0f == output > target) { output = target; currentVelocity = (output - target) / deltaTime; }
             return output;
         }
+        public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime)
+        {
+            return SmoothDamp(current, current + DeltaAngle(current, target), ref currentVelocity, smoothTime);
+        }
         public static bool Approximately(float a, float b)
         {
             return Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), Epsilon * 8f);
