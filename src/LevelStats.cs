@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The present run's stats: the highest floor completed, the run's score, the money its tricks
-/// earned and the achievements it granted.
+/// The present run's stats: the highest floor completed (from the ring's TerrainFloorCompleted
+/// events), the run's score, the money its tricks earned and the achievements it granted.
 /// </summary>
 public class LevelStats : Singleton<LevelStats, DestroyOnLoad>
 {
@@ -34,7 +34,10 @@ public class LevelStats : Singleton<LevelStats, DestroyOnLoad>
 
     public void AddAchievement(string key)
     {
-        achievements.Add(key);
-        Debug.LogFormat("Achievement {0}", key);
+        if (!achievements.Contains(key))
+        {
+            achievements.Add(key);
+            BelderaLogger.CLogger.LogFormat<LevelStats>("Achievement {0}.", key);
+        }
     }
 }
