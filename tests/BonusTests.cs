@@ -104,6 +104,15 @@ namespace Tests
             Assert.True(Level.terrain.generate);
             Assert.Equal(1f, TimeScaler.Instance.terrainTimeScale);
 
+            PickUp(game, "TimeFreeze");
+            game.Run("frames 30");
+            Assert.Equal(0f, TimeScaler.Instance.terrainTimeScale);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(life.enabled);
+            game.Run("frames 170");
+            Assert.Equal(1f, TimeScaler.Instance.terrainTimeScale);
+            Assert.True(life.enabled);
+
             float speed = mc.maxSpeed;
             PickUp(game, "Flash");
             Assert.True(flash.isActive);
@@ -119,6 +128,7 @@ namespace Tests
             Assert.False(life.dead);
             life.die();
             Assert.True(life.dead);
+            Assert.False(game.Logged("Exception"));
         }
 
         [Fact]
