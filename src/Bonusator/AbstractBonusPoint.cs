@@ -36,6 +36,7 @@ namespace Bonusator
             }
             else if (level.terrain.stayTerrain[CollisionResolver.getStep(CollisionResolver.getPositionAngle(transform.position))] > transform.position.y)
             {
+                BelderaLogger.CLogger.LogFormat("#bonus# {0} buried", info.name);
                 AfterDestroy();
                 Remove();
             }
