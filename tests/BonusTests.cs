@@ -109,7 +109,7 @@ namespace Tests
             Assert.Equal(0f, TimeScaler.Instance.terrainTimeScale);
             Assert.Equal(1f, Time.timeScale);
             Assert.False(life.enabled);
-            game.Run("frames 170");
+            game.Run("frames 200");
             Assert.Equal(1f, TimeScaler.Instance.terrainTimeScale);
             Assert.True(life.enabled);
 
