@@ -170,6 +170,7 @@ namespace Tests
                 foreach (var t in spawner.objects) if (t.gameObject.activeSelf) shown.Add(t.name);
             }
             Assert.Equal(3, shown.Count);
+            Assert.Equal(Level.Instance.cam.transform.eulerAngles.y, GameObject.Find("GroundDecoration").transform.eulerAngles.y, 3);
 
             game.Run("call SceneColorBlend.show", "frames 30");
             var blend = Get<SceneColorBlend>("SceneColorBlend");
@@ -179,6 +180,26 @@ namespace Tests
             game.Run("call SceneColorBlend.hide", "frames 70");
             Assert.Equal(Color.black, blend.material.color);
             Assert.False(blend.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void BirdsWanderInsideTheirBoundsAndLeaveThroughTheEndArea()
+        {
+            using var game = new Game("game");
+            game.Run("call Birds.show");
+            var birds = Engine.AllGameObjects().First(g => g.name == "Birds").GetComponent<RandomMovement>();
+            Vector3 start = birds.objects[0].position;
+            for (int i = 0; i < 60; i++)
+            {
+                game.Run("frames 10");
+                // Within maxDistanceFromCenter (5, 2, 5), give or take a turn.
+                foreach (var t in birds.objects)
+                    Assert.True(Mathf.Abs(t.position.x) < 6 && Mathf.Abs(t.position.y) < 3 && Mathf.Abs(t.position.z) < 6);
+            }
+            Assert.True(Vector3.Distance(start, birds.objects[0].position) > 0.5f);
+            game.Run("call Birds.hide", "frames 300");
+            Assert.All(birds.objects, t => Assert.True(!t.gameObject.activeSelf && t.position.y > 4.5f));
+            Assert.False(birds.gameObject.activeSelf);
         }
 
         [Fact]

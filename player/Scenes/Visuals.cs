@@ -115,9 +115,10 @@ namespace GamePlayer
             birds.SetActive(false);
             var rm = birds.AddComponent<RandomMovement>();
             rm.localSpeed = new Vector3(0, 0, 2); rm.rotationSpeed = 0.3f; rm.maxDistanceFromCenter = new Vector3(5, 2, 5);
-            rm.spawnArea = new Bounds(Vector3.zero, new Vector3(4, 2, 4)); rm.endArea = new Bounds(new Vector3(0, 20, 0), new Vector3(40, 4, 40));
+            rm.spawnArea = new Bounds(Vector3.zero, new Vector3(4, 2, 4)); rm.endArea = new Bounds(new Vector3(0, 6, 0), new Vector3(40, 2, 40));
             rm.objects = new Transform[3];
             for (int i = 0; i < 3; i++) (rm.objects[i] = Point("Bird" + i, Vector3.zero)).SetParent(birds.transform, false);
+            new GameObject("GroundDecoration").AddComponent<GroundRotation>();
             var parts = new ScenePart[][] { new ScenePart[0], new ScenePart[] { sp, cb }, new ScenePart[] { rm } };
             for (int i = 0; i < sceneSet.scenes.Length; i++)
             {
