@@ -1,8 +1,10 @@
 using UnityEngine;
 
 /// <summary>
-/// Geometry of the ring: columns (steps) are angleStep degrees wide and centred on step*angleStep
-/// degrees round the Y axis, at the level's radius; heights count in blocks.
+/// Geometry of the ring: columns (steps) are angleStep degrees wide and centred on -step*angleStep
+/// degrees round the Y axis (the angle of (cos, sin) in x and z, as MotionControl places the runner;
+/// steps count the other way, as the pieces are turned), at the level's radius; heights count in
+/// blocks.
 /// </summary>
 public partial class CollisionResolver
 {
@@ -30,7 +32,7 @@ public partial class CollisionResolver
 
     public static float getPositionAngle(int step)
     {
-        return step * level.angleStep;
+        return -step * level.angleStep;
     }
 
     /// <summary>
@@ -38,7 +40,7 @@ public partial class CollisionResolver
     /// </summary>
     public static float getPositionAngle(Vector3 position)
     {
-        float angle = Mathf.Atan2(-position.z, position.x) * Mathf.Rad2Deg;
+        float angle = Mathf.Atan2(position.z, position.x) * Mathf.Rad2Deg;
         return Mathf.Repeat(angle, 360f);
     }
 
@@ -49,7 +51,7 @@ public partial class CollisionResolver
 
     public static Vector3 toWorldPos(float angle, float height, float radius)
     {
-        return Quaternion.Euler(0, angle, 0) * new Vector3(radius, height, 0);
+        return Quaternion.Euler(0, -angle, 0) * new Vector3(radius, height, 0);
     }
 
     /// <summary>
@@ -57,7 +59,7 @@ public partial class CollisionResolver
     /// </summary>
     public static int getStep(float angle)
     {
-        return normalizeStep(Mathf.RoundToInt(angle / level.angleStep));
+        return normalizeStep(-Mathf.RoundToInt(angle / level.angleStep));
     }
 
     /// <summary>
@@ -67,7 +69,7 @@ public partial class CollisionResolver
     public static float getStepPosition(float angle, float direction = 1)
     {
         float position = angle / level.angleStep - Mathf.Round(angle / level.angleStep) + 0.5f;
-        return direction < 0 ? 1 - position : position;
+        return Mathf.Cos(direction * Mathf.Deg2Rad) < 0 ? 1 - position : position;
     }
 
     /// <summary>

@@ -41,8 +41,10 @@ namespace GamePlayer
             musicObject.SetActive(true);
 
             // Sound triggers: the UI buttons (below) and an animation-event handler with a renderer.
-            var handler = new GameObject("SoundHandler", typeof(Renderer), typeof(Animator));
+            // The handler comes before the Animator, so "call SoundHandler.Play" reaches the handler.
+            var handler = new GameObject("SoundHandler", typeof(Renderer));
             var sh = handler.AddComponent<SoundEffectHandler>();
+            handler.AddComponent<Animator>();
             sh.rendererReference = handler.GetComponent<Renderer>();
             sh.muteWhenNotRendering = true;
 
