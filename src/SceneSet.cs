@@ -42,8 +42,8 @@ public class SceneSet : Singleton<SceneSet,DestroyOnLoad>
 
 		public Material getMaterial()
 		{
-			// The upper bound is exclusive for ints, so the last colour index is never picked.
-			int index = Random.Range(0, cubeColors.Length - 1);
+			// The upper bound is exclusive for ints, so Length lets every colour index be picked.
+			int index = Random.Range(0, cubeColors.Length);
 			return getMaterial(index);
 		}
 

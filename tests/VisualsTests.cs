@@ -32,6 +32,8 @@ namespace Tests
             Assert.Same(background.simpleMaterial, background.background.sharedMaterial);
             Assert.Equal(desert.background, background.simpleMaterial.color);
             Assert.Equal(desert.fogColor, Shader.GetGlobalColor("_GlobalFogColor"));
+            // A piece's material is any of the scene's five colours.
+            Assert.Equal(5, Enumerable.Range(0, 200).Select(i => SceneSet.Instance.actualScene.getMaterial()).Distinct().Count());
             Assert.Equal(1f, desert.ambientParticles.amount);
             Assert.InRange(SceneSet.Instance.scenes[0].ambientParticles.amount, 0f, 0.05f);
         }
