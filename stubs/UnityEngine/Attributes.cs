@@ -3,8 +3,8 @@ using System;
 
 namespace UnityEngine
 {
-    [AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
+    public class SerializeField : Attribute { }
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)] public class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public class ExecuteInEditMode : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public class DisallowMultipleComponent : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }

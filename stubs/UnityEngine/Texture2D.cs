@@ -8,12 +8,10 @@ namespace UnityEngine
 {
     public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
 
-    public partial class Texture2D : Object
+    public partial class Texture2D : Texture
     {
         public int width, height;
         readonly byte[] pixels;
-
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, false) { }
 
         public Texture2D(int width, int height, TextureFormat format, bool mipChain)
         {
