@@ -13,6 +13,8 @@ namespace UnityEngine
         public int width, height;
         readonly byte[] pixels;
 
+        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, false) { }
+
         public Texture2D(int width, int height, TextureFormat format, bool mipChain)
         {
             this.width = width; this.height = height;
