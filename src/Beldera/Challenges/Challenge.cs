@@ -3,7 +3,7 @@ namespace Beldera.Challenges
     /// <summary>
     /// A challenge given to the player by the ChallengeManager.
     /// </summary>
-    public class Challenge
+    public partial class Challenge
     {
     }
 }
