@@ -86,7 +86,7 @@ public class PreviewTrickFromAnywhere : MonoBehaviour {
         }
         this.trickToView = trickName;
         // Reset so the first back step is never skipped as already done.
-        lastExitingAction = MenuOperation.HomeShow;
+        lastExitingAction = (MenuOperation)(-1);
         proccessing = true;
         onClick.Invoke();
     }

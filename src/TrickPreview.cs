@@ -348,7 +348,7 @@ public class TrickPreview : MonoBehaviour {
                 // run-up.
                 if(i == 0)
                 {
-                    for(int k = 0; k < 4; k++)
+                    for(int k = 1; k <= 4; k++)
                     {
                         pos.Add(new Vector2(i - centerOffset-k, j));
                     }

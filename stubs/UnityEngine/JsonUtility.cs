@@ -33,6 +33,8 @@ namespace UnityEngine
             {
                 var c = base.CreateObjectContract(objectType);
                 if (typeof(ScriptableObject).IsAssignableFrom(objectType)) c.DefaultCreator = () => ScriptableObject.CreateInstance(objectType);
+                // A serializable class without a parameterless constructor is made without one, as the engine does.
+                else if (c.DefaultCreator == null && !objectType.IsAbstract && !objectType.IsValueType) c.DefaultCreator = () => System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(objectType);
                 return c;
             }
         }

@@ -83,7 +83,7 @@ namespace Beldera.Guide
 
         public void PerfowmActualBackward()
         {
-            PerformActual(Step - 1);
+            PerformActual(Mathf.Max(Step - 1, 0));
         }
 
         public void PerformActual(int toStep)
