@@ -75,7 +75,6 @@ namespace Tests
         public void GuideStepsWaitForTheirConditionsMoveOnAndEndWithAGameServiceSignIn()
         {
             using var game = new Game("menu");
-            var guide = Object.FindObjectOfType<GuideManager>();
             game.Run("frames 2");
             Assert.True(game.Logged("Guide step welcome shown"));
             game.Run("call Guide.PerfowmActualBackward", "frames 2");
@@ -99,9 +98,13 @@ namespace Tests
             game.Run("call Guide.ResetGuide");
             Assert.Equal(0, PersistData.Instance.Get<int>("guide_step"));
 
+            // A reloaded menu's guide operations reach only its own guide.
+            int logged = game.Log.Count;
+            game.Run("scene menu", "frames 2", "call GuideOperations.PerfowmActual");
+            Assert.Single(game.Log.Skip(logged), l => l.Contains(" ended"));
+
             game.Run("call LoginWindow.SignIn GameService", "frames 5");
             Assert.Equal(3, PersistData.Instance.Get<int>("guide_step"));
-            Assert.False(guide.enabled);
         }
 
         [Fact]

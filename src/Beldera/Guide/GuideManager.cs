@@ -48,6 +48,7 @@ namespace Beldera.Guide
         public void OnDestroy()
         {
             Gameserver.GameserverManager.OnSignedIn -= DisableIfLogged;
+            instances.Remove(this);
         }
 
         public void DisableIfLogged(Gameserver.Platform platform)
