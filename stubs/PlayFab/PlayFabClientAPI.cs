@@ -24,7 +24,7 @@ namespace PlayFab
         public Dictionary<string, List<string>> ErrorDetails;
     }
 
-    public static class PlayFabClientAPI
+    public static partial class PlayFabClientAPI
     {
         public static bool IsClientLoggedIn() { return PlayFabServer.Session(PlayFabHttp.AuthKey) != null; }
 
