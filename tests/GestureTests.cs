@@ -90,5 +90,81 @@ namespace Tests
             Draw(game, (580, 300));
             Assert.True(game.Logged("Gesturator: gesture"));
         }
+    
+        [Fact]
+        public void RecordedRunReplays()
+        {
+            System.Collections.Generic.List<TerrainRecorder.Record> parts;
+            Gesturator.Record[] gestures;
+            using (var game = new Game("game"))
+            {
+                GlobalReplay.time = 0f;
+                GlobalReplay.Instance.state = GlobalReplay.State.Recording;
+                GesturatorRecorder.start();
+                game.Run("call GesturatorControl.SetSize 1", "frames 30");
+                Draw(game, (520, 300));
+                game.Run("frames 200");
+                parts = TerrainRecorder.record;
+                gestures = GesturatorRecorder.get();
+            }
+            Assert.NotEmpty(parts);
+            Assert.Equal(3, Assert.Single(gestures).gesture);
+
+            using (var game = new Game("game"))
+            {
+                GlobalReplay.time = 0f;
+                GlobalReplay.Instance.state = GlobalReplay.State.Recording;
+                game.Run("frames 1");
+                TerrainRecorder.record = parts;
+                TerrainRecorder.playback();
+                TerrainRecorder.startRecord();
+                var playback = Engine.AllGameObjects().Single(g => g.name == "GesturatorPlayback").GetComponent<GesturatorPlayback>();
+                playback.gameObject.SetActive(true);
+                Level.Instance.Mc.gesture = playback;
+                playback.setData(gestures);
+                Assert.False(Level.Instance.Mc.isRunning);
+                game.Run("frames 260");
+                // Gesture 3 makes the standing runner run.
+                Assert.True(game.Logged("G PLAYBACK:</b> gesture 3 sended"));
+                Assert.True(Level.Instance.Mc.isRunning);
+                Assert.Equal(parts.Select(r => (r.cubeId, r.cubeRotation, r.cubePosition)), TerrainRecorder.record.Select(r => (r.cubeId, r.cubeRotation, r.cubePosition)).Take(parts.Count));
+            }
+        }
+    
+        [Fact]
+        public void TutorialLinksLeavesAndFadesItsPath()
+        {
+            using var game = new Game("menu");
+            game.Run("frames 2");
+            var tutorial = Object.FindObjectOfType<GesturatorTutorialRoot>();
+            Assert.Equal(3, tutorial.leafs[1].getGesture());
+            Assert.NotNull(tutorial.tutorial);
+            tutorial.gestEnabled = true;
+            game.Run("touch 0 0", "frames 10");
+            tutorial.mousePosition.position = new Vector3(120f, 0f, 0f);
+            game.Run("frames 5", "release", "frames 70");
+            Assert.Equal(GestPhase.END, tutorial.phase);
+            Assert.Same(tutorial.leafs[1], Assert.Single(tutorial.gestureLeafs));
+            Assert.Equal(0.3f, tutorial.leafs[1].GetComponent<SVGImporter.SVGImage>().color.a, 3);
+            Assert.Equal(0.3f, tutorial.GetComponent<SVGImporter.SVGImage>().color.a, 3);
+        }
+    
+        [Fact]
+        public void EndOfRunHints()
+        {
+            using var game = Start();
+            var messages = Levels.LevelLoader.Instance.messages;
+            messages.Clear();
+            // Trick 3 (gesture 13, price 200) is affordable with this run's trick money.
+            LevelStats.Instance.trickMoney = 200;
+            LevelOperations.Instance.call(EndGame.Default);
+            game.Run("frames 10");
+            Assert.Contains(messages, m => m.key == "TRICK_AVAILABLE" && m.value == 13 && m.priority == 3);
+            // A run scoring 32000 reaches level 5, where gesture 12 unlocks.
+            LevelStats.Instance.score = 32000;
+            LevelOperations.Instance.call(EndGame.Default);
+            game.Run("frames 10");
+            Assert.Contains(messages, m => m.key == "GESTURE_UNLOCKED" && m.value == 12 && m.priority == 5);
+        }
     }
 }
