@@ -25,14 +25,14 @@ namespace Tests
             Assert.Equal("1001", user.platformData[Platform.Facebook].id);
             Assert.True(game.Logged("perform signed in platform Facebook"));
             Assert.True(game.Logged("loged in"));
-            Assert.Equal(1000, MoneyManager.GetMoneyAmount());
+            Assert.Equal(500 + 1000, MoneyManager.GetMoneyAmount()); // the first-level top-up (MenuConsitenceCheck) and the link bonus
             User onServer = null;
             API.GetUserInfo(user.id, u => onServer = u);
             game.Run("frames 2");
             Assert.Equal(("Tess Tester", user.icon), (onServer.name, onServer.icon));
 
             game.Run("call FacebookDebug.Login", "frames 3");
-            Assert.Equal(1000, MoneyManager.GetMoneyAmount());
+            Assert.Equal(500 + 1000, MoneyManager.GetMoneyAmount());
         }
 
         /// <summary>Friend 1002 signs in on another device; then 1001 links Facebook; the next session pays for the new friend.</summary>
@@ -55,7 +55,7 @@ namespace Tests
             using var game = new Game("menu", folder);
             game.Run("frames 5");
             Assert.True(game.Logged("Friends joined!: 1 friend(s) joined the game. You got ^ 100 bonus!"));
-            Assert.Equal(1100, MoneyManager.GetMoneyAmount());
+            Assert.Equal(500 + 1000 + 100, MoneyManager.GetMoneyAmount());
 
             var facebook = GameserverManager.platform[Platform.Facebook];
             string url = null, none = null, silhouette = null;
