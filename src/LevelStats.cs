@@ -2,30 +2,39 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The run's statistics: the highest floor reached, from the ring's TerrainFloorCompleted events,
-/// and the achievements granted on the way.
+/// The present run's stats: the highest floor completed, the run's score, the money its tricks
+/// earned and the achievements it granted.
 /// </summary>
 public class LevelStats : Singleton<LevelStats, DestroyOnLoad>
 {
     public int maxfloor;
+    public int score;
+    public int trickMoney;
     public List<string> achievements = new List<string>();
 
-    void OnEnable()
+    void Start()
     {
-        Singleton<LevelOperations>.Instance.subscribe<TerrainFloorCompleted>(floorCompleted);
+        LevelOperations.Instance.subscribe<TerrainFloorCompleted>(floorCompleted);
     }
 
-    void floorCompleted(TerrainFloorCompleted data)
+    void floorCompleted(TerrainFloorCompleted completed)
     {
-        maxfloor = Mathf.Max(maxfloor, data.floor);
+        maxfloor = Mathf.Max(maxfloor, completed.floor);
+    }
+
+    public int GetTotal()
+    {
+        return score;
+    }
+
+    public int CountTrickMoney()
+    {
+        return trickMoney;
     }
 
     public void AddAchievement(string key)
     {
-        if (!achievements.Contains(key))
-        {
-            achievements.Add(key);
-            BelderaLogger.CLogger.LogFormat<LevelStats>("Achievement {0}.", key);
-        }
+        achievements.Add(key);
+        Debug.LogFormat("Achievement {0}", key);
     }
 }

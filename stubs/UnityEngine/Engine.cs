@@ -274,9 +274,9 @@ namespace UnityEngine
                 catch (Exception e) { Debug.LogException(e); more = false; co.stack.Clear(); break; }
                 if (!more) { co.stack.Pop(); continue; }
                 object y = top.Current;
+                if (y is WaitForSecondsRealtime r) r.until = Time.realtimeSinceStartup + r.seconds;
                 if (y is IEnumerator nested) { co.stack.Push(nested); continue; }
                 if (y is WaitForSeconds s) s.until = Time.time + s.seconds;
-                if (y is WaitForSecondsRealtime r) r.until = Time.realtimeSinceStartup + r.seconds;
                 co.waiting = y;
                 return;
             }
@@ -345,6 +345,11 @@ namespace UnityEngine
         {
             var go = new GameObject(src.name);
             go.activeSelfFlag = false;
+            if (src.transform is RectTransform srt)
+            {
+                var rt = (RectTransform)go.AddComponent<RectTransform>();
+                rt.anchorMin = srt.anchorMin; rt.anchorMax = srt.anchorMax; rt.sizeDelta = srt.sizeDelta; rt.pivot = srt.pivot; rt.anchoredPosition = srt.anchoredPosition;
+            }
             go.tag = src.tag; go.layer = src.layer;
             map[src] = go;
             map[src.transform] = go.transform;

@@ -48,6 +48,7 @@ namespace Beldera.Guide
         public void OnDestroy()
         {
             Gameserver.GameserverManager.OnSignedIn -= DisableIfLogged;
+            instances.Remove(this);
         }
 
         public void DisableIfLogged(Gameserver.Platform platform)
@@ -83,7 +84,7 @@ namespace Beldera.Guide
 
         public void PerfowmActualBackward()
         {
-            PerformActual(Step - 1);
+            PerformActual(Mathf.Max(Step - 1, 0));
         }
 
         public void PerformActual(int toStep)
