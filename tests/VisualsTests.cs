@@ -126,9 +126,9 @@ namespace Tests
             // Each button's rect spans x-50..x+50; its sprite is opaque on its left half.
             foreach (int x in new[] { 100, 300, 500 })
             {
-                game.Run($"touch {x + 30} 100", "release");
+                game.Run($"touch {x + 30} 600", "release");
                 Assert.DoesNotContain(game.Log, l => l.Contains("plays click"));
-                game.Run($"touch {x - 30} 100", "release", "frames 5");
+                game.Run($"touch {x - 30} 600", "release", "frames 5");
                 Assert.Single(game.Log, l => l.Contains("plays click"));
                 game.Log.Clear();
             }

@@ -131,10 +131,10 @@ namespace GamePlayer
             // UI: buttons with pixel hit tests, 100x100 rects whose sprite is opaque on its left half.
             new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
             var sprite = HalfOpaqueSprite();
-            var mask = UiButton("SoundButton", new Vector2(100, 100), typeof(Image), typeof(RaycastMask));
+            var mask = UiButton("SoundButton", new Vector2(100, 600), typeof(Image), typeof(RaycastMask));
             mask.GetComponent<Image>().sprite = sprite;
-            UiButton("SpriteMaskButton", new Vector2(300, 100), typeof(Image), typeof(RaycastSpriteMask)).GetComponent<RaycastSpriteMask>().sprite = sprite;
-            UiButton("SVGMaskButton", new Vector2(500, 100), typeof(SVGImage), typeof(RaycastSVGMask)).GetComponent<RaycastSVGMask>().sprite = sprite;
+            UiButton("SpriteMaskButton", new Vector2(300, 600), typeof(Image), typeof(RaycastSpriteMask)).GetComponent<RaycastSpriteMask>().sprite = sprite;
+            UiButton("SVGMaskButton", new Vector2(500, 600), typeof(SVGImage), typeof(RaycastSVGMask)).GetComponent<RaycastSVGMask>().sprite = sprite;
 
             var scroll = UiRect("ScrollView", new Vector2(300, 400), new Vector2(100, 100));
             scroll.AddComponent<ScrollRect>().content = (RectTransform)UiRect("Content", Vector2.zero, new Vector2(100, 500)).transform;

@@ -70,7 +70,9 @@ namespace UnityEngine.EventSystems
 
         static GameObject Hit(Vector2 p)
         {
-            return FindObjectsOfType<UI.Graphic>().Select(g => g.transform as RectTransform).LastOrDefault(rt => rt != null
+            // A disabled graphic, or one scaled to nothing, takes no pointer.
+            return FindObjectsOfType<UI.Graphic>().Where(g => g.enabled).Select(g => g.transform as RectTransform).LastOrDefault(rt => rt != null
+                && rt.lossyScale.x != 0f && rt.lossyScale.y != 0f
                 && rt.rect.Contains(rt.InverseTransformPoint(p))
                 && rt.GetComponents<ICanvasRaycastFilter>().All(f => f.IsRaycastLocationValid(p, null)))?.gameObject;
         }
