@@ -25,17 +25,6 @@ namespace Tests
             return point;
         }
 
-        /// <summary>The pointer position over a world point, for the scene's camera.</summary>
-        static string ScreenPoint(Vector3 world)
-        {
-            Transform cam = Camera.main.transform;
-            Vector3 p = Quaternion.Inverse(cam.rotation) * (world - cam.position);
-            float tan = Mathf.Tan(CameraRays.fieldOfView * 0.5f * Mathf.Deg2Rad);
-            float x = (p.x / p.z / (tan * Screen.width / Screen.height) + 1) / 2 * Screen.width;
-            float y = (p.y / p.z / tan + 1) / 2 * Screen.height;
-            return x.ToString(CultureInfo.InvariantCulture) + " " + y.ToString(CultureInfo.InvariantCulture);
-        }
-
         [Fact]
         public void TimeScalerEasesGameTimeInRealTimeAndTerrainTimeAlone()
         {
@@ -145,7 +134,7 @@ namespace Tests
             PickUp(game, "DestroyPiece");
             game.Run("frames 20");
             Assert.InRange(Time.timeScale, 0f, 0.01f);
-            game.Run("touch " + ScreenPoint(piece.GetComponent<MeshCollider>().bounds.center), "frames 2", "release");
+            game.Run("touch " + Game.ScreenPoint(piece.GetComponent<MeshCollider>().bounds.center), "frames 2", "release");
             Assert.False(piece.gameObject.activeSelf);
             game.Run("frames 30");
             Assert.Equal(1f, Time.timeScale);

@@ -45,6 +45,17 @@ namespace Tests
 
         public bool Logged(string part) { return Log.Exists(l => l.Contains(part)); }
 
+        /// <summary>The pointer position over a world point, for the scene's camera.</summary>
+        public static string ScreenPoint(Vector3 world)
+        {
+            Transform cam = Camera.main.transform;
+            Vector3 p = Quaternion.Inverse(cam.rotation) * (world - cam.position);
+            float tan = Mathf.Tan(CameraRays.fieldOfView * 0.5f * Mathf.Deg2Rad);
+            float x = (p.x / p.z / (tan * Screen.width / Screen.height) + 1) / 2 * Screen.width;
+            float y = (p.y / p.z / tan + 1) / 2 * Screen.height;
+            return x.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + y.ToString(System.Globalization.CultureInfo.InvariantCulture);
+        }
+
         public void Dispose()
         {
             Application.logMessageReceived -= listener;
