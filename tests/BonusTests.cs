@@ -25,17 +25,6 @@ namespace Tests
             return point;
         }
 
-        /// <summary>The pointer position over a world point, for the scene's camera.</summary>
-        static string ScreenPoint(Vector3 world)
-        {
-            Transform cam = Camera.main.transform;
-            Vector3 p = Quaternion.Inverse(cam.rotation) * (world - cam.position);
-            float tan = Mathf.Tan(CameraRays.fieldOfView * 0.5f * Mathf.Deg2Rad);
-            float x = (p.x / p.z / (tan * Screen.width / Screen.height) + 1) / 2 * Screen.width;
-            float y = (p.y / p.z / tan + 1) / 2 * Screen.height;
-            return x.ToString(CultureInfo.InvariantCulture) + " " + y.ToString(CultureInfo.InvariantCulture);
-        }
-
         [Fact]
         public void TimeScalerEasesGameTimeInRealTimeAndTerrainTimeAlone()
         {
@@ -104,6 +93,15 @@ namespace Tests
             Assert.True(Level.terrain.generate);
             Assert.Equal(1f, TimeScaler.Instance.terrainTimeScale);
 
+            PickUp(game, "TimeFreeze");
+            game.Run("frames 30");
+            Assert.Equal(0f, TimeScaler.Instance.terrainTimeScale);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(life.enabled);
+            game.Run("frames 200");
+            Assert.Equal(1f, TimeScaler.Instance.terrainTimeScale);
+            Assert.True(life.enabled);
+
             float speed = mc.maxSpeed;
             PickUp(game, "Flash");
             Assert.True(flash.isActive);
@@ -119,6 +117,7 @@ namespace Tests
             Assert.False(life.dead);
             life.die();
             Assert.True(life.dead);
+            Assert.False(game.Logged("Exception"));
         }
 
         [Fact]
@@ -135,7 +134,7 @@ namespace Tests
             PickUp(game, "DestroyPiece");
             game.Run("frames 20");
             Assert.InRange(Time.timeScale, 0f, 0.01f);
-            game.Run("touch " + ScreenPoint(piece.GetComponent<MeshCollider>().bounds.center), "frames 2", "release");
+            game.Run("touch " + Game.ScreenPoint(piece.GetComponent<MeshCollider>().bounds.center), "frames 2", "release");
             Assert.False(piece.gameObject.activeSelf);
             game.Run("frames 30");
             Assert.Equal(1f, Time.timeScale);
@@ -192,6 +191,19 @@ namespace Tests
             Assert.Equal("Tety", name.text);
             Assert.Equal(0f, strip.localPosition.x, 3);
             Assert.Equal(0f, GameObject.Find("TowerScroller").GetComponent<UnityEngine.UI.ScrollRect>().normalizedPosition.x);
+        }
+
+        [Fact]
+        public void RandomPickupRunsAnotherKind()
+        {
+            using var game = new Game("game");
+            game.Run("frames 60");
+            var mc = Level.Mc;
+            PickUp(game, "Random");
+            game.Run("frames 20");
+            Assert.True(!Level.terrain.generate || TimeScaler.Instance.terrainTimeScale < 1 || Time.timeScale < 1
+                || mc.GetComponent<FlashMode>().isActive || mc.GetComponent<ShieldField>().isShieldActive
+                || Level.terrain.maxFloor > 0 || ChallengeManager.instance.State == ChallengeManager.ChallengeState.HaveChallenge);
         }
     }
 }

@@ -24,7 +24,7 @@ namespace GamePlayer
         {
             ("DestroyPiece", typeof(DestroyPieceHandler), "DestroyPiece"),
             ("FallingPause", typeof(FallingPauseHandler), "FallingPause"),
-            //("TimeFreeze", typeof(TimeFreezeHandler), "TimeFreeze"),
+            ("TimeFreeze", typeof(TimeFreezeHandler), "TimeFreeze"),
             ("PauseCubes", typeof(PauseCubes), null),
             ("Flash", typeof(ActivateFlash), "Flash"),
             ("Shield", typeof(ActivateShield), "Shield"),

@@ -1,4 +1,5 @@
-// Stand-in for the engine's Animator as the sound and setup scripts use it: named float parameters.
+// Stand-in for the engine's Animator as the sound and setup scripts use it: named float parameters
+// (the name-to-hash rule is in Animator.Gameserver.cs).
 using System.Collections.Generic;
 
 namespace UnityEngine
