@@ -49,7 +49,6 @@ namespace GamePlayer
             playback.AddComponent<GesturatorPlayback>().leafs = new GesturatorLeaf[0];
 
             new GameObject("GesturatorEnabler").AddComponent<GesturatorEnabler>();
-            new GameObject("LevelStats").AddComponent<LevelStats>();
             new GameObject("ResolveNewUnlockedGestures").AddComponent<ResolveNewUnlockedGestures>();
             new GameObject("GlobalReplay").AddComponent<GlobalReplay>();
             var macros = new GameObject("TerrainMacroManager").AddComponent<TerrainMacroManager>();

@@ -89,12 +89,6 @@ namespace GamePlayer
             trail.AddComponent<PartTrail>().onSpeededUpCubeEnd = new UnityEvent();
 
             new GameObject("EnviromentTouching").AddComponent<EnviromentTouching>().layer = 1 << FallingLayer;
-            if (Object.FindObjectOfType<SoundEffectPlayer>() == null)
-            {
-                var sounds = ScriptableObject.CreateInstance<SoundEffectList>();
-                sounds.list = new SoundEffectSetup[0];
-                new GameObject("SoundEffectPlayer").AddComponent<SoundEffectPlayer>().setup = sounds;
-            }
         }
 
         /// <summary>
