@@ -1,3 +1,4 @@
+// Small working replacement of the testers' debug server (the start: 127.0.0.1, port from the argument or 8765).
 using System;
 using System.IO;
 

@@ -1,3 +1,5 @@
+// Small working replacement of the testers' debug server that the Debugger talks to: keeps testers, categories,
+// reports, comments, votes and screenshots in memory and answers from them; binds to 127.0.0.1 only.
 using System;
 using System.Collections.Generic;
 using System.IO;
