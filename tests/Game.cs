@@ -34,6 +34,8 @@ namespace Tests
             }
             Application.persistentDataPath = dataPath ?? Directory.CreateTempSubdirectory("game-test").FullName;
             PlayerPrefs.Reload();
+            // The same pieces whichever order the tests run in.
+            UnityEngine.Random.InitState(1);
             listener = (text, trace, type) => Log.Add(type + ": " + text);
             Application.logMessageReceived += listener;
             if (scene != null) Player.Start(scene);
