@@ -50,7 +50,7 @@ namespace DebugServer
 
         public void Start(string url) { Build(url).StartAsync().Wait(); }
 
-        public void Stop() { app.StopAsync().Wait(); }
+        public void Stop() { app.StopAsync().Wait(); app.DisposeAsync().AsTask().Wait(); }
 
         static void Log(string line) { Console.WriteLine("[debug server] " + line); }
 
