@@ -13,7 +13,7 @@ namespace ValueAnimator
 
         public abstract void start(Data context);
         public abstract void proccess(Data context);
-        public abstract void end(Data context);
+        public virtual void end(Data context) { }
     }
 
     /// <summary>
@@ -57,10 +57,6 @@ namespace ValueAnimator
         {
             context.tr.localScale = Vector3.Lerp(original, target, context.progress);
         }
-
-        public override void end(Data context)
-        {
-        }
     }
 
     public class ScaleUnclamped : Value
@@ -80,10 +76,6 @@ namespace ValueAnimator
         public override void proccess(Data context)
         {
             context.tr.localScale = Vector3.LerpUnclamped(original, target, context.progress);
-        }
-
-        public override void end(Data context)
-        {
         }
     }
 
@@ -105,10 +97,6 @@ namespace ValueAnimator
         {
             context.tr.position = Vector3.Lerp(original, target, context.progress);
         }
-
-        public override void end(Data context)
-        {
-        }
     }
 
     public class Rotation : Value
@@ -128,10 +116,6 @@ namespace ValueAnimator
         public override void proccess(Data context)
         {
             context.tr.localRotation = Quaternion.Slerp(original, target, context.progress);
-        }
-
-        public override void end(Data context)
-        {
         }
     }
 
@@ -155,10 +139,6 @@ namespace ValueAnimator
         {
             graphic.color = Color.Lerp(original, target, context.progress);
         }
-
-        public override void end(Data context)
-        {
-        }
     }
 
     public class SvgColor : Value
@@ -181,10 +161,6 @@ namespace ValueAnimator
         {
             image.color = Color.Lerp(original, target, context.progress);
         }
-
-        public override void end(Data context)
-        {
-        }
     }
 
     public class TMPFontSize : Value
@@ -206,10 +182,6 @@ namespace ValueAnimator
         public override void proccess(Data context)
         {
             text.fontSize = Mathf.Lerp(original, target, context.progress);
-        }
-
-        public override void end(Data context)
-        {
         }
     }
 
@@ -236,10 +208,6 @@ namespace ValueAnimator
             tr.anchorMin = Vector2.Lerp(originalMin, targetMin, context.progress);
             tr.anchorMax = Vector2.Lerp(originalMax, targetMax, context.progress);
         }
-
-        public override void end(Data context)
-        {
-        }
     }
 
     public class Offset : Value
@@ -264,10 +232,6 @@ namespace ValueAnimator
         {
             tr.offsetMin = Vector2.Lerp(originalMin, targetMin, context.progress);
             tr.offsetMax = Vector2.Lerp(originalMax, targetMax, context.progress);
-        }
-
-        public override void end(Data context)
-        {
         }
     }
 
