@@ -316,10 +316,11 @@ public class PointCollisionController : MonoBehaviour
                 {
                     lastDieHandler = closestHandler;
                     lc.die(closestHandler);
-                    // Lifts the killing block by the push distance before returning, so the
-                    // remaining points are skipped this frame.
-                    closestHandler.transform.position +=
-                        new Vector3(0, height, 0);
+                    // Lifts the killing block, if a falling one did it, by the push distance
+                    // before returning, so the remaining points are skipped this frame.
+                    if (closestHandler != null)
+                        closestHandler.transform.position +=
+                            new Vector3(0, height, 0);
                     return Vector3.zero;
                 }
             }

@@ -159,6 +159,19 @@ namespace Tests
         }
 
         [Fact]
+        public void SqueezeAgainstTheWallWithNothingFallingKillsOnceInFrontOfIt()
+        {
+            using var game = OnDebugTerrain(out var mc);
+            int ended = 0;
+            LevelOperations.Instance.subscribe<EndGame>(() => ended++);
+            game.Run("frames 40", "call Player.setForceKinetic 1", "call Player.setForceSpeed 2", "frames 30");
+            Assert.True(mc.GetComponent<LifeControl>().dead);
+            Assert.Equal(1, ended);
+            Assert.DoesNotContain(game.Log, l => l.Contains("Exception"));
+            Assert.InRange(mc.positionAngle, 0f, 18f);
+        }
+
+        [Fact]
         public void ResolverPushesPointsOutOfTheColumns()
         {
             using var game = OnDebugTerrain(out var mc);
