@@ -229,8 +229,8 @@ public class LineAdder : Singleton<LineAdder> {
         // The height is rounded to a whole floor so the floor index sent below is an integer.
         line.localPosition = new Vector3(0, Mathf.Round(line.localPosition.y), 0);
 
-        // The floor number is the negated local height plus one.
-        Singleton<LevelOperations, DestroyOnLoad>.Instance.call(new TerrainFloorCompleted(-Mathf.RoundToInt(line.localPosition.y) + 1, Singleton<Level, DestroyOnLoad>.Instance.terrain.maxFloorPhysic, false));
+        // The floor number is the local height plus one.
+        Singleton<LevelOperations, DestroyOnLoad>.Instance.call(new TerrainFloorCompleted(Mathf.RoundToInt(line.localPosition.y) + 1, Singleton<Level, DestroyOnLoad>.Instance.terrain.maxFloorPhysic, false));
 
         if (lastLine != null) {
             // The previous line keeps only its front visible once a newer line covers it.

@@ -63,6 +63,12 @@ namespace Tests
             Assert.Equal(-3, GameObject.Find("Ground").transform.position.y, 3);
             Assert.Equal(3, Object.FindObjectsOfType<TripleSideComponent>().Count(c => c.name == "CompleteLinePrefab(Clone)"));
             Assert.False(game.Logged("Exception"));
+
+            // Each raised line is the next floor; the sixth passes the city.
+            for (int i = 0; i < 3; i++) game.Run("call Terrain.moveTerrainUp", "frames 150");
+            Assert.Equal(new[] { 1, 2, 3, 4, 5, 6 }, floors.Select(f => f.floor));
+            Assert.Equal(new[] { "cityPassed" }, LevelStats.Instance.achievements);
+            Assert.True(game.Logged("audio: Music plays city"));
         }
 
         [Fact]
