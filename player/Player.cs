@@ -70,8 +70,13 @@ namespace GamePlayer
                 {
                     var ps = m.GetParameters();
                     var values = new object[args.Length];
-                    for (int i = 0; i < args.Length; i++) values[i] = Convert(args[i], ps[i].ParameterType);
-                    object result = m.Invoke(c, values);
+                    // An overload whose arguments don't convert is not the one meant.
+                    try { for (int i = 0; i < args.Length; i++) values[i] = Convert(args[i], ps[i].ParameterType); }
+                    catch (Exception) { continue; }
+                    object result;
+                    // As in the engine, an exception in a handler is logged and the game goes on.
+                    try { result = m.Invoke(c, values); }
+                    catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
                     if (m.ReturnType != typeof(void)) Console.WriteLine("= " + result);
                     return result;
                 }

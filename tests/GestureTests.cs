@@ -85,6 +85,17 @@ namespace Tests
         }
 
         [Fact]
+        public void ANewPlayersMenuStoresNoSizeSoTheGameTakesTheDrawnGesture()
+        {
+            using var game = new Game("menu");
+            game.Run("frames 30");
+            Assert.False(PlayerPrefs.HasKey(GesturatorScaler.GesutatorSizeKey));
+            game.Run("call MenuOperations.play", "frames 30");
+            Draw(game, (400, 420), (457, 477));
+            Assert.True(game.Logged("Gesturator: gesture 13"));
+        }
+
+        [Fact]
         public void SizeSettingAndEnabler()
         {
             using var game = Start();

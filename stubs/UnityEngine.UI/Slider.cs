@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI's Slider: a value that raises onValueChanged when it changes.
+// Stand-in for UnityEngine.UI's Slider: a value kept between its bounds that raises onValueChanged when it changes.
 using System;
 using UnityEngine.Events;
 
@@ -8,16 +8,19 @@ namespace UnityEngine.UI
     {
         [Serializable] public class SliderEvent : UnityEvent<float> { }
 
-        public float minValue, maxValue = 1f;
         public SliderEvent onValueChanged = new SliderEvent();
-        float current;
+        float current, min, max = 1f;
+
+        // Setting a bound clamps the value to it.
+        public float minValue { get { return min; } set { min = value; this.value = current; } }
+        public float maxValue { get { return max; } set { max = value; this.value = current; } }
 
         public float value
         {
             get { return current; }
             set
             {
-                float v = Mathf.Clamp(value, minValue, maxValue);
+                float v = Mathf.Clamp(value, min, max);
                 if (v == current) return;
                 current = v;
                 onValueChanged.Invoke(v);
