@@ -55,10 +55,11 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
         {
             instance = this as T;
         }
-        else if (instance != this && typeof(Singleton<T, DontDestroyOnLoad>).IsAssignableFrom(GetType()))
+        else if (instance != this)
         {
-            // A kept singleton is already there from an earlier scene: the new scene's copy goes.
-            Destroy(gameObject);
+            // The first object still lives (kept from an earlier scene, whichever form T is
+            // declared with): the new copy goes at once, before it starts.
+            DestroyImmediate(gameObject);
             return;
         }
         if (typeof(Singleton<T, DontDestroyOnLoad>).IsAssignableFrom(GetType()))

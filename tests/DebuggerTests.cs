@@ -31,6 +31,16 @@ namespace Tests
         }
 
         [Fact]
+        public void BackInTheMenuTheKeptDebuggerIsTheOnlyOne()
+        {
+            using var game = new Game("menu");
+            game.Run("frames 5", "call MenuOperations.play", "frames 5", "scene menu", "frames 620");
+            Assert.Single(game.Log, l => l.Contains("/debug/login/"));
+            Assert.Equal(1, game.Server.sessions["device-1"]);
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<Debugger>());
+        }
+
+        [Fact]
         public void ADeviceNotAdmittedOrNoServerQuitsAfterOneSecond()
         {
             using (var game = new Game("menu"))
