@@ -4,7 +4,5 @@
 public enum MenuOperation
 {
     HomeShow,
-    TricksShow,
-    LevelSelectShow,
-    AboutShow
+    TricksShow
 }

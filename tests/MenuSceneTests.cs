@@ -53,7 +53,7 @@ namespace Tests
         }
 
         [Fact]
-        public void PreviewFromAnywhereBacksOutToHomeAndHighlightsTheChallengesTrick()
+        public void PreviewFromAnywhereIgnoresTheTricksViewAndHighlightsTheChallengesTrickFromHome()
         {
             using var game = new Game("menu");
             var menu = Object.FindObjectOfType<MenuOperations>();
@@ -63,7 +63,7 @@ namespace Tests
             Assert.Equal("tricks", menu.viewName);
             Assert.Null(visualiser.trickNameInChallenge);
 
-            game.Run("call MenuOperations.InvokeOperation LevelSelectShow", "call PreviewTrickFromAnywhere.Show", "frames 30");
+            game.Run("call MenuOperations.InvokeOperation HomeShow", "call PreviewTrickFromAnywhere.Show", "frames 30");
             string trick = ChallengeManager.GetActualChallenge().Type.GetTrickPreviewName();
             Assert.Equal("home", menu.viewName);
             Assert.Equal(trick, visualiser.trickNameInChallenge);

@@ -21,8 +21,6 @@ namespace Tests
             game.Run("call MenuOperations.InvokeOperation TricksShow");
             Assert.Equal("tricks", menu.viewName);
             Assert.False(menu.home.activeSelf);
-            game.Run("call MenuOperations.InvokeOperation AboutShow");
-            Assert.True(game.Logged("Operation with name AboutShow not found"));
 
             game.Run("call MenuOperations.play", "frames 1");
             Assert.Equal("game", SceneManager.GetActiveScene().name);

@@ -31,7 +31,6 @@ namespace GamePlayer
             {
                 View(MenuOperation.HomeShow, "home", 0, positioner, menu),
                 View(MenuOperation.TricksShow, "tricks", 1, positioner, menu),
-                View(MenuOperation.LevelSelectShow, "levelSelect", 0, positioner, menu),
             };
 
             new GameObject("URLinker").AddComponent<URLinker>();

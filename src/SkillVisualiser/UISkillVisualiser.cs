@@ -3,8 +3,8 @@ using UnityEngine;
 namespace SkillVisualiser
 {
     /// <summary>
-    /// The skill view: highlights the gesture a challenge asks for and shows its trick in the
-    /// trick preview.
+    /// The skill view: records the gesture a challenge asks for (logged as highlighted) and the
+    /// name of its trick.
     /// </summary>
     public class UISkillVisualiser : MonoBehaviour
     {
