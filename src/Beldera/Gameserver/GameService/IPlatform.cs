@@ -28,7 +28,7 @@ namespace Beldera.Gameserver.GameService
 		{
 			get
 			{
-				if (!string.IsNullOrEmpty(accessTokenCache))
+				if (!string.IsNullOrEmpty(accessTokenCache) && accessTokenCache.StartsWith(NPBinding.GameServices.LocalUser.Identifier + "|"))
 				{
 					return accessTokenCache;
 				}
@@ -439,7 +439,7 @@ namespace Beldera.Gameserver.GameService
 				{
 					NPBinding.GameServices.LoadUsers(new string[] { userInternalID }, (users, err) =>
 						{
-							if (users != null)
+							if (users != null && users.Length > 0)
 							{
 								users[0].GetImageAsync((texture, error) =>
 									{
