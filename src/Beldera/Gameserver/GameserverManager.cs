@@ -335,6 +335,8 @@ namespace Beldera.Gameserver
             catch (GameServerException ex)
             {
                 Debug.LogFormat("Authen failed: {0}", ex.Message);
+                if (failCallBack != null)
+                    failCallBack(ex.Message);
             }
         }
 
@@ -388,7 +390,7 @@ namespace Beldera.Gameserver
             if (IsAuthenticated == false)
             {
                 // Shows the login window only in the scene named in settings; anywhere else the
-                // request is dropped and error is not called.
+                // request is dropped and error is called.
                 if (LoginWindowManager.loginInstance != null && SceneManager.GetActiveScene().name.Equals(setup.allowedSceneToLogin))
                 {
                     LoginWindowManager.loginInstance.ShowLogin(
@@ -408,6 +410,10 @@ namespace Beldera.Gameserver
                 else
                 {
                     Debug.LogWarningFormat("Not signed and login window not avaiable in scene.");
+                    if (error != null)
+                    {
+                        error(new T { error = "Not signed and login window not avaiable in scene." });
+                    }
                 }
             }
             else
