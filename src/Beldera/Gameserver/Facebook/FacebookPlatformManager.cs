@@ -22,6 +22,7 @@ namespace Beldera.Gameserver.Facebook
         public const string facebookBonusKey = "fbbonus";
         static bool _inited = false;
         static bool _initialising = false;
+        static Action afterInits;
         static bool notifcationSentInThisSession = false;
         static bool friendsCountChecked = false;
         [Inspect]
@@ -53,7 +54,7 @@ namespace Beldera.Gameserver.Facebook
 
         /// <summary>
         /// Subscribes the sign-in handler and starts FB.Init only once; a second call while init is
-        /// still running only logs a warning, and its afterInit callback is dropped.
+        /// still running only logs a warning, and its afterInit callback runs when init finishes.
         /// </summary>
         private static void init(Action afterInit)
         {
@@ -62,6 +63,7 @@ namespace Beldera.Gameserver.Facebook
                 return;
             }
 
+            afterInits += afterInit;
             if (_initialising)
             {
                 BelderaLogger.CLogger.LogWarning<FacebookPlatformManager>("Already initialised");
@@ -124,9 +126,11 @@ namespace Beldera.Gameserver.Facebook
                         _initialising = false;
                         FB.ActivateApp();
                         FB.Mobile.ShareDialogMode = ShareDialogMode.NATIVE;
-                        if (afterInit != null)
+                        Action pending = afterInits;
+                        afterInits = null;
+                        if (pending != null)
                         {
-                            afterInit?.Invoke();
+                            pending?.Invoke();
                         }
                     }
                 );
@@ -164,8 +168,8 @@ namespace Beldera.Gameserver.Facebook
                 init(
                     () =>
                     {
-                        // Tries sign-in again once init has finished. If init is already running,
-                        // this callback is dropped and sign-in does not resume.
+                        // Tries sign-in again once init has finished, also when init is already
+                        // running.
                         this.SignIn(successCallBack, failCallBack);
                     }
                     );
