@@ -62,6 +62,7 @@ namespace Beldera.Gameserver
 			// Each enable schedules both reminders again. 60*60*24*3 = 259200 s is three days and
 			// 60*60*24*7 = 604800 s is seven days, and each one then repeats weekly.
 			if (remindGame) {
+				CancelAllLocalNotifications();
 				string title = LanguageManager.Instance.Translated(remindGameTitle); 
 				string message = LanguageManager.Instance.Translated(remingGameText); 
 
