@@ -33,7 +33,7 @@ namespace Beldera.Gameserver
 			// Create the streams used for encryption.
 			MemoryStream msEncrypt = new MemoryStream();
 			CryptoStream csEncrypt = new CryptoStream(msEncrypt, encryptor, CryptoStreamMode.Write);
-			byte[] toEncrypt = System.Text.Encoding.ASCII.GetBytes(plainText);
+			byte[] toEncrypt = System.Text.Encoding.UTF8.GetBytes(plainText);
 			csEncrypt.Write(toEncrypt, 0, toEncrypt.Length);
 			csEncrypt.FlushFinalBlock();
 			byte[] encryptedtext = msEncrypt.ToArray();
@@ -72,7 +72,7 @@ namespace Beldera.Gameserver
 
 			var cryptoStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read);
 			int bytesRead = cryptoStream.Read(outputArray, 0, outputArray.Length);
-			return System.Text.Encoding.ASCII.GetString(outputArray, 0, bytesRead);
+			return System.Text.Encoding.UTF8.GetString(outputArray, 0, bytesRead);
 		}
 
 		public static void GenerateKeyIV(out string key, out string IV)
