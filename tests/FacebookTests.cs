@@ -115,5 +115,15 @@ namespace Tests
             Assert.StartsWith("push-", NotificationManager.deviceIdToken);
             Assert.True(game.Logged("Registration for push notifications was successfull."));
         }
+
+        [Fact]
+        public void EnablingTheNotificationsAgainKeepsOneOfEachReminder()
+        {
+            using var game = new Game("menu");
+            game.Run("frames 3");
+            NotificationManager.Instance.enabled = false;
+            NotificationManager.Instance.enabled = true;
+            Assert.Equal(new[] { "3", "7" }, NPBinding.NotificationService.scheduled.Select(n => (string)n.UserInfo["gameReminder"]));
+        }
     }
 }

@@ -65,6 +65,19 @@ namespace Tests
             Assert.False(GameserverManager.platform[Platform.GameService].IsSigned);
         }
 
+        [Fact]
+        public void AnotherGameServiceAccountSignsInWithItsOwnId()
+        {
+            string account = VoxelBusters.NativePlugins.GameServices.accountId;
+            using var game = new Game("game");
+            game.Run("frames 5", "call LoginWindow.SignIn GameService", "frames 5");
+            GameserverManager.SignOut();
+            VoxelBusters.NativePlugins.GameServices.accountId = "g-other";
+            try { game.Run("call LoginWindow.SignIn GameService", "frames 5"); }
+            finally { VoxelBusters.NativePlugins.GameServices.accountId = account; }
+            Assert.True(game.Logged("id for android login: g-other|"));
+        }
+
         [Theory]
         [InlineData("Ok", true)]
         [InlineData("Cancel", false)]
@@ -219,6 +232,25 @@ namespace Tests
                 game.Run("frames 5");
                 Assert.True(game.Logged("perform signed in platform GameService"));
                 Assert.True(saved);
+            }
+            finally
+            {
+                Application.platform = platform;
+            }
+        }
+
+        [Fact]
+        public void LoggedOutRequestOutsideTheLoginSceneAnswersWithAnError()
+        {
+            var platform = Application.platform;
+            Application.platform = RuntimePlatform.LinuxPlayer;
+            try
+            {
+                using var game = new Game("game");
+                game.Run("frames 5");
+                NewFriends error = null;
+                API.AddFriends(new[] { "1002" }, r => { }, e => error = e);
+                Assert.False(string.IsNullOrEmpty(error?.error));
             }
             finally
             {
