@@ -26,8 +26,9 @@ public class ColumnStack : Stack<PartHandler> {
             // Reads the next live top after the removal so Peek stays current.
             peekCache = (c == 0) ? null : base.Peek();
 
-            if(peekCache != null && peekCache.part == null) {
-                this.Pop();
+            while (peekCache != null && peekCache.part == null) {
+                base.Pop();
+                peekCache = (--c == 0) ? null : base.Peek();
             }
 
             // Destroyed parts are discarded and the loop continues; null once the stack empties.
@@ -105,8 +106,8 @@ public class ActiveColumns {
     }
 
     /// <summary>
-    /// Replaces every column's containers, dropping all tracked parts; array sizes stay as first
-    /// built.
+    /// Replaces every column's containers, dropping all tracked parts; the arrays are built again
+    /// when the level's circleSteps differs from their size.
     /// </summary>
     public void reset() {
         init();
@@ -119,9 +120,9 @@ public class ActiveColumns {
     }
 
     void init() {
-        if (!inited) {
-            // Arrays are sized from circleSteps on first use only; a later level with a different
-            // count keeps the old size.
+        if (!inited || activeFallings.Length != Level.Instance.circleSteps) {
+            // Arrays are sized from circleSteps on first use, and again when a later level has a
+            // different count.
             activeFallings = new ColumnQueue[Level.Instance.circleSteps];
             strictActiveFallings = new ColumnQueue[Level.Instance.circleSteps];
             lastStayHandlers = new ColumnStack[Level.Instance.circleSteps];
@@ -189,7 +190,7 @@ public class ActiveColumns {
             // in that column are dropped too.
             if (activeFallings[i] != null && (activeFallings[i].Peek() == handler || activeFallings[i].Contains(handler))) {
                 PartHandler h = null;
-                while (h != handler) {
+                while (h != handler && activeFallings[i].Contains(handler)) {
                     h = activeFallings[i].Dequeue();
                 }
                 // Standing height only grows: the higher of the current height and the part's
@@ -211,14 +212,14 @@ public class ActiveColumns {
         for (int i = 0; i < activeFallings.Length; i++) {
             if (strictActiveFallings[i] != null && (strictActiveFallings[i].Peek() == handler || strictActiveFallings[i].Contains(handler))) {
                 PartHandler h = null;
-                while (h != handler) {
+                while (h != handler && strictActiveFallings[i].Contains(handler)) {
                     h = strictActiveFallings[i].Dequeue();
                 }
                 handler.terrainGenerator.stayTerrain[i] = UnityEngine.Mathf.Max(handler.terrainAfter[i], handler.terrainGenerator.stayTerrain[i]);
             }
             if (activeFallings[i] != null && (activeFallings[i].Peek() == handler || activeFallings[i].Contains(handler))) {
                 PartHandler h = null;
-                while (h != handler) {
+                while (h != handler && activeFallings[i].Contains(handler)) {
                     h = activeFallings[i].Dequeue();
                 }
             }

@@ -139,5 +139,18 @@ namespace Tests
             Assert.Equal(2, Terrain.stayTerrain[5]);
             Assert.Equal(0, Terrain.stayTerrain[4]);
         }
+
+        [Fact]
+        public void DeletingTheTopPieceKeepsTheLiveOneUnderADeletedOne()
+        {
+            using var game = new Game("game");
+            game.Run("key G");
+            PartHandler below = Terrain.generatePart(Parts.Instance.getPart(1), 0, 5);
+            PartHandler middle = Terrain.generatePart(Parts.Instance.getPart(1), 0, 5);
+            PartHandler top = Terrain.generatePart(Parts.Instance.getPart(1), 0, 5);
+            middle.delete();
+            top.delete();
+            Assert.Same(below, Terrain.activeColumns.lastActiveHandlers[5].Peek());
+        }
     }
 }
