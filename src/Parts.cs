@@ -18,8 +18,8 @@ public class Parts : Singleton<Parts> {
 	}
 
 	public Part getPart() {
-		int random = Mathf.RoundToInt (UnityEngine.Random.Range (1, parts.Count) + 1);
-		return parts [random];
+		int random = Mathf.RoundToInt (UnityEngine.Random.Range (0, parts.Count));
+		return parts [parts.Keys.ElementAt (random)];
 	}
 
 	public FlatPart getFlatPart(int maxsize) {

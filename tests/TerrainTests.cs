@@ -152,5 +152,13 @@ namespace Tests
             top.delete();
             Assert.Same(below, Terrain.activeColumns.lastActiveHandlers[5].Peek());
         }
+
+        [Fact]
+        public void RandomPiecesComeFromTheWholeCatalogue()
+        {
+            using var game = new Game("game");
+            var ids = Enumerable.Range(0, 100).Select(i => Parts.Instance.getPart(-1).id).Distinct().OrderBy(i => i);
+            Assert.Equal(Parts.Instance.parts.Keys.OrderBy(i => i), ids);
+        }
     }
 }
