@@ -337,6 +337,7 @@ public class TerrainGenerator : MonoBehaviour
         handlers.AddRange(existingHandlers);
         if (!meshCollider)
         {
+            colliders = new Preload<BoxCollider>();
             BoxCollider[] existingColliders = this.GetComponentsInChildren<BoxCollider>(true);
             foreach (BoxCollider collider in existingColliders)
             {
@@ -367,6 +368,7 @@ public class TerrainGenerator : MonoBehaviour
                     throw;
                 }
             }
+            handlers = new Preload<PartHandler>();
             foreach (BoxCollider collider in colliders)
             {
                 try
@@ -379,6 +381,7 @@ public class TerrainGenerator : MonoBehaviour
                     throw;
                 }
             }
+            colliders = new Preload<BoxCollider>();
         }
         // Creates preloadLineCount lines of handlers per circle step, all inactive until
         // handlers.get hands them out.

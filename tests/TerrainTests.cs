@@ -160,5 +160,14 @@ namespace Tests
             var ids = Enumerable.Range(0, 100).Select(i => Parts.Instance.getPart(-1).id).Distinct().OrderBy(i => i);
             Assert.Equal(Parts.Instance.parts.Keys.OrderBy(i => i), ids);
         }
+
+        [Fact]
+        public void APreloadRunAgainHandsOutOnlyItsNewPieces()
+        {
+            using var game = new Game("game");
+            game.Run("frames 2", "call Terrain.preload", "frames 300", "key G", "frames 400");
+            Assert.Equal(Terrain.terrain, Terrain.stayTerrain);
+            Assert.Contains(Terrain.stayTerrain, h => h > 0);
+        }
     }
 }
