@@ -94,9 +94,9 @@ public class LineAdder : Singleton<LineAdder> {
         preload = new TripleSideComponent[Singleton<Level, DestroyOnLoad>.Instance.circleSteps/meshSize];
 		for (int i = 0; i < Singleton<Level, DestroyOnLoad>.Instance.circleSteps/meshSize; i++) {
             var preloaded = TripleSideObject.Build(TransformData.Zero, front, rear, top, "lineAdder" + i, true); 
-            // Segment i is rotated i*360/circleSteps degrees; with meshSize above 1 the segments
-            // don't cover the full ring.
-            preloaded.transform.eulerAngles = new Vector3(0, i*360f/Singleton<Level, DestroyOnLoad>.Instance.circleSteps);
+            // Segment i is rotated i*meshSize*360/circleSteps degrees, so the segments cover the
+            // full ring whatever meshSize is.
+            preloaded.transform.eulerAngles = new Vector3(0, i*meshSize*360f/Singleton<Level, DestroyOnLoad>.Instance.circleSteps);
             var component = preloaded.transform.gameObject.AddComponent<TripleSideComponent>();
             component.front = preloaded.transform;
             component.rear = preloaded.rear.transform;
@@ -162,9 +162,9 @@ public class LineAdder : Singleton<LineAdder> {
         root.eulerAngles = new Vector3(0, angle,0);
         root.localPosition = new Vector3(0, height, 0);
 
-        // The interval is chosen so that circleSteps/2 ticks, each placing two segments, fill the
-        // ring in roughly the given pause. Example: pause 1, 24 steps, meshSize 1 gives 1/24*2 =
-        // 0.083 s per tick.
+        // The interval is chosen so that circleSteps/meshSize/2 ticks, each placing two segments,
+        // fill the ring in roughly the given pause. Example: pause 1, 24 steps, meshSize 1 gives
+        // 1/24*2 = 0.083 s per tick.
         InvokeRepeating("addBlock", 0, pause/Singleton<Level, DestroyOnLoad>.Instance.circleSteps*2*meshSize);
     }
 
@@ -173,9 +173,9 @@ public class LineAdder : Singleton<LineAdder> {
     }
 
     private void addBlock() {
-        // Building ends once counter*2+1 reaches circleSteps. Then the segments are hidden and
-        // merged into one line, and the next queued line starts.
-        if (counter*2 + 1 >= Singleton<Level, DestroyOnLoad>.Instance.circleSteps) {
+        // Building ends once counter*2+1 reaches the number of segments. Then the segments are
+        // hidden and merged into one line, and the next queued line starts.
+        if (counter*2 + 1 >= preload.Length) {
             CancelInvoke("addBlock");
             inProgress = false;
 

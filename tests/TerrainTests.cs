@@ -72,6 +72,19 @@ namespace Tests
         }
 
         [Fact]
+        public void ALineOfWiderSegmentsCoversTheRing()
+        {
+            using var game = new Game("game");
+            LineAdder.Instance.meshSize = 3;
+            typeof(LineAdder).GetMethod("buildPreload", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(LineAdder.Instance, null);
+            game.Run("key G", "call Terrain.moveTerrainUp", "frames 150");
+
+            Assert.Equal(324, LineAdder.Instance.preload[9].transform.eulerAngles.y, 3);
+            Assert.NotNull(GameObject.Find("CompleteLinePrefab(Clone)"));
+            Assert.False(game.Logged("Exception"));
+        }
+
+        [Fact]
         public void TapSpeedsUpThePieceUnderThePointerOnly()
         {
             using var game = new Game("game");
