@@ -84,5 +84,40 @@ namespace Tests
             }
             Launch().Dispose(); // later tests start with nothing owned
         }
+
+        /// <summary>The offer's enabler sits on the offer it hides, so owning premium disables it while the store tells the enablers.</summary>
+        static void OfferEnablerOnTheOffer()
+        {
+            GameObject enabler = GameObject.Find("PremiumOfferEnabler");
+            enabler.GetComponent<ProductEnabler>().objects = new[] { Target("PremiumOfferEnabler"), enabler };
+        }
+
+        [Fact]
+        public void PaidPurchaseReachesEveryEnablerWhenOneHidesItself()
+        {
+            using (var game = Launch())
+            {
+                OfferEnablerOnTheOffer();
+                FakeStore.answerPaid = true;
+                try { game.Run("call BuyPremium.Click", "frames 1"); }
+                finally { FakeStore.answerPaid = false; }
+                Assert.True(Target("PremiumBadgeEnabler").activeSelf);
+                Assert.True(game.Logged("#analytics# purchase_processed"));
+            }
+            Launch().Dispose();
+        }
+
+        [Fact]
+        public void ReloadFromTheServerReachesEveryEnablerWhenOneHidesItself()
+        {
+            using (var game = Launch())
+            {
+                OfferEnablerOnTheOffer();
+                PersistData.Instance.Set("iap_premium", 1, true, Source.Server, false); // bought on another device
+                IAPStoreManager.Instance.OnInitialized(IAPStoreManager.Instance.StoreController, IAPStoreManager.Instance.ExtensionProvider);
+                Assert.True(Target("PremiumBadgeEnabler").activeSelf);
+            }
+            Launch().Dispose();
+        }
     }
 }

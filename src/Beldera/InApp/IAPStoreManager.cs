@@ -174,7 +174,7 @@ namespace Beldera.InApp
                 callbackInitialized = true;
             }
 
-            foreach (IIAPStoreObject item in activeObjects)
+            foreach (IIAPStoreObject item in activeObjects.ToArray())
             {
                 item.UpdateObject(controller.products.WithID(item.GetId()));
             }
@@ -212,7 +212,7 @@ namespace Beldera.InApp
                 PersistData.Instance.Set(ToStoredKey(e.purchasedProduct.definition.id), 1);
             }
 
-            foreach (IIAPStoreObject item in activeObjects)
+            foreach (IIAPStoreObject item in activeObjects.ToArray())
             {
                 if (item.GetId() == e.purchasedProduct.definition.id)
                 {
@@ -245,7 +245,7 @@ namespace Beldera.InApp
         {
             // A product purchase attempt did not succeed. Check failureReason for more detail.
             // Consider showing your UI indicating that the purchase was not completed.
-            foreach (IIAPStoreObject item in activeObjects)
+            foreach (IIAPStoreObject item in activeObjects.ToArray())
             {
                 if (item.GetId() == product.definition.id)
                 {
