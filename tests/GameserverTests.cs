@@ -198,6 +198,19 @@ namespace Tests
         }
 
         [Fact]
+        public void AFailedImageDownloadIsTriedAgain()
+        {
+            using var game = new Game("game");
+            string url = "file://Resources/NO_SUCH_IMAGE.png";
+            for (int i = 0; i < 2; i++)
+            {
+                Connection.Instance.LoadImage(url, new GameObject("Avatar").AddComponent<Image>());
+                game.Run("frames 2");
+            }
+            Assert.Equal(2, game.Log.Count(l => l.Contains("downloading: " + url)));
+        }
+
+        [Fact]
         public void StatisticsMadeOfflineAreSentAtTheNextSync()
         {
             string dataPath;

@@ -52,7 +52,11 @@ namespace Beldera.Gameserver {
 
 		IEnumerator LoadImageAsync(string url, Image destination) {
 			
-			if (cache.ContainsKey(url)) {
+			bool cached;
+			lock(cacheLock){
+				cached = cache.ContainsKey(url);
+			}
+			if (cached) {
 				// Sprite assignment must happen on the main thread.
 				yield return Ninja.JumpToUnity;
 				lock(cacheLock){
@@ -78,8 +82,9 @@ namespace Beldera.Gameserver {
 					destination.sprite = sprite;
 				}
 				
-				// Overwrites any earlier entry, so the latest download for a url wins.
-				lock(cacheLock){
+				// Overwrites any earlier entry, so the latest download for a url wins. A failed download
+				// shows the error image but isn't cached, so the next load tries again.
+				if (string.IsNullOrEmpty(www.error)) lock(cacheLock){
 					if(cache.ContainsKey(url)){
 						cache[url] = sprite;
 					}else{
@@ -133,7 +138,7 @@ namespace Beldera.Gameserver {
 						connectionError = "";
 					}else{
 						status = Status.Disconnected;
-						connectionError = error;
+						connectionError = "response lacks " + responseContain;
 					}
 				}
 				
