@@ -88,7 +88,7 @@ namespace Beldera.Gameserver.Debugger {
 		/// starting 10 s from now. On any error it shows the message and quits the app after 1 s.
 		/// </summary>
 		IEnumerator login() {
-			string url = settings.serverAddress + "/debug/login/?version=" + Application.version + "&deviceId=" + SystemInfo.deviceUniqueIdentifier + "&name=" + SystemInfo.deviceName + "&type=" + SystemInfo.deviceModel;
+			string url = settings.serverAddress + "/debug/login/?version=" + Application.version + "&deviceId=" + SystemInfo.deviceUniqueIdentifier + "&name=" + System.Uri.EscapeDataString(SystemInfo.deviceName) + "&type=" + System.Uri.EscapeDataString(SystemInfo.deviceModel);
 			CLogger.LogFormat<Debugger>("url: " + url);
 			WWW www = new WWW(url);
 			yield return www;
@@ -153,9 +153,11 @@ namespace Beldera.Gameserver.Debugger {
 			form.AddField("author", author);
 			form.AddField("category", category);
 			// Sends every warning and error collected since the previous report, then clears them,
-			// so each log goes out with one report only. An empty list sends an empty field.
+			// so each log goes out with one report only; a failed upload puts them back for the next
+			// one. An empty list sends an empty field.
 			form.AddField("data", logs.Count > 0 ? JsonConvert.SerializeObject(logs) : "");
-			logs.Clear();
+			Logs sent = logs;
+			logs = new Logs();
 			// report_id 0 files a new report. Any other id files a comment under that report.
 			form.AddField("report_id", subreport);
 			form.AddField("version", Application.version);
@@ -167,6 +169,7 @@ namespace Beldera.Gameserver.Debugger {
 				CLogger.LogFormat<Debugger>(www.text);
 				Invoke("resetText", 1);
 			} else {
+				logs.InsertRange(0, sent);
 				CLogger.LogFormat<Debugger>("ERROR: " + www.error);
 			}
 		}
