@@ -66,9 +66,9 @@ public class Spawner : ScenePart
     {
         ending = true;
         // A fallback that forces everything off 10 s of game time after hide, unless the spawner
-        // is already inactive.
+        // is already inactive or shown again.
         Invoker.InvokeDelayed(()=> {
-            if (!gameObject.activeSelf)
+            if (!ending || !gameObject.activeSelf)
                 return;
 
             for (int i=0; i < objects.Length;i++)
