@@ -96,8 +96,9 @@ public class BlendingMusic : MonoBehaviour
     {
 
         // A second copy, such as one placed in a reloaded scene, removes itself so the music
-        // already playing carries on without a restart.
-        if (instance != null && instance != this)
+        // already playing carries on without a restart; one in a scene with another name stays,
+        // as the playing one fades out with that scene.
+        if (instance != null && instance != this && (!instance.useOnlyOnScenesWithSameName || instance.loadedSceneName.Equals(gameObject.scene.name)))
         {
             DestroyImmediate(gameObject);
             return;
@@ -152,6 +153,9 @@ public class BlendingMusic : MonoBehaviour
         if (useOnlyOnScenesWithSameName && !newScene.name.Equals(loadedSceneName))
         {
             destroying = true;
+            // A copy in a scene loaded during the fade out takes over.
+            if (instance == this)
+                instance = null;
 
             // Min keeps a source that is already quieter from jumping back up; after 1 - progress
             // reaches zero the object is destroyed.

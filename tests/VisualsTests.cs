@@ -174,6 +174,10 @@ namespace Tests
             Assert.Equal(3, shown.Count);
             Assert.Equal(Level.Instance.cam.transform.eulerAngles.y, GameObject.Find("GroundDecoration").transform.eulerAngles.y, 3);
 
+            // Shown again soon after a hide: the hide's 10 s fallback leaves it on.
+            game.Run("call Spawner.hide", "frames 60", "call Spawner.show", "frames 600");
+            Assert.True(spawner.gameObject.activeSelf);
+
             game.Run("call SceneColorBlend.show", "frames 30");
             var blend = Get<SceneColorBlend>("SceneColorBlend");
             Assert.InRange(blend.material.color.b, 0.4f, 0.6f);
@@ -232,6 +236,14 @@ namespace Tests
             Assert.InRange(sources[1].volume, 0.4f, 0.6f);
             game.Run("frames 35");
             Assert.False(BlendingMusic.Instance);
+        }
+
+        [Fact]
+        public void MusicOfASceneLoadedWhileTheOldFadesOutPlays()
+        {
+            using var game = new Game("game");
+            game.Run("frames 5", "scene menu", "frames 30", "scene game", "frames 70");
+            Assert.True(BlendingMusic.Instance && BlendingMusic.Instance.GetComponent<AudioSource>().isPlaying);
         }
     }
 }
