@@ -70,7 +70,7 @@ public class GradientShading : MonoBehaviour {
 
     void OnDrawGizmos()
     {
-        if (mat != null && mat[0] != null)
+        if (mat != null && mat.Length > 0 && mat[0] != null)
         {
             Gizmos.color = Color.yellow;
             Gizmos.DrawWireSphere(lightSourceVector,0.1f);

@@ -22,6 +22,9 @@ public class RaycastMask : MonoBehaviour, ICanvasRaycastFilter
         // followed.
         if (sprite == null)
             _sprite = _image.sprite;
+        // A plain coloured image without a sprite is solid, so every point on it is a hit.
+        if (_sprite == null)
+            return true;
 
         RectTransform rectTransform = (RectTransform)transform;
         Vector2 localPos;
