@@ -136,6 +136,17 @@ namespace Tests
         }
 
         [Fact]
+        public void TerrainMatchReadsItsReferenceAlongTheGivenDirection()
+        {
+            using var game = OnDebugTerrain(out var mc);
+            game.Run("frames 40");
+            Assert.Equal(MotionControl.Direction.Right, mc.direction);
+            var tm = new Beldera.Terrain.TerrainMatcher(mc.terrain, mc.col, mc);
+            // Leftwards, against the run: the runner's column (one high), then empty ones; relative to the second they read 2 and 1.
+            Assert.True(tm.testTerrain(0, 1, Beldera.Terrain.TerrainMatcher.parseTerrain("=2=1"), 1));
+        }
+
+        [Fact]
         public void FallingPieceKillsTheRunnerAndTheRagdollTakesTheMove()
         {
             using var game = OnDebugTerrain(out var mc);

@@ -138,7 +138,7 @@ namespace Beldera.Terrain
 		public bool testTerrain(int start, int heightReference, TerrainCondition[] condition, int direction, bool absoluteReference = false, bool terrainWhenStateStart = false)
         {
 			int[] terrain = terrainWhenStateStart ? ts.predictedTerrainOnStateStart : ts.predictedTerrain;
-			int minimum = absoluteReference ? heightReference : terrain[CollisionResolver.normalizeStep(start + (int)mc.direction * heightReference)] - condition[heightReference].treshold;
+			int minimum = absoluteReference ? heightReference : terrain[CollisionResolver.normalizeStep(start + direction * heightReference)] - condition[heightReference].treshold;
             for (int i = 0; i < condition.Length; i++)
             {
 				int checkedHeight = terrain[CollisionResolver.normalizeStep(start + direction * i)] - minimum;
