@@ -72,7 +72,7 @@ public class CornerCrashChecker : MonoBehaviour
 			left = new FootInfo(this, leftFoot, AvatarTarget.LeftFoot);
 			right = new FootInfo(this, rightFoot, AvatarTarget.RightFoot);		
 
-			if(perStateSetup == null || force)
+			if(defaultSetup == null || force)
 			{
 				perStateSetup = JSONBaseManager.getDatabase<CornerCrashState>();
 				// Entry 0 is the default setup, used whenever a state has no own entry or does not
@@ -120,6 +120,13 @@ public class CornerCrashChecker : MonoBehaviour
 		}
 
 		frameInited = Time.frameCount;
+	}
+
+	void OnDestroy()
+	{
+		// The database outlives this component, so its listener is removed with it.
+		if(perStateSetup != null)
+		perStateSetup.onUpdated.RemoveListener(forceInit);
 	}
 
 	void changeState(PlayerStateChange data)

@@ -136,6 +136,15 @@ namespace Tests
         }
 
         [Fact]
+        public void CornerCrashOfAReloadedSceneStartsFromTheDefaultSetup()
+        {
+            using var game = new Game("game");
+            game.Run("frames 1", "scene game", "frames 1");
+            var ccc = Level.Instance.Mc.GetComponent<CornerCrashChecker>();
+            Assert.NotNull(ccc.defaultSetup);
+        }
+
+        [Fact]
         public void TerrainMatchReadsItsReferenceAlongTheGivenDirection()
         {
             using var game = OnDebugTerrain(out var mc);
