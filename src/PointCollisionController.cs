@@ -443,7 +443,7 @@ public class PointCollisionController : MonoBehaviour
         int indexFoot = 0;
         for (int i = 0; i < parts.Length; i++)
         {
-            if (parts[i].foot)
+            if (parts[i].foot && !parts[i].hand)
             {
                 this.footParts[indexFoot++] = parts[i];
             }

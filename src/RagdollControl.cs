@@ -60,7 +60,8 @@ public class RagdollControl : MonoBehaviour
     }
 
     Transform originalParent;
-    private bool actualStatus;
+    // Starts as ragdolled so that Start's enableRagdoll(false) sets up the animated state.
+    private bool actualStatus = true;
 
     public void enableRagdoll(bool status)
     {

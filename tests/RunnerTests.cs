@@ -156,6 +156,20 @@ namespace Tests
         }
 
         [Fact]
+        public void RagdollStartsAnimatedAndAPartMarkedHandAndFootIsAHand()
+        {
+            using var game = new Game("game");
+            var mc = Level.Instance.Mc;
+            var ragdoll = mc.GetComponent<RagdollControl>();
+            var controller = mc.GetComponent<PointCollisionController>();
+            controller.parts[3].foot = true;
+            game.Run("frames 1");
+            Assert.All(ragdoll.bones, b => Assert.True(b.isKinematic));
+            Assert.Equal(2, controller.footParts.Length);
+            Assert.Contains(controller.parts[3], controller.handParts);
+        }
+
+        [Fact]
         public void FallingPieceKillsTheRunnerAndTheRagdollTakesTheMove()
         {
             using var game = OnDebugTerrain(out var mc);

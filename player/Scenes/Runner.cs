@@ -31,7 +31,9 @@ namespace GamePlayer
             animator.Play("WalkRun");
             var reference = Child(tr, "Reference", Vector3.zero, false);
             var root = Child(tr, "Root", Vector3.zero, false);
-            var hips = Child(tr, "Hips", new Vector3(0, 0.9f, 0), true);
+            // The skeleton's root rests at the character's origin; the ragdoll puts it back there.
+            var armature = Child(tr, "Armature", Vector3.zero, false);
+            var hips = Child(armature, "Hips", new Vector3(0, 0.9f, 0), true);
             var head = Child(hips, "Head", new Vector3(0, 0.8f, 0), true);
             var leftFoot = Child(hips, "LeftFoot", new Vector3(0, -0.85f, 0.1f), true);
             var rightFoot = Child(hips, "RightFoot", new Vector3(0, -0.85f, -0.1f), true);
@@ -68,7 +70,7 @@ namespace GamePlayer
             ccc.leftFoot = leftFoot;
             ccc.rightFoot = rightFoot;
             var ragdoll = runner.AddComponent<RagdollControl>();
-            ragdoll.root = hips;
+            ragdoll.root = armature;
             ragdoll.bones = hips.GetComponentsInChildren<Rigidbody>();
 
             var sniffer = new GameObject("AnimatorStateSniffer").AddComponent<AnimatorStateSniffer>();
@@ -83,7 +85,7 @@ namespace GamePlayer
             go.transform.localPosition = localPosition;
             if (bone)
             {
-                go.AddComponent<Rigidbody>().isKinematic = true;
+                go.AddComponent<Rigidbody>();
                 go.AddComponent<BoxCollider>().size = Vector3.one * 0.2f;
             }
             return go.transform;
