@@ -50,13 +50,13 @@ public class TransformLimiter : MonoBehaviour
         (tr, limit, operation) => tr.localPosition = new Vector3(tr.localPosition.x, operation(limit, tr.localPosition.y), tr.localPosition.z),
         (tr, limit, operation) => tr.localPosition = new Vector3(tr.localPosition.x, tr.localPosition.y, operation(limit, tr.localPosition.z)),
 
-        (tr, limit, operation) => tr.eulerAngles = new Vector3(operation(limit, tr.eulerAngles.x), tr.eulerAngles.y, tr.eulerAngles.z),
-        (tr, limit, operation) => tr.eulerAngles = new Vector3(tr.eulerAngles.x, operation(limit, tr.eulerAngles.y), tr.eulerAngles.z),
-        (tr, limit, operation) => tr.eulerAngles = new Vector3(tr.eulerAngles.x, tr.eulerAngles.y, operation(limit, tr.eulerAngles.z)),
+        (tr, limit, operation) => tr.eulerAngles = new Vector3(operation(limit, Mathf.DeltaAngle(0, tr.eulerAngles.x)), tr.eulerAngles.y, tr.eulerAngles.z),
+        (tr, limit, operation) => tr.eulerAngles = new Vector3(tr.eulerAngles.x, operation(limit, Mathf.DeltaAngle(0, tr.eulerAngles.y)), tr.eulerAngles.z),
+        (tr, limit, operation) => tr.eulerAngles = new Vector3(tr.eulerAngles.x, tr.eulerAngles.y, operation(limit, Mathf.DeltaAngle(0, tr.eulerAngles.z))),
 
-        (tr, limit, operation) => tr.localEulerAngles = new Vector3(operation(limit, tr.localEulerAngles.x), tr.localEulerAngles.y, tr.localEulerAngles.z),
-        (tr, limit, operation) => tr.localEulerAngles = new Vector3(tr.localEulerAngles.x, operation(limit, tr.localEulerAngles.y), tr.localEulerAngles.z),
-        (tr, limit, operation) => tr.localEulerAngles = new Vector3(tr.localEulerAngles.x, tr.localEulerAngles.y, operation(limit, tr.localEulerAngles.z)),
+        (tr, limit, operation) => tr.localEulerAngles = new Vector3(operation(limit, Mathf.DeltaAngle(0, tr.localEulerAngles.x)), tr.localEulerAngles.y, tr.localEulerAngles.z),
+        (tr, limit, operation) => tr.localEulerAngles = new Vector3(tr.localEulerAngles.x, operation(limit, Mathf.DeltaAngle(0, tr.localEulerAngles.y)), tr.localEulerAngles.z),
+        (tr, limit, operation) => tr.localEulerAngles = new Vector3(tr.localEulerAngles.x, tr.localEulerAngles.y, operation(limit, Mathf.DeltaAngle(0, tr.localEulerAngles.z))),
     };
     /// <summary>
     /// Rules 
