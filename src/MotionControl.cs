@@ -301,10 +301,11 @@ public class MotionControl : MonoBehaviour
         // even if the animator's value changes.
         deltaPosition = (overrideMove && !animator.isMatchingTarget) ? overridedDeltaPosition : animator.deltaPosition; //We need to get copy of deltaPosition (well, it caused some troubles)
         // A step longer than one unit in a single frame is dropped completely, not clamped, so
-        // worldMove keeps last frame's value.
+        // LateUpdate moves nothing this frame.
         if (deltaPosition.magnitude > 1.0f)
         {
             BelderaLogger.CLogger.Log<Matcher>("Too big step, ignoring move at this frame.");
+            worldMove = Vector3.zero;
             return;
         }
 
