@@ -263,8 +263,12 @@ public class TrickPreview : MonoBehaviour {
     [Inspect]
     public void hideTerrain()
     {
-        // Cancelled first so repeated calls do not stack several hiding loops.
+        // Cancelled first so repeated calls do not stack several hiding loops; a terrain still
+        // rising stops, and its cubes still waiting to rise are put away.
         this.CancelInvoke("hideCube");
+        this.CancelInvoke("showCube");
+        cubesToShow.ForEach(c => c.SetActive(false));
+        cubesToShow.Clear();
         InvokeRepeating("hideCube", pauseBetweenCubes, pauseBetweenCubes);
     }
 

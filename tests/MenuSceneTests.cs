@@ -53,6 +53,18 @@ namespace Tests
         }
 
         [Fact]
+        public void APreviewAskedWhileTheTerrainRisesWaitsForItsOwnTerrain()
+        {
+            using var game = new Game("menu");
+            var preview = Object.FindObjectOfType<TrickPreview>();
+            game.Run("frames 1", "call TrickPreview.debugShowPreview", "frames 13", "call TrickPreview.debugShowPreview", "frames 50");
+            Assert.False(preview.characterAnimator.GetBool("Backflip"));
+            game.Run("frames 40");
+            Assert.True(preview.characterAnimator.GetBool("Backflip"));
+            Assert.Equal(8, Cubes(preview).Count(c => c.gameObject.activeSelf));
+        }
+
+        [Fact]
         public void PreviewFromAnywhereIgnoresTheTricksViewAndHighlightsTheChallengesTrickFromHome()
         {
             using var game = new Game("menu");
