@@ -157,6 +157,12 @@ namespace Tests
             Assert.Equal(new[] { 203, 202, 204 }, wearer.wearedIds);
             Assert.Equal(new[] { 203, 202, 204 }, PersistData.Instance.Get<int[]>("wearedId"));
             Assert.NotNull(wearer.root.Find("Hips/Spine/Head").GetComponentInChildren<Beldera.Wearable2.Part>(true));
+            // Each new texture releases the last; a part kept for a category that nothing worn carries stays away.
+            Assert.True(texture.released);
+            wearer.cloth.GetItem(204).physicsObject[0].onlyWithCategory = (Category)1;
+            game.Run("call Wearer.UpdateCloths");
+            Assert.Null(wearer.root.GetComponentInChildren<Beldera.Wearable2.Part>(true));
+            Assert.False(((RenderTexture)wearer.materialToOverwrite.mainTexture).released);
 
             PersistData.Instance.Set("wearedId", new[] { 202 }, true, Source.Server, true);
             Assert.Equal(new[] { 202 }, wearer.wearedIds);

@@ -1,6 +1,6 @@
 // Stand-in for the engine's RenderTexture and Graphics.Blit, RuntimeAnimatorController and
 // Animator.runtimeAnimatorController, and Material's texture and keyword setters as the menu scripts
-// use them. Nothing is drawn: a blit counts the passes made into its target.
+// use them. Nothing is drawn: a blit counts the passes made into its target; Release marks it released.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -9,6 +9,9 @@ namespace UnityEngine
     {
         public readonly int width, height, depth;
         public int blits;
+        public bool released;
+
+        public void Release() { released = true; }
 
         public RenderTexture(int width, int height, int depth)
         {

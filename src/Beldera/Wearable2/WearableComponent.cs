@@ -84,12 +84,14 @@ namespace Beldera.Wearable2
 
 			Debug.Log("updating cloths");
 
-			// The texture starts empty each call. Every item is then blitted onto it in priority
-			// order.
+			// The texture starts empty each call, and the one made by the last call is released.
+			// Every item is then blitted onto it in priority order.
+			RenderTexture last = materialToOverwrite.mainTexture as RenderTexture;
+			if (last != null) last.Release();
 			RenderTexture texture = new RenderTexture(TEXTURE_SIZE, TEXTURE_SIZE, 0);
 
 			//apply things
-			Category cat = Category.All;
+			Category cat = Category.None;
 
 			for (int i = 0; i < toLoad.Length; i++)
 			{
@@ -196,11 +198,11 @@ namespace Beldera.Wearable2
 		{
 			if (lastSavedIds != null)
 			{
-				// Skips the write when the counts match and every worn id is in the last saved
-				// set.
+				// Skips the write when the counts match and the worn ids are the last saved ones,
+				// in any order.
 				if (
 					(wearedIds.Length == lastSavedIds.Length) &&
-					(wearedIds.Except(lastSavedIds).Count() == 0)
+					(wearedIds.OrderBy(i => i).SequenceEqual(lastSavedIds.OrderBy(i => i)))
 				) return;
 			}
 
