@@ -94,6 +94,7 @@ public class MenuCameraPositioner : Singleton<MenuCameraPositioner>, IDataChange
         Vector3 lookOffset = transform.position + transform.rotation * (Vector3.forward * Vector3.Distance(transform.position,cameras[id].lookAt.position));
         cameras[id].position = transform.position;
         cameras[id].lookAtOffset = lookOffset - cameras[id].lookAt.position;
+        cameras[id].updateLocal(id);
     }
 
     void OnDrawGizmos()
