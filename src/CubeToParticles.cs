@@ -53,10 +53,10 @@ public class CubeToParticles : Singleton<CubeToParticles> {
         // times 3 parts emit 12 particles.
         Vector2[] vectors = handler.part.vectors[handler.rotation];
         Particles.Emit(vectors.Length*numberOfSeparateParts);
-        // Emits first and then reads the particles back, so the array holds the freshly emitted
-        // particles that are overwritten below.
-        parts = new ParticleSystem.Particle[vectors.Length*numberOfSeparateParts];
-        Particles.GetParticles(parts);
+        // Emits first and then reads all live particles back; the freshly emitted ones come last,
+        // from index first on, and are overwritten below.
+        parts = new ParticleSystem.Particle[Particles.particleCount];
+        int first = Particles.GetParticles(parts) - vectors.Length*numberOfSeparateParts;
 
         for(int i = 0; i< vectors.Length;i++)
         {
@@ -68,8 +68,8 @@ public class CubeToParticles : Singleton<CubeToParticles> {
             for (int j = 0; j < numberOfSeparateParts; j++)
             {
                 // The particles for vector i take up the block i*numberOfSeparateParts through
-                // i*numberOfSeparateParts+numberOfSeparateParts-1.
-                int partIndex = i * numberOfSeparateParts + j;
+                // i*numberOfSeparateParts+numberOfSeparateParts-1 after first.
+                int partIndex = first + i * numberOfSeparateParts + j;
                 parts[partIndex].position = pos;
                 parts[partIndex].rotation3D = new Vector3(0, angle * rotationMultiplier + rotationOffset, 0);
                 parts[partIndex].startSize = 1;
@@ -83,7 +83,7 @@ public class CubeToParticles : Singleton<CubeToParticles> {
                 }
             }
         }
-        Particles.SetParticles(parts,vectors.Length*numberOfSeparateParts);
+        Particles.SetParticles(parts,parts.Length);
     }
 
     private void emit(RoundVector position)

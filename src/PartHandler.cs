@@ -181,7 +181,7 @@ public class PartHandler : MonoBehaviour, ITouchable {
         this.rotation = rotation;
         this.position = position;
         
-        initDistance = transform.position.y - destinationY;
+        initDistance = Mathf.Abs(transform.position.y - destinationY);
         initHeight = transform.position.y;
         drag = Singleton<Level, DestroyOnLoad>.Instance.blockDrag;
         speed = Singleton<Level, DestroyOnLoad>.Instance.startBlockSpeed;
@@ -198,7 +198,7 @@ public class PartHandler : MonoBehaviour, ITouchable {
         initialized = true;
         gameObject.SetActive(true);
         enabled = true;
-        // Balanced by the decrement in SetStay.
+        // Balanced by the decrement in SetStay or delete.
         terrainGenerator.activeCubeCount++;
 
         fallingTime = 0;
@@ -275,6 +275,7 @@ public class PartHandler : MonoBehaviour, ITouchable {
 
 			if (position.y > originalY + 20) {
 				fadeout = false;
+				originalY = -1;
             }
         } else if (!stay) {
             if (needToChangeLayer) {
@@ -295,7 +296,7 @@ public class PartHandler : MonoBehaviour, ITouchable {
 
             // The piece is handed to stay handling once, when it comes within setStayLimit of its
             // destination.
-            if (!passed && position.y - terrainGenerator.setStayLimit < destinationY) {
+            if (!passed && Mathf.Abs(position.y - destinationY) < terrainGenerator.setStayLimit) {
                 terrainGenerator.activeColumns.passToStay(this);
                 passed = true;
             }
@@ -328,7 +329,7 @@ public class PartHandler : MonoBehaviour, ITouchable {
         resolvedInThisFrame = true;
         // The result is memoised for the current frame, so a second call with a different time or
         // position gets the first answer.
-        stayResult = resolveHeightAfter(time) - 0.05f < destinationY && (terrainGenerator.activeColumns.@get(payerPos) != this || upside);
+        stayResult = Mathf.Abs(resolveHeightAfter(time) - destinationY) < 0.05f && (terrainGenerator.activeColumns.@get(payerPos) != this || upside);
         return stayResult;
     }
 
@@ -343,9 +344,9 @@ public class PartHandler : MonoBehaviour, ITouchable {
     }
 
     public float resolveHeightAfter(float fallingTime) {
-        var final = transform.position.y - (speed*fallingTime - 0.5f*drag*fallingTime*fallingTime);
-        // Results above the start height or below the destination snap to the destination.
-        if (final > initHeight || final < destinationY) {
+        var final = transform.position.y + (upside ? 1 : -1)*(speed*fallingTime - 0.5f*drag*fallingTime*fallingTime);
+        // Results beyond the start height or past the destination snap to the destination.
+        if (upside ? final < initHeight || final > destinationY : final > initHeight || final < destinationY) {
             return destinationY;
         }
         return final;
@@ -372,6 +373,7 @@ public class PartHandler : MonoBehaviour, ITouchable {
         SetStay();
         fadeout = false;
         velocity = 0;
+        originalY = -1;
     }
 
     // Sets correct "destinationY" based on collision check
@@ -404,6 +406,7 @@ public class PartHandler : MonoBehaviour, ITouchable {
             blocks[i].parent = null;
         }
         stay = true;
+        terrainGenerator.activeCubeCount--;
 
         Singleton<CubeToParticles>.Instance.replaceHandler(this);
 

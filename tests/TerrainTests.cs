@@ -116,7 +116,7 @@ namespace Tests
             Terrain.OnCubeDestroyed.AddListener(() => destroyed++);
             game.Run("frames 62");
             PartHandler piece = Falling().Single();
-            int cells = piece.part.vectors[piece.rotation].Length;
+            int cells = piece.part.vectors[piece.rotation].Length, active = Terrain.activeCubeCount;
             game.Run("call " + piece.name + ".delete");
 
             Assert.False(piece.gameObject.activeSelf);
@@ -124,6 +124,31 @@ namespace Tests
             Assert.False(Terrain.activeColumns.isActive(piece.position));
             Assert.Equal(cells * 3, CubeToParticles.Instance.Particles.particleCount);
             Assert.Equal(1, destroyed);
+            Assert.Equal(active - 1, Terrain.activeCubeCount);
+
+            // A second burst while the first one's particles still fly adds to them.
+            game.Run("frames 70");
+            piece = Falling().First();
+            cells += piece.part.vectors[piece.rotation].Length;
+            game.Run("call " + piece.name + ".delete");
+            Assert.Equal(cells * 3, CubeToParticles.Instance.Particles.particleCount);
+        }
+
+        [Fact]
+        public void UpsidePieceRisesToItsDestinationAndStays()
+        {
+            using var game = new Game("game");
+            game.Run("key G");
+            PartHandler piece = Terrain.generatePart(Parts.Instance.getPart(1), 0, 5, -3);
+            float after = piece.resolveHeightAfter(0.2f);
+
+            Assert.Equal(Level.Instance.blockDrag, piece.drag);
+            Assert.InRange(after, -2.5f, -1.5f);
+            game.Run("frames 1");
+            Assert.False(piece.isPassed());
+            game.Run("frames 60");
+            Assert.True(piece.stay);
+            Assert.Equal(0, piece.transform.position.y);
         }
 
         [Fact]
