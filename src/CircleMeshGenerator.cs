@@ -162,11 +162,12 @@ public class CircleMeshGenerator : MonoBehaviour {
 
     [Group("Testing", 0), Inspect]
     public void deletePreview () {
-        // The list is not cleared, so later calls try again to destroy objects that are already
+        // The list is cleared, so later calls don't try again to destroy objects that are already
         // gone.
         foreach (var item in preview) {
             DestroyImmediate(item);
         }
+        preview.Clear();
     }
 
     /// <summary>
@@ -324,7 +325,7 @@ public class CircleMeshGenerator : MonoBehaviour {
                             // The circle part meshes keep only the last cell of the chosen id that
                             // was processed.
                             if (idOfCirclePart == id) {
-                                circlePartFront = new Mesh();
+                                if (circlePartFront == null) circlePartFront = new Mesh();
                                 circlePartFront.CombineMeshes(new CombineInstance[1]{combin});
                             }
 
@@ -339,7 +340,7 @@ public class CircleMeshGenerator : MonoBehaviour {
                             circleMesh.rearParts[(int)posInShape.x,(int)posInShape.y] = combin.mesh;
                             
                             if (idOfCirclePart == id) {
-                                circlePartBack = new Mesh();
+                                if (circlePartBack == null) circlePartBack = new Mesh();
                                 circlePartBack.CombineMeshes(new CombineInstance[1]{combin});
                             }
                             
@@ -361,7 +362,7 @@ public class CircleMeshGenerator : MonoBehaviour {
                                 combine.Add(combin);
 
                                 if (idOfCirclePart == id) {
-                                circlePartTop = new Mesh();
+                                if (circlePartTop == null) circlePartTop = new Mesh();
                                 circlePartTop.CombineMeshes(new CombineInstance[1]{combin});
                             }
                                 circleMesh.topParts[(int)posInShape.x,(int)posInShape.y] = combin.mesh;
@@ -752,6 +753,7 @@ public class CircleMeshGenerator : MonoBehaviour {
     /// <summary>
     /// Offsets added to the computed normals to bend the shading at each edge.
     /// </summary>
+    [System.Serializable]
     public struct NormalsEdit {
         public Vector3 top;
         public Vector3 bottom;

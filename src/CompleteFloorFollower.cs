@@ -100,6 +100,7 @@ public class CompleteFloorFollower : ScenePart
         lastPos = Singleton<Level>.Instance.terrain.maxFloorPhysic - initOffset + offset;
         transform.localPosition = new Vector3(transform.localPosition.x, lastPos, transform.localPosition.z);
         valAnimator.addAnimation(transform, new ValueAnimator.LocalPostion(transform.localPosition + initOffset*Vector3.up, true), speed * Singleton<TimeScaler>.Instance.enviromentTimeScale, null, 0, new ValueAnimator.CustomAnimationCurve(curve));
+        lastPos += initOffset;
         onShow.Invoke();
     }
 
