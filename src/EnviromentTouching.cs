@@ -21,6 +21,7 @@ public class EnviromentTouching : MonoBehaviour {
 	/// horizontal ones Screen.height/30, using integer division.
 	/// </summary>
 	public void touch () {
+		touched = false;
 		touch(Input.mousePosition);
 
 		if (!touched) { // try bottom side

@@ -109,6 +109,25 @@ namespace Tests
         }
 
         [Fact]
+        public void TapOnABlockOfNoPieceTriesAroundItAfterATouchedPiece()
+        {
+            using var game = new Game("game");
+            int touched = 0;
+            LevelOperations.Instance.subscribe<PartTouched>(() => touched++);
+            game.Run("frames 62");
+            var piece = Falling().Single().GetComponent<MeshCollider>();
+            game.Run("touch " + Game.ScreenPoint(piece.bounds.center), "call EnviromentTouching.touch");
+
+            // A small block on the pieces' layer that no piece owns, between the camera and the piece.
+            var block = new GameObject("Block").AddComponent<BoxCollider>();
+            block.gameObject.layer = LayerMask.NameToLayer("FallingCubes");
+            block.transform.position = Vector3.Lerp(Camera.main.transform.position, piece.bounds.center, 0.2f);
+            block.size = Vector3.one * 0.1f;
+            game.Run("touch " + Game.ScreenPoint(piece.bounds.center), "call EnviromentTouching.touch");
+            Assert.Equal(2, touched);
+        }
+
+        [Fact]
         public void DeletedPieceLeavesItsColumnsAndBurstsIntoParticles()
         {
             using var game = new Game("game");
