@@ -28,9 +28,12 @@ public class ActivateShield : BonusHandler
             // delay negative.
             lives = info.bonus.GetLimit();
             playerField.Enable(true, 1);
+            // A shield enabled again before the warning starts is left to its new end.
+            int enabledAs = playerField.enableCount;
             Invoker.InvokeDelayed(() =>
             {
-                playerField.DisableWithWarning(wanringTime, -1);
+                if (enabledAs == playerField.enableCount)
+                    playerField.DisableWithWarning(wanringTime, -1);
             }, lives - wanringTime, TimeType.GameTime);
         }
 

@@ -33,7 +33,7 @@ public class GetChallenge : BonusHandler
 
     public override bool CanBeSpawned()
     {
-        // Throws if no ChallengeManager instance exists, unlike action.
-        return !(ChallengeManager.instance.State == ChallengeManager.ChallengeState.HaveChallenge);
+        // Without a ChallengeManager instance action does nothing, so the pickup is not offered.
+        return ChallengeManager.instance != null && !(ChallengeManager.instance.State == ChallengeManager.ChallengeState.HaveChallenge);
     }
 }

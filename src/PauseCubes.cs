@@ -15,14 +15,18 @@ public class PauseCubes : BonusHandler
 
     public override void action(Bonus info, bool consume = true)
     {
-        // The value is read again on each use, so a second use during a pause stores zero and then
-        // restores zero.
-        originalTerrainTime = Singleton<TimeScaler, DestroyOnLoad>.Instance.terrainTimeScale;
-        ValueAnimator.ValAnimator.GetDefault().addAnimation(transform, (c) =>
+        // A second use while the terrain is held keeps the value from before the pause and only
+        // starts the hold again.
+        if (!IsInvoking("ResetTerrainSpeedBack"))
         {
-            Singleton<TimeScaler, DestroyOnLoad>.Instance.terrainTimeScale = Mathf.Lerp(originalTerrainTime, 0, c.progress);
-        }, smoothTimeStart);
+            originalTerrainTime = Singleton<TimeScaler, DestroyOnLoad>.Instance.terrainTimeScale;
+            ValueAnimator.ValAnimator.GetDefault().addAnimation(transform, (c) =>
+            {
+                Singleton<TimeScaler, DestroyOnLoad>.Instance.terrainTimeScale = Mathf.Lerp(originalTerrainTime, 0, c.progress);
+            }, smoothTimeStart);
+        }
         // Invoke runs on scaled time, and this bonus never uses up its product.
+        CancelInvoke("ResetTerrainSpeedBack");
         Invoke("ResetTerrainSpeedBack", time);
     }
 

@@ -23,6 +23,12 @@ public class ShieldField : MonoBehaviour {
     private int actualShieldStrength;
     private int code = 0;
 
+    /// <summary>
+    /// Counts the Enable calls, so a delayed disable can tell the shield was enabled again since.
+    /// </summary>
+    [NonSerialized]
+    public int enableCount;
+
     [SerializeField, HideInInspector]
     private Color color;
 
@@ -117,6 +123,9 @@ public class ShieldField : MonoBehaviour {
     public void Enable(bool visual, int strength) {
         this.actualShieldStrength = strength;
         this.isShieldActive = true;
+        this.enableCount++;
+        // A warning still blinking from before stops; its delayed disable sees the new count.
+        CancelInvoke("Blink");
         if (!visual)
             return;
         if(useHallo) {
@@ -144,8 +153,11 @@ public class ShieldField : MonoBehaviour {
             return;
         blinkState = false;
         InvokeRepeating("Blink", 0, 1 / frequency);
-        // The delayed disable runs even if the shield is re-enabled before it fires.
+        // The delayed disable does nothing if the shield is enabled again before it fires.
+        int enabledAs = enableCount;
         Invoker.InvokeDelayed(() => {
+            if (enabledAs != enableCount)
+                return;
             this.CancelInvoke("Blink");
             this.Disable();
         }, seconds, TimeType.GameTime);
@@ -163,8 +175,9 @@ public class ShieldField : MonoBehaviour {
         foreach (var item in halos) {
             item.enabled = false;
         }
-        // Stopped even when useParticles is false, so particles must always be assigned.
-        particles.Stop();
+        // Stopped only when used, as Enable plays them only then; they may be left unassigned.
+        if(useParticles)
+            particles.Stop();
         CancelInvoke("Blink");
         if (obj != null)
             obj.SetActive(false);

@@ -71,6 +71,8 @@ namespace Tests
 
             ChallengeManager.instance.RenewChallenge();
             for (int i = 0; i < 30; i++) Assert.IsNotType<GetChallenge>(spawner.PickRandomBonus().info.handler);
+            ChallengeManager.instance = null;
+            Assert.False(Engine.AllGameObjects().Single(g => g.name == "ChallengePoint(Clone)").GetComponent<AbstractBonusPoint>().CanBeSpawned());
         }
 
         [Fact]
@@ -89,6 +91,8 @@ namespace Tests
             PickUp(game, "PauseCubes");
             game.Run("frames 30");
             Assert.Equal(0f, TimeScaler.Instance.terrainTimeScale);
+            // A second use during the pause holds it again and restores the speed from before it.
+            PickUp(game, "PauseCubes");
             game.Run("frames 280");
             Assert.True(Level.terrain.generate);
             Assert.Equal(1f, TimeScaler.Instance.terrainTimeScale);
@@ -112,11 +116,26 @@ namespace Tests
 
             PickUp(game, "Shield");
             Assert.True(shield.isShieldActive);
+            // Hit in its warning, and a second one before its warning: neither delayed end reaches
+            // the shield picked up after it (pieces don't hit meanwhile).
+            life.enabled = false;
+            game.Run("frames 150");
+            shield.Hit();
+            PickUp(game, "Shield");
+            game.Run("frames 60");
+            shield.Hit();
+            PickUp(game, "Shield");
+            game.Run("frames 260");
+            life.enabled = true;
+            Assert.True(shield.isShieldActive);
             life.die();
             Assert.False(shield.isShieldActive);
             Assert.False(life.dead);
             life.die();
             Assert.True(life.dead);
+            // Without particles (useParticles is off) Disable still runs through.
+            shield.particles = null;
+            shield.Disable();
             Assert.False(game.Logged("Exception"));
         }
 
@@ -163,6 +182,12 @@ namespace Tests
             for (int i = 0; i < 5; i++) shield.Upgrade();
             Assert.False(shield.Increasable());
             Assert.Equal(15, shield.GetLimit());
+            // No product for the id: level zero; no upgrade levels (maxIterations 0): full.
+            var none = ScriptableObject.CreateInstance<BonusSetup>();
+            none.storeId = 999;
+            none.maxIterations = 4;
+            Assert.Equal(0f, none.GetProgress());
+            Assert.Equal(1f, Singleton<BonusManager, DestroyOnLoad>.Instance.getBonusById(106).bonus.GetProgress());
 
             LevelOperations.Instance.call(EndGame.Default);
             Assert.Empty(LevelLoader.Instance.messages);

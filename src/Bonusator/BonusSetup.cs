@@ -74,9 +74,13 @@ namespace Bonusator
         public float GetProgress()
         {
             Store.Product productNow = Product;
-            // Unlike the other getters this has no null check on the product; with maxIterations
-            // zero the division gives infinity or NaN.
-            return (float)productNow.storedCount / (float)maxIterations;
+            // Without a product the level is zero, as in the other getters.
+            if (productNow == null)
+            {
+                return 0;
+            }
+            // With maxIterations zero there is no upgrade left, so the progress is full.
+            return maxIterations > 0 ? (float)productNow.storedCount / (float)maxIterations : 1;
         }
 
         public int GetNextDeltaIncrement()
