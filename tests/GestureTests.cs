@@ -68,6 +68,8 @@ namespace Tests
             game.Run("frames 5");
             Assert.Equal(Animator.StringToHash("Stand"), gesturator.checkPositions[0].stateHash);
             Assert.False(Code(72).isAllowed);
+            // An empty rule slot is skipped.
+            Assert.True(new GestureCondition { rules = new Rule[] { null } }.conditionResult(gesturator, gesturator.checkPositions[0]));
         }
 
         [Fact]
@@ -99,7 +101,12 @@ namespace Tests
         public void SizeSettingAndEnabler()
         {
             using var game = Start();
+            int heard = 0;
+            System.Action count = () => heard++;
+            GesturatorScaler.OnGesturatorScaleChange += count;
             game.Run("call GesturatorControl.SetSize 1.5", "frames 2");
+            GesturatorScaler.OnGesturatorScaleChange -= count;
+            Assert.Equal(1, heard);
             Assert.Equal(1.5f, BelderaDataStore.DataStore.Instance.GetFloat(GesturatorScaler.GesutatorSizeKey));
             Assert.Equal(new Vector3(1.5f, 1.5f, 1f), Level.Instance.gesturator.root.localScale);
             game.Run("call GesturatorEnabler.disable");

@@ -92,8 +92,9 @@ namespace Gesturator {
                 size = 1f;
             }
 
-            this.size = size;
             scale = size;
+            // size is left to UpdateScale, which compares the stored value with it to tell
+            // listeners of a change.
             DataStore.Instance.SetFloat(GesutatorSizeKey, size);
             UpdateScale();
         }

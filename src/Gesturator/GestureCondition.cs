@@ -180,6 +180,11 @@ namespace Gesturator
             }
             for (int r = 0; r < rules.Length; r++)
             {
+                // An empty rule slot is skipped, as if it held.
+                if (rules[r] == null)
+                {
+                    continue;
+                }
                 // The parent link is set on every evaluation because it is not serialized.
                 rules[r].setParet(this);
                 bool rResult = rules[r].resolve(context, checkPosition);
@@ -187,7 +192,7 @@ namespace Gesturator
                 // The step offset is overwritten by each rule, so the value kept comes from the
                 // last rule evaluated.
                 stepAfterStateWithOffset = stepAfterState + rules[r].offsetToDestinationStep;
-                if (rules[r] != null && !rResult)
+                if (!rResult)
                 {
                     return false;
                 }
