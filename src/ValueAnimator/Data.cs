@@ -5,7 +5,7 @@ namespace ValueAnimator
 {
     public class Data
     {
-        public float time, startTime;
+        public float time, duration;
         public Action action;
         public float actionTimeNormalised;
         public bool actionInvoked;
@@ -22,11 +22,11 @@ namespace ValueAnimator
             // progress is 1 on the first process call and a zero duration never divides by zero.
             if (time < 0.001f)
             {
-                startTime = this.time = 1f;
+                duration = this.time = 1f;
             }
             else
             {
-                startTime = time;
+                duration = time;
             }
             this.tr = tr;
             this.data = data;
@@ -48,9 +48,9 @@ namespace ValueAnimator
         public bool process(float deltaTime)
         {
             time += deltaTime;
-            linearProgress = (time / startTime);
+            linearProgress = (time / duration);
             progress = curve.process(Mathf.Clamp01(linearProgress));
-            if (time > startTime)
+            if (time > duration)
             {
                 // Past the end the value is pushed above 1, so an action threshold of 1 still
                 // fires on the final frame.
@@ -66,7 +66,7 @@ namespace ValueAnimator
                 action();
             }
             // Returns true while the animation is still running.
-            return time < startTime;
+            return time < duration;
         }
 
         public void end()
