@@ -78,7 +78,7 @@ namespace Beldera.Gameserver
 				else if (Connection.Instance.status == Status.Connected && !PlayFabClientAPI.IsClientLoggedIn())
 				{
 					CLogger.LogFormat("#gameserver# Authentification required");
-					bool successfullShowing = false;
+					bool authorisedPlatformFound = false;
 					// The first platform whose user is already authorised wins, and the loop
 					// breaks. Only one sign-in is started, even if several platforms qualify.
 					foreach (var item in GameserverManager.platform)
@@ -92,7 +92,7 @@ namespace Beldera.Gameserver
 							{
 								CallApi(apiCall, reuqest, success, error, customData, extraHeaders, cacheResult);
 							});
-							successfullShowing = true;
+							authorisedPlatformFound = true;
 							break;
 						}
 						CLogger.LogFormat("#gameserver# Platform {0} not authorised.", item.Key);
@@ -101,7 +101,7 @@ namespace Beldera.Gameserver
 					// window instance exists, and the active scene is the configured login scene.
 					// In every other case the request is dropped with only a warning, and no
 					// callback runs.
-					if (!successfullShowing && LoginWindowManager.loginInstance != null)
+					if (!authorisedPlatformFound && LoginWindowManager.loginInstance != null)
 					{
 						if (SceneManager.GetActiveScene().name.Equals(GameserverManager.setup.allowedSceneToLogin))
 						{
@@ -127,7 +127,7 @@ namespace Beldera.Gameserver
 					}
 					else
 					{
-						if (successfullShowing)
+						if (authorisedPlatformFound)
 						{
 							CLogger.Log("#gameserver# No need of login window. There is authorised platform.");
 						}
@@ -301,11 +301,11 @@ namespace Beldera.Gameserver
 
 			// Scores are also sent to every platform right away. This does not wait for the
 			// PlayFab result and does not depend on it.
-			foreach (var items in GameserverManager.platform)
+			foreach (var platform in GameserverManager.platform)
 			{
 				foreach (var item in values)
 				{
-					items.Value.AddScore(item.Key, item.Value);
+					platform.Value.AddScore(item.Key, item.Value);
 				}
 			}
 		}
@@ -525,9 +525,9 @@ namespace Beldera.Gameserver
 			}, (result) =>
 			{
 				var payload = result.InfoResultPayload;
-				var u = User.FromPlayFab(payload.PlayerProfile, payload.UserData);
+				var user = User.FromPlayFab(payload.PlayerProfile, payload.UserData);
 				// success is called without a null check, so it must be supplied.
-				success(u);
+				success(user);
 			}, (message) =>
 			{
 				HandleError(message, error);
@@ -556,13 +556,13 @@ namespace Beldera.Gameserver
 			}, (result) =>
 			{
 				var payload = result.InfoResultPayload;
-				var u = User.FromPlayFab(payload.PlayerProfile, payload.UserData);
-				GameserverManager.LocalUser.MergeAchievements(u.achievements);
+				var user = User.FromPlayFab(payload.PlayerProfile, payload.UserData);
+				GameserverManager.LocalUser.MergeAchievements(user.achievements);
 				// Server statistics replace local ones when present. An empty server set instead
 				// uploads the local statistics, so offline progress is not lost.
-				if (u.statistic.Count != 0)
+				if (user.statistic.Count != 0)
 				{
-					GameserverManager.LocalUser.SetStatistic(u.statistic);
+					GameserverManager.LocalUser.SetStatistic(user.statistic);
 				}
 				else if (GameserverManager.LocalUser.statistic.Count != 0)
 				{
@@ -636,8 +636,8 @@ namespace Beldera.Gameserver
 				// SaveLocalCopy and PerformUserSynced. This way listeners see a complete user.
 				GameserverManager.LocalUser.id = result.PlayFabId;
 				BelderaDataStore.DataStore.Instance.SetString("GS_LU_id", result.PlayFabId);
-				GameserverManager.LocalUser.LoadUserDataFromDictionary(u.userData);
-				foreach (var item in u.platformData)
+				GameserverManager.LocalUser.LoadUserDataFromDictionary(user.userData);
+				foreach (var item in user.platformData)
 				{
 					GameserverManager.LocalUser.AddPlatformData(item.Value);
 				}
@@ -735,8 +735,8 @@ namespace Beldera.Gameserver
 					{
 						// The result is cast to NotifyResult, and its flag alone decides whether
 						// the stored marker is set.
-						var resultVariable = result.FunctionResult as NotifyResult;
-						if (resultVariable.friendNotificationEnd)
+						var notifyResult = result.FunctionResult as NotifyResult;
+						if (notifyResult.friendNotificationEnd)
 						{
 							PlayerPrefs.SetInt("friendsNotified", 2);
 						}
