@@ -262,7 +262,7 @@ namespace Beldera.Gameserver.Debugger {
 			int width = Screen.width;
 			int height = Screen.height;
 			Texture2D tex = new Texture2D(width, height, TextureFormat.RGB24, false);
-			tex.ReadPixels(new Rect(0f, 0f, (float)width, (float)height), 0, 0);
+			tex.ReadPixels(new Rect(0f, 0f, width, height), 0, 0);
 			tex.Apply();
 			byte[] bytes = tex.EncodeToPNG();
 			// The texture is only needed for encoding and is freed at once so repeated captures
@@ -273,16 +273,16 @@ namespace Beldera.Gameserver.Debugger {
 			form.AddField("frameCount", Time.frameCount.ToString());
 			form.AddBinaryData("screenshot", bytes, "screenShot.png", "image/png");
 			form.AddField("name", namePrefix);
-			WWW w = new WWW(url, form);
-			yield return w;
-			if (!string.IsNullOrEmpty(w.error)) {
-				MonoBehaviour.print(w.error);
+			WWW www = new WWW(url, form);
+			yield return www;
+			if (!string.IsNullOrEmpty(www.error)) {
+				MonoBehaviour.print(www.error);
 				// An empty string tells the caller the upload failed. ScreenhotManager ignores
 				// empty ids.
 				afterUpload("");
 			} else {
 				MonoBehaviour.print("Finished Uploading Screenshot");
-				afterUpload(w.text);
+				afterUpload(www.text);
 				Application.ExternalCall("debug", "Finished Uploading Screenshot");
 			}
 		}
