@@ -16,13 +16,13 @@ namespace Beldera.Gameserver.Debugger {
 					categoriesList.Empty();
 					foreach (var category in result.categories) {
 						// A per-iteration copy so each button's closure opens its own category.
-						var c = category;
+						var shownCategory = category;
 						categoriesList.Add(category.name,
 							() => {
-								PopupWindow.instance.ShowPopup(categoryDetail.gameObject, c.name, true,
-									obj => {
-										var detail = obj.GetComponent<UIReportCategory>();
-										detail.ShowReports(c.id);
+								PopupWindow.instance.ShowPopup(categoryDetail.gameObject, shownCategory.name, true,
+									popup => {
+										var detail = popup.GetComponent<UIReportCategory>();
+										detail.ShowReports(shownCategory.id);
 									});
 							}
 						);

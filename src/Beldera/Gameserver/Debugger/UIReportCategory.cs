@@ -23,22 +23,22 @@ namespace Beldera.Gameserver.Debugger {
 				(Reports result) => {
 					buglist.Empty();
 					foreach (var report in result.reports) {
-						var r = report;
+						var shownReport = report;
 						buglist.Add(report.name,
 							report.status,
 							report.votes.Length.ToString(),
 							report.GetStatusColor(),
 							()=>{
-								PopupWindow.instance.ShowPopup(reportDetail.gameObject, r.name, true,
-									obj => {
-										var detail = obj.GetComponent<UIReportDetail>();
-										detail.ShowReport(r);
+								PopupWindow.instance.ShowPopup(reportDetail.gameObject, shownReport.name, true,
+									popup => {
+										var detail = popup.GetComponent<UIReportDetail>();
+										detail.ShowReport(shownReport);
 									});
 							},
 							() => {
 								//vote
-								int status = r.votes.Contains(GameserverManager.LocalUser.name) ? 0 : 1;
-								Debugger.Instance.VoteForReport(r.id, GameserverManager.LocalUser.name, status);
+								int status = shownReport.votes.Contains(GameserverManager.LocalUser.name) ? 0 : 1;
+								Debugger.Instance.VoteForReport(shownReport.id, GameserverManager.LocalUser.name, status);
 								// Waits 1 s so the vote reaches the server before the list is
 								// fetched again.
 								Invoke("Reload", 1);
@@ -57,8 +57,8 @@ namespace Beldera.Gameserver.Debugger {
 		public void ShowAdd() {
 			// The header text is inserted in place of {0} in the title.
 			PopupWindow.instance.ShowPopup(addWindow.gameObject, "Add report to {0}|" + PopupWindow.instance.headerText.text, true,
-				obj => {
-					var add = obj.GetComponent<UIReportAdd>();
+				popup => {
+					var add = popup.GetComponent<UIReportAdd>();
 					// New reports from this popup go into the category currently shown.
 					add.category = actual;
 					// The form may have been used for a comment before: it files a new report again.

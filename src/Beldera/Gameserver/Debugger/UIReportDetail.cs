@@ -33,15 +33,15 @@ namespace Beldera.Gameserver.Debugger {
 			int id = 1;
 			// A report without screenshots may arrive with a null array.
 			if (report.screenshots != null) {
-				foreach (var s in report.screenshots) {
+				foreach (var screenshot in report.screenshots) {
 					// A per-iteration copy so each button opens its own screenshot.
-					string scr = s;
+					string screenshotUrl = screenshot;
 					screenshots.Add("img" + id++,
 						() => {
 							PopupWindow.instance.ShowPopup(screenshotViewer.gameObject, "Screenshot", true,
-								obj => {
-									var viewer = obj.GetComponent<ScreenshotViewer>();
-									viewer.ShowScreenshot(scr);
+								popup => {
+									var viewer = popup.GetComponent<ScreenshotViewer>();
+									viewer.ShowScreenshot(screenshotUrl);
 								}
 							);
 						}
@@ -54,14 +54,13 @@ namespace Beldera.Gameserver.Debugger {
 				(Reports result) => {
 					comments.Empty();
 					foreach (var comment in result.reports) {
-						var r = report;
-						var c = comment;
-						comments.Add("<b>" + c.author + ": </b>" + c.text,
-							c.votes.Length.ToString(),
+						var shownComment = comment;
+						comments.Add("<b>" + shownComment.author + ": </b>" + shownComment.text,
+							shownComment.votes.Length.ToString(),
 							()=>{
 								//vote
-								int status = c.votes.Contains(GameserverManager.LocalUser.name) ? 0 : 1;
-								Debugger.Instance.VoteForReport(c.id, GameserverManager.LocalUser.name, status);
+								int status = shownComment.votes.Contains(GameserverManager.LocalUser.name) ? 0 : 1;
+								Debugger.Instance.VoteForReport(shownComment.id, GameserverManager.LocalUser.name, status);
 								// Reloads after 1 s so the vote has time to be recorded.
 								Invoke("Reload", 1);
 							}
@@ -78,8 +77,8 @@ namespace Beldera.Gameserver.Debugger {
 
 		public void ShowAdd() {
 			PopupWindow.instance.ShowPopup(addWindow.gameObject, "Add comment", true,
-				obj => {
-					var add = obj.GetComponent<UIReportAdd>();
+				popup => {
+					var add = popup.GetComponent<UIReportAdd>();
 					// Marks the new entry as a comment under this report. The locked name field
 					// makes it pass the name check.
 					add.subreport = actual.id;
