@@ -301,12 +301,12 @@ namespace Beldera.Gameserver
         {
             try
             {
-                foreach (var man in setup.platforms)
+                foreach (var manager in setup.platforms)
                 {
-                    if (man.Platform == platform)
+                    if (manager.Platform == platform)
                     {
                         BelderaLogger.CLogger.LogFormat("#gameserver# Start sign in by platform {0}", platform.ToString());
-                        man.SignIn(successCallBack, failCallBack);
+                        manager.SignIn(successCallBack, failCallBack);
                         break;
                     }
                 }
@@ -323,11 +323,11 @@ namespace Beldera.Gameserver
         {
             try
             {
-                foreach (var man in setup.platforms)
+                foreach (var manager in setup.platforms)
                 {
-                    if (man.Platform == platform)
+                    if (manager.Platform == platform)
                     {
-                        man.SignOut(successCallBack, failCallBack);
+                        manager.SignOut(successCallBack, failCallBack);
                         break;
                     }
                 }

@@ -65,13 +65,13 @@ namespace Beldera.Gameserver
 
 					++returnCount;
 					authorised = true;
-					GameserverManager.SignIn(currentPlatform.Key, (a) =>
+					GameserverManager.SignIn(currentPlatform.Key, (result) =>
 					{
 						BelderaLogger.CLogger.LogFormat<GameserverConnector>("#login window# signed on platform {0}", currentPlatform.Key);
 						if (spinner != null) spinner.SetActive(false);
 						hideConfirm();
 						afterSignIn();
-					}, (b) =>
+					}, (error) =>
 					{
 						BelderaLogger.CLogger.LogFormat<GameserverConnector>("#login window# sign failed on platform {0}", currentPlatform.Key);
 						ShowContentLogin(afterSignIn, onCancelOrError);
@@ -113,13 +113,13 @@ namespace Beldera.Gameserver
 
 			cancelAction = onCancelOrError;
 
-			GameserverConnector setup = GetComponent<GameserverConnector>();
-			setup.afterSignIn = () =>
+			GameserverConnector connector = GetComponent<GameserverConnector>();
+			connector.afterSignIn = () =>
 			{
 				HideLogin();
 				if (afterSignIn != null) afterSignIn();
 			};
-			setup.afterSignFailed = () =>
+			connector.afterSignFailed = () =>
 			{
 				HideLogin();
 				if (onCancelOrError != null) onCancelOrError();

@@ -69,9 +69,9 @@ namespace Beldera.Gameserver
 								// login rather than a link.
 								PlayFabHttp.SetAuthKey(null);
 								GameserverManager.SignIn (platform, result => {
-									foreach (var x in GameserverManager.platform) {
-										if (x.Value.Platform != platform) {
-											x.Value.ForceLinkAcount ();
+									foreach (var pair in GameserverManager.platform) {
+										if (pair.Value.Platform != platform) {
+											pair.Value.ForceLinkAcount ();
 										}
 									}
 								});

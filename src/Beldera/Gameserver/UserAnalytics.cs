@@ -22,7 +22,7 @@ namespace Beldera.Gameserver
             GameserverManager.OnSignedIn -= SendStats;
         }
 
-        public void SendStats(Platform pl)
+        public void SendStats(Platform platform)
         {
             if (onceDataSent == false)
             {
