@@ -273,7 +273,7 @@ namespace Beldera.Gameserver
 		private CrossPlatformNotification CreateNotification(long _fireAfterSec, eNotificationRepeatInterval _repeatInterval)
 		{
 			// Initialising notification content
-			IDictionary _userInfo = (IDictionary)new Dictionary<string,string>();
+			IDictionary _userInfo = new Dictionary<string,string>();
 
 			CrossPlatformNotification.iOSSpecificProperties _iosSettings 	= new CrossPlatformNotification.iOSSpecificProperties();
 			_iosSettings.HasAction											= true;
