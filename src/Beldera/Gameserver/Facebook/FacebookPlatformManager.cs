@@ -75,7 +75,7 @@ namespace Beldera.Gameserver.Facebook
 
                 // Runs on every platform's sign-in, not only Facebook's; the two session flags
                 // keep the friend notice and the friend reward check to once per session.
-                GameserverManager.OnSignedIn += (GameserverManager.SignInAction)((pl) =>
+                GameserverManager.OnSignedIn += ((platform) =>
                 {
                     if (notifcationSentInThisSession == false && GameserverManager.LocalUser.platformData.ContainsKey(Platform.Facebook))
                     {
@@ -479,8 +479,7 @@ namespace Beldera.Gameserver.Facebook
 
         public override bool CanBeAuthorised()
         {
-            bool platformDataExists = GameserverManager.LocalUser.platformData.ContainsKey(Platform.Facebook);
-            return platformDataExists;
+            return GameserverManager.LocalUser.platformData.ContainsKey(Platform.Facebook);
         }
 
         public override bool IsUserAuthorised()
@@ -517,12 +516,12 @@ namespace Beldera.Gameserver.Facebook
             FB.API("/" + fbId + "?fields=permissions&access_token=" + FB.ClientToken, HttpMethod.GET,
                 result =>
                 {
-                    HandleResult(result, (a) =>
+                    HandleResult(result, (rawResult) =>
                     {
                         isUserAuthorised = true;
                         if (ifAuthorised != null) ifAuthorised();
                     }
-                    , (a) =>
+                    , (error) =>
                     {
                         isUserAuthorised = false;
                         if (ifUnathorised != null) ifUnathorised();
