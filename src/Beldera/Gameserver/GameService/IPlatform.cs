@@ -144,10 +144,10 @@ namespace Beldera.Gameserver.GameService
 
 		private void InternalAutoSign()
 		{
-			SignIn((string a) =>
+			SignIn((string result) =>
 			{
 				UnityEngine.PlayerPrefs.SetInt("autologinfailed", 0);
-			}, (string a) =>
+			}, (string error) =>
 			{
 				UnityEngine.PlayerPrefs.SetInt("autologinfailed", 1);
 			});
@@ -372,9 +372,9 @@ namespace Beldera.Gameserver.GameService
 
 		public override void UpdateAchievements(Dictionary<string, float> achievements)
 		{
-			foreach (var a in achievements)
+			foreach (var achievement in achievements)
 			{
-				UpdateAchievement(a.Key, a.Value);
+				UpdateAchievement(achievement.Key, achievement.Value);
 			}
 		}
 
@@ -383,7 +383,7 @@ namespace Beldera.Gameserver.GameService
 		public void MergeAchievements()
 		{
 			BelderaLogger.CLogger.LogFormat("#Gameserver# MergeAchievemnts called.");
-			NPBinding.GameServices.LoadAchievements((complete, error) =>
+			NPBinding.GameServices.LoadAchievements((loadedAchievements, error) =>
 				{
 					if (!string.IsNullOrEmpty(error))
 					{
@@ -394,9 +394,9 @@ namespace Beldera.Gameserver.GameService
 
 					var localUser = GameserverManager.LocalUser;
 
-					for (int i = 0; i < complete.Length; ++i)
+					for (int i = 0; i < loadedAchievements.Length; ++i)
 					{
-						currentAchievements.Add(complete[i].GlobalIdentifier, (float)(complete[i].PercentageCompleted / 100.0));
+						currentAchievements.Add(loadedAchievements[i].GlobalIdentifier, (float)(loadedAchievements[i].PercentageCompleted / 100.0));
 					}
 
 					localUser.MergeAchievements(currentAchievements);
