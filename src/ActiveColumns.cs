@@ -5,14 +5,14 @@ using System.Collections.Generic;
 /// empty.
 /// </summary>
 public class ColumnStack : Stack<PartHandler> {
-    int c = 0;
+    int count = 0;
     PartHandler peekCache = null;
 
     /// <summary>
     /// Hides the base Push; calls through a Stack reference bypass the count and cache.
     /// </summary>
     public void Push(PartHandler handler) {
-        c++;
+        count++;
         peekCache = handler;
         base.Push(handler);
     }
@@ -20,22 +20,22 @@ public class ColumnStack : Stack<PartHandler> {
     public new PartHandler Pop() {
         while (true){
             PartHandler result = base.Pop();
-            c--;
-            if (c < 0)
-                c = 0;
+            count--;
+            if (count < 0)
+                count = 0;
             // Reads the next live top after the removal so Peek stays current.
-            peekCache = (c == 0) ? null : base.Peek();
+            peekCache = (count == 0) ? null : base.Peek();
 
             while (peekCache != null && peekCache.part == null) {
                 base.Pop();
-                peekCache = (--c == 0) ? null : base.Peek();
+                peekCache = (--count == 0) ? null : base.Peek();
             }
 
             // Destroyed parts are discarded and the loop continues; null once the stack empties.
             if (result.part != null)
                 return result;
 
-            if (c == 0)
+            if (count == 0)
                 return null;
         }
     }
@@ -49,31 +49,31 @@ public class ColumnStack : Stack<PartHandler> {
 /// Queue with the same behaviour: destroyed parts are skipped and Peek returns null when empty.
 /// </summary>
 public class ColumnQueue : Queue<PartHandler> {
-    int c = 0;
+    int count = 0;
     PartHandler peekCache = null;
 
     public void Enqueue(PartHandler handler) {
         // Only the first item becomes the cached head; later ones queue behind it.
-        if (c == 0)
+        if (count == 0)
             peekCache = handler;
-        c++;
+        count++;
         base.Enqueue(handler);
     }
 
     public new PartHandler Dequeue() {
         while (true) {
-            c--;
-            if (c < 0)
-                c = 0;
+            count--;
+            if (count < 0)
+                count = 0;
             PartHandler result = base.Dequeue();
-            peekCache = (c == 0) ? null : base.Peek();
+            peekCache = (count == 0) ? null : base.Peek();
             while (peekCache != null && peekCache.part == null) {
                 base.Dequeue();
-                peekCache = (--c == 0) ? null : base.Peek();
+                peekCache = (--count == 0) ? null : base.Peek();
             }
             if (result.part != null)
                 return result;
-            if (c == 0)
+            if (count == 0)
                 return null;
         }
     }
@@ -153,18 +153,18 @@ public class ActiveColumns {
         for (int i = 0; i < length; i++) {
             // Wraps the span around the ring, e.g. position 10, length 3, 12 steps covers 10, 11,
             // 0.
-            int deme = Beldera.CaMath.mod(position + i, Level.Instance.circleSteps);
-            activeFallings[deme].Enqueue(handler);
-            strictActiveFallings[deme].Enqueue(handler);
-            lastActiveHandlers[deme].Push(handler);
+            int column = Beldera.CaMath.mod(position + i, Level.Instance.circleSteps);
+            activeFallings[column].Enqueue(handler);
+            strictActiveFallings[column].Enqueue(handler);
+            lastActiveHandlers[column].Push(handler);
         }
     }
 
     public bool canPlace(int position, int length) {
         init();
         for (int i = 0; i < length; i++) {
-            int deme = Beldera.CaMath.mod(position + i, Level.Instance.circleSteps);
-            if (activeFallings[deme].Peek() != null)
+            int column = Beldera.CaMath.mod(position + i, Level.Instance.circleSteps);
+            if (activeFallings[column].Peek() != null)
                 return false;
         }
         return true;
@@ -189,9 +189,9 @@ public class ActiveColumns {
             // Dequeues everything up to and including the handler, so parts that arrived before it
             // in that column are dropped too.
             if (activeFallings[i] != null && (activeFallings[i].Peek() == handler || activeFallings[i].Contains(handler))) {
-                PartHandler h = null;
-                while (h != handler && activeFallings[i].Contains(handler)) {
-                    h = activeFallings[i].Dequeue();
+                PartHandler removed = null;
+                while (removed != handler && activeFallings[i].Contains(handler)) {
+                    removed = activeFallings[i].Dequeue();
                 }
                 // Standing height only grows: the higher of the current height and the part's
                 // resulting height is kept.
@@ -211,16 +211,16 @@ public class ActiveColumns {
         LevelOperations.Instance.call<PartFalled>(PartFalled.Default);
         for (int i = 0; i < activeFallings.Length; i++) {
             if (strictActiveFallings[i] != null && (strictActiveFallings[i].Peek() == handler || strictActiveFallings[i].Contains(handler))) {
-                PartHandler h = null;
-                while (h != handler && strictActiveFallings[i].Contains(handler)) {
-                    h = strictActiveFallings[i].Dequeue();
+                PartHandler removed = null;
+                while (removed != handler && strictActiveFallings[i].Contains(handler)) {
+                    removed = strictActiveFallings[i].Dequeue();
                 }
                 handler.terrainGenerator.stayTerrain[i] = UnityEngine.Mathf.Max(handler.terrainAfter[i], handler.terrainGenerator.stayTerrain[i]);
             }
             if (activeFallings[i] != null && (activeFallings[i].Peek() == handler || activeFallings[i].Contains(handler))) {
-                PartHandler h = null;
-                while (h != handler && activeFallings[i].Contains(handler)) {
-                    h = activeFallings[i].Dequeue();
+                PartHandler removed = null;
+                while (removed != handler && activeFallings[i].Contains(handler)) {
+                    removed = activeFallings[i].Dequeue();
                 }
             }
         }
