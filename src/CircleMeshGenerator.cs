@@ -274,11 +274,10 @@ public class CircleMeshGenerator : MonoBehaviour {
                 List<CombineInstance> combine = new List<CombineInstance>();
                 mesh.name = "shape_"+id + namePostfix;
 
-                // j and k are the last row and column indices and guard every neighbour lookup
-                // below; the map must be rectangular, because every row is bounded by the width of
-                // row 0.
-                int j = shape.Length-1;
-                int k = shape[0].Length - 1;
+                // lastRow and lastColumn guard every neighbour lookup below; the map must be
+                // rectangular, because every row is bounded by the width of row 0.
+                int lastRow = shape.Length-1;
+                int lastColumn = shape[0].Length - 1;
 
                 CircleMesh circleMesh = new CircleMesh();
                 circleMesh.frontParts = new Mesh[4,4];
@@ -346,14 +345,14 @@ public class CircleMeshGenerator : MonoBehaviour {
                             
                             // A top face is emitted only where the cell above in this piece is
                             // empty or the map ends.
-                            if (i == j || shape[i+1][l] != id) {
+                            if (i == lastRow || shape[i+1][l] != id) {
 
 
                                 // Each corner value is -1 when the side neighbour is missing, 1
                                 // when the diagonal neighbour is also present, and 0 otherwise;
                                 // edgeToTextureOffset turns the pair into an atlas tile.
-                                int topR = (l == k || shape[i][l+1] != id ? -1 :(i < j && shape[i+1][l+1] == id? 1 : 0));
-                                int topL = (l == 0 || shape[i][l-1] != id ? -1 :(i < j && shape[i+1][l-1] == id? 1 : 0));
+                                int topR = (l == lastColumn || shape[i][l+1] != id ? -1 :(i < lastRow && shape[i+1][l+1] == id? 1 : 0));
+                                int topL = (l == 0 || shape[i][l-1] != id ? -1 :(i < lastRow && shape[i+1][l-1] == id? 1 : 0));
 
                                 Vector4 offset4 = edgeToTextureOffset(topR, topL);
                                 combin.mesh = ManipulateUVEdge(top, UVscale, offset4, copy:true);
@@ -376,7 +375,7 @@ public class CircleMeshGenerator : MonoBehaviour {
                             if (l == 0 || shape[i][l-1] != id) {
 
                                 int botL = (i == 0 || shape[i-1][l] != id ? -1 :(l > 0 && shape[i-1][l-1] == id? 1 : 0));
-                                int topL = (i == j || shape[i+1][l] != id ? -1 :(l > 0 && shape[i+1][l-1] == id? 1 : 0));
+                                int topL = (i == lastRow || shape[i+1][l] != id ? -1 :(l > 0 && shape[i+1][l-1] == id? 1 : 0));
 
                                 Vector4 offset4 = edgeToTextureOffset(botL, topL);
                                 combin.mesh = ManipulateUVEdge(right, UVscale, offset4, copy : true);
@@ -386,10 +385,10 @@ public class CircleMeshGenerator : MonoBehaviour {
                                 
                             }
 
-                            if (l == k || shape[i][l+1] != id) {
+                            if (l == lastColumn || shape[i][l+1] != id) {
                                 
-                                int botR = (i == 0 || shape[i-1][l] != id ? -1 : (l < k && shape[i-1][l+1] == id ? 1 : 0));
-                                int topR = (i == j || shape[i+1][l] != id ? -1 : (l < k && shape[i+1][l+1] == id ? 1 : 0));
+                                int botR = (i == 0 || shape[i-1][l] != id ? -1 : (l < lastColumn && shape[i-1][l+1] == id ? 1 : 0));
+                                int topR = (i == lastRow || shape[i+1][l] != id ? -1 : (l < lastColumn && shape[i+1][l+1] == id ? 1 : 0));
 
                                 Vector4 offset4 = edgeToTextureOffset(botR, topR);
                                 // A w of -1 mirrors the tile's V coordinate in ManipulateUVEdge,
@@ -405,7 +404,7 @@ public class CircleMeshGenerator : MonoBehaviour {
                             // empty or the map starts.
                             if (i == 0 || shape[i-1][l] != id) {
                                 
-                                int botR = (l == k || shape[i][l+1] != id ? -1 : (i > 0 && shape[i-1][l+1] == id ? 1 : 0));
+                                int botR = (l == lastColumn || shape[i][l+1] != id ? -1 : (i > 0 && shape[i-1][l+1] == id ? 1 : 0));
                                 int botL = (l == 0 || shape[i][l-1] != id ? -1 : (i > 0 && shape[i-1][l-1] == id ? 1 : 0));
                                 
                                 Vector4 offset4 = edgeToTextureOffset(botR, botL);
@@ -486,7 +485,7 @@ public class CircleMeshGenerator : MonoBehaviour {
 
         // Half the interior angle of a regular polygon with stepCount sides, e.g. stepCount 30
         // gives (180-12)/2 = 84 degrees.
-        double angle = (180-360d/(double)stepCount)/2;
+        double angle = (180-360d/stepCount)/2;
         // m is the apothem, the distance from the ring centre to the middle of a segment of chord
         // length width; with width 1 and 84 degrees it is about 4.76.
         double m = System.Math.Tan(angle*Mathf.Deg2Rad) * width / 2;
