@@ -57,15 +57,15 @@ public class CompleteFloorFollower : ScenePart
         {
             // Target height is the highest physical floor plus offset. For example, a floor of 7
             // with an offset of 0.5 gives 7.5.
-            float modifier = Singleton<Level>.Instance.terrain.maxFloorPhysic + offset;
+            float targetHeight = Singleton<Level>.Instance.terrain.maxFloorPhysic + offset;
             // Skips the move when the target height has not changed, so a repeat event does not
             // restart the animation or fire onMove again.
-            if (Mathf.Approximately(lastPos, modifier))
+            if (Mathf.Approximately(lastPos, targetHeight))
                 return;
                 
-            valAnimator.addAnimation(transform, new ValueAnimator.LocalPostion(new Vector3(transform.localPosition.x, modifier, transform.localPosition.z), true), speed* Singleton<TimeScaler>.Instance.enviromentTimeScale, null, 0, new ValueAnimator.CustomAnimationCurve(curve));
+            valAnimator.addAnimation(transform, new ValueAnimator.LocalPostion(new Vector3(transform.localPosition.x, targetHeight, transform.localPosition.z), true), speed* Singleton<TimeScaler>.Instance.enviromentTimeScale, null, 0, new ValueAnimator.CustomAnimationCurve(curve));
             onMove.Invoke();
-            lastPos = modifier;
+            lastPos = targetHeight;
             CLogger.LogFormat("#enviroment# move {0} to floor {1}", name, data.physicFloor);
         }
 
