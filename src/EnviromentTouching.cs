@@ -58,7 +58,7 @@ public class EnviromentTouching : MonoBehaviour {
 					part = hit.transform.parent.GetComponent<ITouchable>();}
 
 				if (part != null) {
-                    this.touched = true;
+                    touched = true;
                     Singleton<SoundEffectPlayer>.Instance.play(touchSound);
 					part.touch();
 				}
