@@ -199,13 +199,13 @@ public class LineAdder : Singleton<LineAdder> {
             MeshUtils.SetVertexColor(preloadObjects[counter].rear.sharedMesh, c);
             
             if (counter > 0) {
-                var size = preload.Length - counter;
-                preloadObjects[size].SetActive(true);
+                var opposite = preload.Length - counter;
+                preloadObjects[opposite].SetActive(true);
 
                 c = MeshUtils.GetRandomZeroOneColor();
-                MeshUtils.SetVertexColor(preloadObjects[size].front.sharedMesh, c);
-                MeshUtils.SetVertexColor(preloadObjects[size].top.sharedMesh, c);
-                MeshUtils.SetVertexColor(preloadObjects[size].rear.sharedMesh, c);
+                MeshUtils.SetVertexColor(preloadObjects[opposite].front.sharedMesh, c);
+                MeshUtils.SetVertexColor(preloadObjects[opposite].top.sharedMesh, c);
+                MeshUtils.SetVertexColor(preloadObjects[opposite].rear.sharedMesh, c);
             }
             counter++;
         }
@@ -216,12 +216,12 @@ public class LineAdder : Singleton<LineAdder> {
         var merged = TripleSideObject.CombineMesh(preloadObjects);
         
         var line = Instantiate(completeLinePrefab).transform;
-        var component = line.GetComponent<TripleSideComponent>().references;
-        if (component == null) {
+        var lineObject = line.GetComponent<TripleSideComponent>().references;
+        if (lineObject == null) {
             Debug.LogError("Prefab of line requires TripleSideComponent attached. Update prefab to fix LineAdder.");
             return;
         }
-        component.updateMesh(merged);
+        lineObject.updateMesh(merged);
         
         line.position = root.position;
         line.SetParent(root.parent);
@@ -237,8 +237,8 @@ public class LineAdder : Singleton<LineAdder> {
             lastLine.setVisibility(true, false, false);
         }
 
-        component.setVisibility(true, true, true);
+        lineObject.setVisibility(true, true, true);
 
-        lastLine = component;
+        lastLine = lineObject;
 	}   
 }
