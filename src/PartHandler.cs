@@ -211,8 +211,8 @@ public class PartHandler : MonoBehaviour, ITouchable {
         adaptSpeed();
     }
 
-    public void updateDestinationY(int i) {
-        destinationY = i;
+    public void updateDestinationY(int destination) {
+        destinationY = destination;
     }
 
     public Vector2 getStartEnd(int pos) {
@@ -322,14 +322,14 @@ public class PartHandler : MonoBehaviour, ITouchable {
         }
     }
 
-    public bool stayAfter(float time, int payerPos) {
+    public bool stayAfter(float time, int playerPos) {
         if (resolvedInThisFrame) {
             return stayResult;
         }
         resolvedInThisFrame = true;
         // The result is memoised for the current frame, so a second call with a different time or
         // position gets the first answer.
-        stayResult = Mathf.Abs(resolveHeightAfter(time) - destinationY) < 0.05f && (terrainGenerator.activeColumns.@get(payerPos) != this || upside);
+        stayResult = Mathf.Abs(resolveHeightAfter(time) - destinationY) < 0.05f && (terrainGenerator.activeColumns.get(playerPos) != this || upside);
         return stayResult;
     }
 
@@ -452,9 +452,9 @@ public class PartHandler : MonoBehaviour, ITouchable {
                 Singleton<LevelOperations, DestroyOnLoad>.Instance.call(new PartTouched(this));
                 var columns = terrainGenerator.activeColumns.activeFallings;
                 for(int i = 0; i < columns.Length; i++) {
-                    PartHandler what = columns[i].Peek();
-                    if (columns[i].Contains(this) && what != this && what != null) {
-                        what.touch(false);
+                    PartHandler head = columns[i].Peek();
+                    if (columns[i].Contains(this) && head != this && head != null) {
+                        head.touch(false);
                     }
                 }
             }      
