@@ -33,9 +33,9 @@ public class StayParametersProvider : MonoBehaviour {
     [AdvancedInspector.Inspect]
     void testReferencing() {
         foreach (var item in footPoints) {
-            foreach (var item2 in controller.parts) {
-                if(item.point.point == item2.point) {
-                    Debug.Log(item.point.ToString() + "test: " + (item.point == item2));
+            foreach (var part in controller.parts) {
+                if(item.point.point == part.point) {
+                    Debug.Log(item.point.ToString() + "test: " + (item.point == part));
                 }
             }
         }
