@@ -55,10 +55,10 @@ public class TerrainGenerator : MonoBehaviour
     [Inspect, Group("Debug generate")]
     public void placeDebug()
     {
-        this.generate = false;
-        this.resetTerrain();
-        this.generateFromString();
-        this.debugGenerate();
+        generate = false;
+        resetTerrain();
+        generateFromString();
+        debugGenerate();
     }
     /// <summary>
     /// Reported floor includes fakeFloorCount, so moveTerrainUp raises it without any part landing;
@@ -144,17 +144,16 @@ public class TerrainGenerator : MonoBehaviour
         {
             Part part = Parts.Instance.getPart(record.partId);
             PartHandler handler = handlers.get();
-            Material material = SceneSet.Instance.defMaterial;
-            handler.renderer.sharedMaterial = material;
+            handler.renderer.sharedMaterial = SceneSet.Instance.defMaterial;
             handler.filter.sharedMesh = part.meshes[record.rotation];
-            this.SetColliderToPart(handler, part, record.rotation);
+            SetColliderToPart(handler, part, record.rotation);
             handler.transform.position = new Vector3(0, record.initHeight, 0);
             handler.transform.eulerAngles = new Vector3(0, (float)record.position * 360 / Level.Instance.circleSteps, 0);
             if (!record.stay)
             {
                 // Only parts still falling change predicted terrain; landed parts are already in
                 // stayTerrain.
-                this.AddTerrain(part, record.rotation, record.position, ref terrain);
+                AddTerrain(part, record.rotation, record.position, ref terrain);
                 activeColumns.add(handler, record.position, part.shapes[record.rotation].Length);
             }
             // Each handler gets its own clone, taken after its own addition, so later records do
@@ -193,14 +192,14 @@ public class TerrainGenerator : MonoBehaviour
     public void forceAdd()
     {
         Part part = Parts.Instance.getPart(forcePart);
-        this.generatePart(part, forceRotation, forcePos, getOffset());
+        generatePart(part, forceRotation, forcePos, getOffset());
     }
     private void OnEnable()
     {
         // Arrays are sized here because Level.Instance.circleSteps is not known at field
         // initialisation.
-        this.terrain = new int[Level.Instance.circleSteps];
-        this.stayTerrain = new int[Level.Instance.circleSteps];
+        terrain = new int[Level.Instance.circleSteps];
+        stayTerrain = new int[Level.Instance.circleSteps];
         player = Level.Instance.player.GetComponent<MotionControl>();
         playerTr = Level.Instance.playerTr;
         LevelOperations.Instance.subscribe<EndGame>(fadeOut);
@@ -208,21 +207,21 @@ public class TerrainGenerator : MonoBehaviour
     }
     private void Start()
     {
-        this.resetTerrain();
+        resetTerrain();
         // Handlers built in the editor are re-attached instead of created again.
-        if (!preloaded) this.preload(); else this.reconnectPreloaded();
+        if (!preloaded) preload(); else reconnectPreloaded();
         TerrainRecorder.startRecord();
         if (!generate)
         {
-            this.generateFromString();
+            generateFromString();
             debugGenerate();
         }
     }
     [Inspect]
     public void resetTerrain()
     {
-        this.terrain = new int[Level.Instance.circleSteps];
-        this.stayTerrain = new int[Level.Instance.circleSteps];
+        terrain = new int[Level.Instance.circleSteps];
+        stayTerrain = new int[Level.Instance.circleSteps];
         // The player is dropped to height 0 to match the emptied terrain.
         playerTr.position = new Vector3(playerTr.position.x, 0f, playerTr.position.z);
         activeColumns.reset();
@@ -254,13 +253,13 @@ public class TerrainGenerator : MonoBehaviour
             {
                 FlatPart part = Parts.Instance.getFlatPart(1);
                 Part p = Parts.Instance.getPart(part.id);
-                PartHandler handler = this.generatePart(p, 0, i);
+                PartHandler handler = generatePart(p, 0, i);
                 handler.restore(this, handler.destinationY, p, 0, i, handler.terrainAfter, handler.getRecord().initHeight, 100f, false);
             }
         }
         Level.Instance.playerTr.position = new Vector3(
             Level.Instance.playerTr.position.x,
-            1 + this.terrain[Level.Instance.Mc.stepCorrected],
+            1 + terrain[Level.Instance.Mc.stepCorrected],
             Level.Instance.playerTr.position.z
         );
     }
@@ -286,7 +285,7 @@ public class TerrainGenerator : MonoBehaviour
             {
                 string[] fields = command.Split('-');
                 Part part = Parts.Instance.getPart(int.Parse(fields[0]));
-                this.generatePart(part, int.Parse(fields[1]), int.Parse(fields[2]), getOffset());
+                generatePart(part, int.Parse(fields[1]), int.Parse(fields[2]), getOffset());
             }
         }
     }
@@ -323,8 +322,7 @@ public class TerrainGenerator : MonoBehaviour
     {
         // Spawn height is the tallest predicted column plus generalOffset, so new parts always
         // start above the stack.
-        int offset = Mathf.Max(terrain) + generalOffset;
-        return offset;
+        return Mathf.Max(terrain) + generalOffset;
     }
     /// <summary>
     /// Rebuilds the pools from child objects; box colliders are matched by the name "part
@@ -332,13 +330,13 @@ public class TerrainGenerator : MonoBehaviour
     /// </summary>
     public void reconnectPreloaded()
     {
-        PartHandler[] existingHandlers = this.GetComponentsInChildren<PartHandler>(true);
+        PartHandler[] existingHandlers = GetComponentsInChildren<PartHandler>(true);
         handlers = new Preload<PartHandler>();
         handlers.AddRange(existingHandlers);
         if (!meshCollider)
         {
             colliders = new Preload<BoxCollider>();
-            BoxCollider[] existingColliders = this.GetComponentsInChildren<BoxCollider>(true);
+            BoxCollider[] existingColliders = GetComponentsInChildren<BoxCollider>(true);
             foreach (BoxCollider collider in existingColliders)
             {
                 if (collider.gameObject.name.Contains("part collider"))
@@ -387,23 +385,16 @@ public class TerrainGenerator : MonoBehaviour
         // handlers.get hands them out.
         for (int i = 0; i < preloadLineCount * Level.Instance.circleSteps; i++)
         {
-            if (Debug.isDebugBuild)
-            {
-            }
             GameObject go = new GameObject("part" + i);
-            go.transform.parent = this.transform;
+            go.transform.parent = transform;
             MeshRenderer rend = go.AddComponent<MeshRenderer>();
-            Material material = SceneSet.Instance.defMaterial;
-            rend.sharedMaterial = material;
-            MeshFilter filter = go.AddComponent<MeshFilter>();
+            rend.sharedMaterial = SceneSet.Instance.defMaterial;
+            go.AddComponent<MeshFilter>();
             MeshCollider collider = go.AddComponent<MeshCollider>();
             collider.enabled = meshCollider;
             PartHandler handler = go.AddComponent<PartHandler>();
             go.SetActive(false);
             handlers.Add(handler);
-            if (Debug.isDebugBuild)
-            {
-            }
         }
         if (!meshCollider)
         {
@@ -442,7 +433,7 @@ public class TerrainGenerator : MonoBehaviour
 
     public PartHandler generatePart(Part part, int rotation, int position)
     {
-        return this.generatePart(part, rotation, position, this.getOffset());
+        return generatePart(part, rotation, position, getOffset());
     }
     /// <summary>
     /// With mesh colliders the part's own mesh is used; otherwise pooled boxes are placed one per
@@ -450,7 +441,7 @@ public class TerrainGenerator : MonoBehaviour
     /// </summary>
     void SetColliderToPart(PartHandler handler, Part part, int rotation)
     {
-        if (this.meshCollider)
+        if (meshCollider)
         {
             handler.collider.sharedMesh = part.meshes[rotation];
             //the part can fall in wierd situations that would make the convex collider non exiting
@@ -462,7 +453,7 @@ public class TerrainGenerator : MonoBehaviour
         {
             PartCollider.Rotation partCollider = Parts.Instance.partColliders[part.id].rotations[rotation];
             BoxCollider[] boxColliders = new BoxCollider[partCollider.blocks.Length];
-            for (int i = 0; (i < partCollider.blocks.Length) && !this.meshCollider; i++)
+            for (int i = 0; (i < partCollider.blocks.Length) && !meshCollider; i++)
             {
                 BoxCollider boxCollider = colliders.get();
                 boxCollider.isTrigger = true;
@@ -472,7 +463,7 @@ public class TerrainGenerator : MonoBehaviour
                 colliderTr.localPosition = new Vector3(0, partCollider.blocks[i].position.y, 0);
                 colliderTr.localEulerAngles = new Vector3(0, partCollider.blocks[i].position.x * Level.Instance.angleStep, 0);
                 boxCollider.enabled = true;
-                boxCollider.size = new Vector3(1, partCollider.blocks[i].size.y, partCollider.blocks[i].size.x + this.boxColliderOffset);
+                boxCollider.size = new Vector3(1, partCollider.blocks[i].size.y, partCollider.blocks[i].size.x + boxColliderOffset);
             }
             handler.Colliders = boxColliders;
         }
@@ -488,18 +479,17 @@ public class TerrainGenerator : MonoBehaviour
     public PartHandler generatePart(Part part, int rotation, int position, float spawnHeight)
     {
         TerrainRecorder.addRecord(part.id, rotation, position);
-        int height = AddTerrain(part, rotation, position, ref this.terrain);
+        int height = AddTerrain(part, rotation, position, ref terrain);
         Vector2[] uvs = part.vectors[rotation];
         PartHandler handler = handlers.get();
-        Material material = SceneSet.Instance.defMaterial;
-        handler.renderer.sharedMaterial = material;
+        handler.renderer.sharedMaterial = SceneSet.Instance.defMaterial;
         handler.filter.sharedMesh = part.meshes[rotation];
         SetColliderToPart(handler, part, rotation);
         // A negative spawnHeight counts from the landed column height and also marks the part as
         // upside.
         if (spawnHeight < 0)
         {
-            handler.transform.position = new Vector3(0, this.stayTerrain[position] + spawnHeight * Level.Instance.blockHeight, 0);
+            handler.transform.position = new Vector3(0, stayTerrain[position] + spawnHeight * Level.Instance.blockHeight, 0);
         }
         else
         {
@@ -531,11 +521,11 @@ public class TerrainGenerator : MonoBehaviour
         int planeLength = 0;
         int currentPlaneLength = 0;
         int currentHeight = -1;
-        for(int i = 0; i < this.terrain.Length; i++)
+        for(int i = 0; i < terrain.Length; i++)
         {
-            currentPlaneLength = currentHeight == this.terrain[i] ? currentPlaneLength + 1 : 1;
+            currentPlaneLength = currentHeight == terrain[i] ? currentPlaneLength + 1 : 1;
             planeLength = Mathf.Max(currentPlaneLength, planeLength);
-            currentHeight = this.terrain[i];
+            currentHeight = terrain[i];
         }
         return planeLength;
     }
@@ -550,16 +540,16 @@ public class TerrainGenerator : MonoBehaviour
         int currentPlaneLength = 0;
         int currentHeight = -1;
         int startMaxPlane = 0;
-        for (int i = 0; i < this.terrain.Length; i++)
+        for (int i = 0; i < terrain.Length; i++)
         {
-            if (minHeigt > this.terrain[i])
+            if (minHeigt > terrain[i])
             {
                 maxPlaneLength = 1;
                 currentPlaneLength = 1; 
                 startMaxPlane = i;
-                minHeigt = this.terrain[i];
+                minHeigt = terrain[i];
             }
-            if (currentHeight == this.terrain[i] && this.terrain[i] == minHeigt)
+            if (currentHeight == terrain[i] && terrain[i] == minHeigt)
             {
                 currentPlaneLength++;
             }
@@ -572,7 +562,7 @@ public class TerrainGenerator : MonoBehaviour
                 startMaxPlane = i + 1 - currentPlaneLength;
                 maxPlaneLength = currentPlaneLength;
             }
-            currentHeight = this.terrain[i];
+            currentHeight = terrain[i];
         }
         return new FillHoleInfo(maxPlaneLength, startMaxPlane);
     }
@@ -582,14 +572,14 @@ public class TerrainGenerator : MonoBehaviour
     /// </summary>
     public int getComplexity()
     {
-        int changeIndex = 0;
-        for (int i = 0; i < this.terrain.Length; i++)
+        int changeCount = 0;
+        for (int i = 0; i < terrain.Length; i++)
         {
-            int previousIndex = (i == 0) ? this.terrain.Length - 1 : i - 1;
+            int previousIndex = (i == 0) ? terrain.Length - 1 : i - 1;
             if (terrain[previousIndex] != terrain[i])
-                changeIndex++;
+                changeCount++;
         }
-        return changeIndex;
+        return changeCount;
     }
     [Inspect]
     public void ScanTerrain()
