@@ -183,9 +183,9 @@ public class TubeGenerator : MonoBehaviour
 
         // Four sections times nbSides quads, each quad two triangles of three indices; with 24
         // sides that gives 96 quads and 576 indices.
-        var nbTriangles = nbSides * 4;
-        var nbVertexes = nbTriangles * 2;
-        var nbIndices = nbVertexes * 3;
+        var nbQuads = nbSides * 4;
+        var nbTriangles = nbQuads * 2;
+        var nbIndices = nbTriangles * 3;
 
         var indices = new int[nbIndices];
 
