@@ -125,7 +125,7 @@ public class CircleMeshGenerator : MonoBehaviour {
                 // Copies the single test segment around the full circle, stepCount times for each
                 // test line.
                 GameObject _cube = Instantiate(cube, Vector3.up * h, Quaternion.Euler(0, i * 360f/stepCount, 0));
-                _cube.transform.parent = this.transform;
+                _cube.transform.parent = transform;
                 preview.Add(_cube);
             }
         }
@@ -140,7 +140,7 @@ public class CircleMeshGenerator : MonoBehaviour {
         // One seventh matches the seven columns of tiles used by edgeToTextureOffset.
         mesh = ManipulateUV(mesh, new Vector2(1/7f, 1/7f), Vector2.zero, 0, scaleOffset:true);
 
-        MeshFilter meshfilter = this.GetComponent<MeshFilter>();
+        MeshFilter meshfilter = GetComponent<MeshFilter>();
         if (meshfilter != null) meshfilter.mesh = mesh;
     }
 
@@ -152,7 +152,7 @@ public class CircleMeshGenerator : MonoBehaviour {
             GameObject cube = new GameObject("cube", typeof(MeshRenderer), typeof(MeshFilter));
             cube.GetComponent<MeshFilter>().sharedMesh = generatedShapes[i].mesh;
             cube.GetComponent<MeshRenderer>().sharedMaterials = materials;
-            cube.transform.parent = this.transform;
+            cube.transform.parent = transform;
             cube.transform.position = Vector3.up * 1f * i;
             cube.transform.eulerAngles = new Vector3(0, 12 * i, 0);
             preview.Add(cube);
