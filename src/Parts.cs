@@ -14,7 +14,7 @@ public class Parts : Singleton<Parts> {
 
 	[Inspect]
 	public void resetParts() {
-		this.parts = new PartDictionary ();
+		parts = new PartDictionary ();
 	}
 
 	public Part getPart() {
