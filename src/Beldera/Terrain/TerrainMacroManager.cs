@@ -49,22 +49,22 @@ namespace Beldera.Terrain
 		}
         public void generate()
         {
-            this._parsedTerrain = TerrainMatcher.parseTerrain(this.terrain);
+            _parsedTerrain = TerrainMatcher.parseTerrain(terrain);
         }
         [AdvancedInspector.Inspect]
         public string parsedResult
         {
             get
             {
-                this.generate();
+                generate();
                 string res = string.Empty;
-                if(this.parsedTerrain == null)
+                if(parsedTerrain == null)
                 {
                     return res;
                 }
-                for(int i = 0; i < this.parsedTerrain.Length; i++)
+                for(int i = 0; i < parsedTerrain.Length; i++)
                 {
-                    res += (this.parsedTerrain[i].mode + " " + this.parsedTerrain[i].treshold + ", ");
+                    res += (parsedTerrain[i].mode + " " + parsedTerrain[i].treshold + ", ");
                 }
                 return res;
             }
