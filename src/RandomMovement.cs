@@ -39,7 +39,7 @@ public class RandomMovement : ScenePart
 
     void Update()
     {
-        int finishedAmount = 0;
+        int movingAmount = 0;
         if (Mathf.Approximately(0, Time.timeScale))
             return;
 
@@ -59,8 +59,8 @@ public class RandomMovement : ScenePart
                                    );
                 // During ending, movement follows environment time, not Time.deltaTime.
                 t.position += t.rotation * localSpeed * (ending ? TimeScaler.enviromentDeltaTime : Time.deltaTime);
-                // Counts the objects that are still moving, even though the name says finished.
-                finishedAmount++;
+                // Counts the objects that are still moving.
+                movingAmount++;
             }
             else
             {
@@ -69,7 +69,7 @@ public class RandomMovement : ScenePart
         }
 
         // Once every object has reached endArea, the whole group is turned off and reset.
-        if (finishedAmount == 0 && ending)
+        if (movingAmount == 0 && ending)
         {
             gameObject.SetActive(false);
             ending = false;
