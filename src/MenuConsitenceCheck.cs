@@ -17,9 +17,9 @@ public class MenuConsitenceCheck : MonoBehaviour
         {
             LocalUser user = GameserverManager.LocalUser;
 
-            Dictionary<string, int> dic = new Dictionary<string, int>();
-            dic.Add("TOTAL_SCORE", Info.GetLevelScoreLimit(2) + 1);
-            user.UpdateStatistics(dic);
+            Dictionary<string, int> statistics = new Dictionary<string, int>();
+            statistics.Add("TOTAL_SCORE", Info.GetLevelScoreLimit(2) + 1);
+            user.UpdateStatistics(statistics);
 
             if(MoneyManager.GetMoneyAmount() < minMoneyOnStart)
             {

@@ -73,19 +73,19 @@ public class PromoteAsWalkrunSetup : ScriptableObject, AdvancedInspector.IInspec
         // The flag stops re-entry when the inspector reports a change during this update.
         if (!updating) { 
             updating = true;
-            foreach (KeyValuePair<string, bool> s in setup)
+            foreach (KeyValuePair<string, bool> entry in setup)
             {
-                if (s.Value)
+                if (entry.Value)
                 {
                     // Contains keeps the hash list free of duplicates.
-                    if (!walkrunStates.Contains(Animator.StringToHash(s.Key)))
+                    if (!walkrunStates.Contains(Animator.StringToHash(entry.Key)))
                     {
-                        walkrunStates.Add(Animator.StringToHash(s.Key));
+                        walkrunStates.Add(Animator.StringToHash(entry.Key));
                     }
                 }
                 else
                 {
-                    walkrunStates.Remove(Animator.StringToHash(s.Key));
+                    walkrunStates.Remove(Animator.StringToHash(entry.Key));
                 }
             }
             updating = false;
