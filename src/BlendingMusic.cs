@@ -162,10 +162,10 @@ public class BlendingMusic : MonoBehaviour
             animator.addAnimation(transform,
                 (data) =>
                 {
-                    float val = 1 - data.progress;
+                    float volume = 1 - data.progress;
                     for (int i = 0; i < sources.Length; i++)
                     {
-                        sources[i].volume = Mathf.Min(val, sources[i].volume);
+                        sources[i].volume = Mathf.Min(volume, sources[i].volume);
                     }
                 },
                 destroyFadeOutDuration,
@@ -278,11 +278,11 @@ public class BlendingMusic : MonoBehaviour
         animator.addAnimation(transform,
             (data) =>
             {
-                float val = Mathf.Lerp(originalPitch, amount, data.progress);
+                float pitch = Mathf.Lerp(originalPitch, amount, data.progress);
 
                 for (int i = 0; i < sources.Length; i++)
                 {
-                    sources[i].pitch = val;
+                    sources[i].pitch = pitch;
                 }
             },
             pitchChangeDuration,

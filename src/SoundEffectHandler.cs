@@ -37,20 +37,20 @@ public class SoundEffectHandler : MonoBehaviour
 
         // Format is "key" or "key;strength", where strength is either a number or the name of an
         // Animator float parameter.
-        string[] arr = effect.Split(';');
+        string[] parts = effect.Split(';');
 
-        if (arr.Length == 1)
+        if (parts.Length == 1)
         {
             // With no separator the whole string is the key, at strength 1.
             Singleton<SoundEffectPlayer, DontDestroyOnLoad>.Instance.play(effect, 1);
         }
         else
         {
-            float val;
+            float strength;
 
-            if (float.TryParse(arr[1], out val))
+            if (float.TryParse(parts[1], out strength))
             {
-                Singleton<SoundEffectPlayer, DontDestroyOnLoad>.Instance.play(arr[0], val);
+                Singleton<SoundEffectPlayer, DontDestroyOnLoad>.Instance.play(parts[0], strength);
             }
             else
             {
@@ -60,7 +60,7 @@ public class SoundEffectHandler : MonoBehaviour
                     BelderaLogger.CLogger.LogWarningFormat("#sounds# Attach sound effect handler to object with Animator for volume driven by parameter.");
                     return;
                 }
-                Singleton<SoundEffectPlayer, DontDestroyOnLoad>.Instance.play(arr[0], animator.GetFloat(arr[1]));
+                Singleton<SoundEffectPlayer, DontDestroyOnLoad>.Instance.play(parts[0], animator.GetFloat(parts[1]));
             }
         }
     }

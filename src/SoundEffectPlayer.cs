@@ -45,10 +45,10 @@ public class SoundEffectPlayer : Singleton<SoundEffectPlayer>
     public void beat(int beat)
     {
         // The set is copied first because entries are removed from it during the loop.
-        SoundEffectSetup[] arr = new SoundEffectSetup[waiting.Count];
-        waiting.CopyTo(arr);
+        SoundEffectSetup[] pending = new SoundEffectSetup[waiting.Count];
+        waiting.CopyTo(pending);
 
-        foreach (SoundEffectSetup setup in arr)
+        foreach (SoundEffectSetup setup in pending)
         {
             // anyBeat ignores half beats (beat 0), halfBeat plays on every call, and specificBeat
             // needs beat to equal syncOnBeat.
