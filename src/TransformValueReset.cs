@@ -34,7 +34,7 @@ public class TransformValueReset : StateMachineBehaviour {
                         atribute == Atribute.LocalEulerAngles ? tr.localEulerAngles :
                         atribute == Atribute.LocalPosition ? tr.localPosition : tr.position);
 
-		Vector3 vo = v;
+		Vector3 oldValue = v;
         // Only flagged axes take the configured value; e.g. x only with value (0,5,0) turns
         // (3,2,1) into (0,2,1).
         v = new Vector3((x ? value.x : v.x), (y ? value.y : v.y), (z ? value.z : v.z));
@@ -48,7 +48,7 @@ public class TransformValueReset : StateMachineBehaviour {
 		}else{
 			tr.position = v;
 		}
-		CLogger.LogFormat("Reseting {0} from {1} to {2}",atribute,vo,v);
+		CLogger.LogFormat("Reseting {0} from {1} to {2}",atribute,oldValue,v);
 		// Pauses the editor every time a reset happens.
 		Debug.Break();
 

@@ -328,14 +328,14 @@ public class TrickPreview : MonoBehaviour {
 
     public Vector2[] getTerrainFromString(string terrain)
     {
-        TerrainCondition[] cond = TerrainMatcher.parseTerrain(terrain);
-        List<Vector2> pos = new List<Vector2>();
+        TerrainCondition[] conditions = TerrainMatcher.parseTerrain(terrain);
+        List<Vector2> positions = new List<Vector2>();
         List<int> maxHeights = new List<int>();
-        for (int i = 0; i < cond.Length; i++)
+        for (int i = 0; i < conditions.Length; i++)
         {
             // Target height per column: equal keeps the threshold, greater adds one, smaller
             // subtracts one.
-            maxHeights.Add(cond[i].mode == ConditionMode.Equals ? cond[i].treshold : cond[i].mode == ConditionMode.Greater ? cond[i].treshold + 1 : cond[i].treshold - 1);
+            maxHeights.Add(conditions[i].mode == ConditionMode.Equals ? conditions[i].treshold : conditions[i].mode == ConditionMode.Greater ? conditions[i].treshold + 1 : conditions[i].treshold - 1);
         }
         // Shifts all columns up so the lowest target sits at zero; targets 2, -1, 3 become 3, 0, 4
         // blocks.
@@ -347,19 +347,19 @@ public class TrickPreview : MonoBehaviour {
         {
             for (int j = 0; j < maxHeights[i] + minHeightOffset; j++)
             {
-                pos.Add(new Vector2(i - centerOffset, j));
+                positions.Add(new Vector2(i - centerOffset, j));
                 // The first column is extended 4 blocks further left at the same heights, giving a
                 // run-up.
                 if(i == 0)
                 {
                     for(int k = 1; k <= 4; k++)
                     {
-                        pos.Add(new Vector2(i - centerOffset-k, j));
+                        positions.Add(new Vector2(i - centerOffset-k, j));
                     }
                 }
             }
         }
-        return pos.ToArray();
+        return positions.ToArray();
     }
 
 }
