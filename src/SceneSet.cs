@@ -28,7 +28,7 @@ public class SceneSet : Singleton<SceneSet,DestroyOnLoad>
 		public Color mainColor;
 		public Color[] cubeColors;
 
-		SceneSet _ss;
+		SceneSet _sceneSet;
 
 		public int backgroundId;
 		public Color background;
@@ -49,18 +49,18 @@ public class SceneSet : Singleton<SceneSet,DestroyOnLoad>
 
 		public Material getMaterial(int index)
 		{
-			return ss.cubeMaterials[index];
+			return sceneSet.cubeMaterials[index];
 		}
 
 		public Material getTransparentMaterial()
 		{
 			// Keeps the material's own alpha and takes only the RGB of the first cube colour.
-			float alpha = ss.transparentMaterial.color.a;
+			float alpha = sceneSet.transparentMaterial.color.a;
 			var col = cubeColors[0];
 			col.a = alpha;
 
-			ss.transparentMaterial.color = col;
-			return ss.transparentMaterial;
+			sceneSet.transparentMaterial.color = col;
+			return sceneSet.transparentMaterial;
 		}
 
 		public override string ToString()
@@ -68,12 +68,12 @@ public class SceneSet : Singleton<SceneSet,DestroyOnLoad>
 			return name;
 		}
 
-		public SceneSet ss
+		public SceneSet sceneSet
 		{
 			get
 			{
-				if (_ss == null) _ss = SceneSet.Instance;
-				return _ss;
+				if (_sceneSet == null) _sceneSet = SceneSet.Instance;
+				return _sceneSet;
 			}
 		}
 	}
@@ -154,8 +154,8 @@ public class SceneSet : Singleton<SceneSet,DestroyOnLoad>
 
 		backgroundAnimator.SetSimpleShader();
 
-		var m = BlendingMusic.Instance;
-		if (m != null) m.SetPitch(1);
+		var music = BlendingMusic.Instance;
+		if (music != null) music.SetPitch(1);
 
 	}
 
@@ -214,8 +214,8 @@ public class SceneSet : Singleton<SceneSet,DestroyOnLoad>
 					scenes[actualSc].sceneParts[i].hide();
 				}
 
-				var m = BlendingMusic.Instance;
-				if (m != null) m.SwitchToId(scenes[targetSc].musicId);
+				var music = BlendingMusic.Instance;
+				if (music != null) music.SwitchToId(scenes[targetSc].musicId);
 			}
 			lerp();
 		}
@@ -247,19 +247,19 @@ public class SceneSet : Singleton<SceneSet,DestroyOnLoad>
 		if (state != LevelStats.Instance.maxfloor + debugFloorOffset)
 		{
 			state = LevelStats.Instance.maxfloor + debugFloorOffset;
-			int s = targetSc;
+			int sceneId = targetSc;
 			// Searches from the highest level and takes the first whose start is below the floor.
 			// If none matches, the current target scene stays.
 			for (int i = levels.Length - 1; i >= 0; i--)
 			{
 				if (state > levels[i].start)
 				{
-					s = levels[i].sceneId;
+					sceneId = levels[i].sceneId;
 					levelId = i;
 					break;
 				}
 			}
-			targetSc = s;
+			targetSc = sceneId;
 		}
 
 		if (targetSc != actualSc)
