@@ -12,7 +12,7 @@ public class ClothSegment
     public int categoryId;
     public int cameraPositionId;
     public float anchorY;
-    private static List<Store.Category> cat;
+    private static List<Store.Category> cachedCategories;
 
     [Restrict("cats"), Inspect, Expandable(false)]
     public Store.Category category
@@ -26,10 +26,10 @@ public class ClothSegment
     {
         // The cached list is rebuilt only when the category count changes, so a swap keeping the
         // count stays stale.
-        if (cat == null || cat.Count != Store.StoreManager.Instance.categories.Count)
+        if (cachedCategories == null || cachedCategories.Count != Store.StoreManager.Instance.categories.Count)
         {
-            cat = new List<Store.Category>(System.Linq.Enumerable.Select(Store.StoreManager.Instance.categories, (kvp) => { return kvp.Value; }));
+            cachedCategories = new List<Store.Category>(System.Linq.Enumerable.Select(Store.StoreManager.Instance.categories, (kvp) => { return kvp.Value; }));
         }
-        return cat;
+        return cachedCategories;
     }
 }

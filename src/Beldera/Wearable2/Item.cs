@@ -171,7 +171,7 @@ namespace Beldera.Wearable2
 
 		[System.NonSerialized]
 		[HideInInspector]
-		public Item i;
+		public Item item;
 	}
 
 	[System.Serializable]

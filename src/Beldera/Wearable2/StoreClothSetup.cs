@@ -21,11 +21,9 @@ namespace Beldera.Wearable2
 				if (_ids == null || (lastLoad + 10 < Time.realtimeSinceStartup))
 				{
 					_ids = new Dictionary<int, string>();
-					var Pr = StoreManager.Instance.products;
-
-					foreach(KeyValuePair<int,Product> i in Pr)
+					foreach(KeyValuePair<int,Product> product in StoreManager.Instance.products)
 					{
-						if (i.Value.productType.Equals("WearableProduct")) _ids.Add(i.Key, i.Value.name);
+						if (product.Value.productType.Equals("WearableProduct")) _ids.Add(product.Key, product.Value.name);
 					}
 
 					lastLoad = Time.realtimeSinceStartup;

@@ -51,26 +51,26 @@ namespace Beldera.Wearable2
 
 		void loadItems()
 		{
-			List<Item> getter = new List<Item>();
+			List<Item> items = new List<Item>();
 
 			for (int i = 0; i < wearedIds.Length; i++)
 			{
-				getter.Add(cloth.GetItem(wearedIds[i]));
+				items.Add(cloth.GetItem(wearedIds[i]));
 			}
 
-			getter.Sort();
+			items.Sort();
 
-			toLoad = getter.ToArray();
+			toLoad = items.ToArray();
 		}
 
 		void deleteAllParts()
 		{
 			if (root == null) return;
 
-			Part[] items = root.GetComponentsInChildren<Part>(true);
-			for (int i = 0; i < items.Length; i++)
+			Part[] parts = root.GetComponentsInChildren<Part>(true);
+			for (int i = 0; i < parts.Length; i++)
 			{
-				DestroyImmediate(items[i].gameObject);
+				DestroyImmediate(parts[i].gameObject);
 			}
 		}
 
@@ -91,13 +91,13 @@ namespace Beldera.Wearable2
 			RenderTexture texture = new RenderTexture(TEXTURE_SIZE, TEXTURE_SIZE, 0);
 
 			//apply things
-			Category cat = Category.None;
+			Category wornCategories = Category.None;
 
 			for (int i = 0; i < toLoad.Length; i++)
 			{
 				if (toLoad[i] != null)
 				{
-					cat = cat | toLoad[i].category;
+					wornCategories = wornCategories | toLoad[i].category;
 
 				}
 			}
@@ -166,13 +166,13 @@ namespace Beldera.Wearable2
 						{
 							// The None category means the part always spawns. Any other category
 							// needs at least one worn item to share a flag with it.
-							if ((item.physicsObject[k].onlyWithCategory == Category.None) || (((item.physicsObject[k].onlyWithCategory & cat)) != 0))
+							if ((item.physicsObject[k].onlyWithCategory == Category.None) || (((item.physicsObject[k].onlyWithCategory & wornCategories)) != 0))
 							{
 								Transform parentTransform = root.Find(item.physicsObject[k].parentId.pathName);
 
-								var particle = ((GameObject)Instantiate(item.physicsObject[k].prefab.gameObject, parentTransform.position, parentTransform.rotation, parentTransform));
+								var spawnedPart = Instantiate(item.physicsObject[k].prefab.gameObject, parentTransform.position, parentTransform.rotation, parentTransform);
 
-								Renderer r = particle.GetComponent<Renderer>();
+								Renderer r = spawnedPart.GetComponent<Renderer>();
 
 								if (r != null)
 								{
@@ -238,7 +238,7 @@ namespace Beldera.Wearable2
 		{
 			Item selcted = cloth.GetItem(id);
 
-			List<int> last = new List<int>(wearedIds);
+			List<int> newIds = new List<int>(wearedIds);
 
 			// A slot layer holds one item, so the first worn item on the same layer is removed
 			// before the new one is added.
@@ -248,15 +248,15 @@ namespace Beldera.Wearable2
 				{
 					if (cloth.GetItem(wearedIds[i]).layer == selcted.layer)
 					{
-						last.Remove(wearedIds[i]);
+						newIds.Remove(wearedIds[i]);
 						break;
 					}
 				}
 			}
 
-			last.Add(id);
+			newIds.Add(id);
 
-			wearedIds = last.ToArray();
+			wearedIds = newIds.ToArray();
 
 			if (forceUpdate) UpdateCloths();
 		}
