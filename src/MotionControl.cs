@@ -70,7 +70,7 @@ public class MotionControl : MonoBehaviour
     {
         // When correctAngle is off, the reported direction is the opposite of realDirection, so
         // directionAngle and step positions flip with it.
-        get { return correctAngle ? (Direction) data.direction : (realDirection == Direction.Left ? Direction.Right : Direction.Left); }
+        get { return correctAngle ? data.direction : (realDirection == Direction.Left ? Direction.Right : Direction.Left); }
         set
         {
             // Both the stored and the real direction are written together; turn() reads
@@ -421,7 +421,7 @@ public class MotionControl : MonoBehaviour
             mp.SetFloat(mp.deltaY, massDirection.y); //Send data about Y velocity of mass ceter
             // Converts forward distance into an angle on the circle. Example: with 36 circle
             // steps, z = 0.5 gives 0.5 / 36 * 360 = 5 degrees, with the sign flipped for Left.
-            float angle = realDirection == Direction.Left ? -localMove.z / (float)level.circleSteps * 360f : localMove.z / (float)level.circleSteps * 360f; //Calculate rotation
+            float angle = realDirection == Direction.Left ? -localMove.z / level.circleSteps * 360f : localMove.z / level.circleSteps * 360f; //Calculate rotation
             Vector3 calcPosition = plTrans.position; //start position is last position
             if (!correctAngle)
             {
