@@ -341,8 +341,7 @@ public class PointCollisionController : MonoBehaviour
                     // corrections of 0.2 and 0.4 give an average of 0.3.
                     if (size < 1)
                     {
-                        var stabilize = corr;
-                        avgCorrection += stabilize;
+                        avgCorrection += corr;
                         corrections++;
                     }
                 }
