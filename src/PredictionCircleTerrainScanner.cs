@@ -28,7 +28,7 @@ public class PredictionCircleTerrainScanner : CircleTerrainScanner
     [SerializeField] private Level level;
     private int startEdgeReference;
     private int playerFloor;
-    private int lastDistanceToGround;
+    private int lastPlayerFloor;
     private int updatedAtFrame;
 
 
@@ -73,8 +73,8 @@ public class PredictionCircleTerrainScanner : CircleTerrainScanner
             return true;
         }
 
-        var stors = terrainGenerator.activeColumns.activeFallings;
-        if (stors == null)
+        var fallings = terrainGenerator.activeColumns.activeFallings;
+        if (fallings == null)
         {
             return true;
         }
@@ -82,7 +82,7 @@ public class PredictionCircleTerrainScanner : CircleTerrainScanner
         var heights = new float[6 + 1];
         for (int i = 0; i < 6 + 1; i++)
         {
-            var part = stors[
+            var part = fallings[
                 CollisionResolver.normalizeStep(playerPos + i * (int)mc.direction)
             ].Peek();
 
@@ -163,12 +163,12 @@ public class PredictionCircleTerrainScanner : CircleTerrainScanner
 
         int direction = (int)mc.direction;
 
-        if (playerFloor != lastDistanceToGround)
+        if (playerFloor != lastPlayerFloor)
         {
             LevelOperations.Instance.call(new PlayerHeightChanged(playerFloor));
         }
 
-        lastDistanceToGround = playerFloor;
+        lastPlayerFloor = playerFloor;
 
         forwardEdge = false;
 
@@ -183,7 +183,7 @@ public class PredictionCircleTerrainScanner : CircleTerrainScanner
         var front = mc.isRunning? 4: 0;
 
 
-        var f2 = terrainGenerator.getPredictedHeight(
+        var heightBehind = terrainGenerator.getPredictedHeight(
             CollisionResolver.normalizeStep(playerPos - direction),
             1f / front,
             playerPos);
@@ -302,8 +302,8 @@ public class PredictionCircleTerrainScanner : CircleTerrainScanner
             if (i == 1)
 
             {
-                var s = terrainGenerator.activeColumns.activeFallings[j].Peek();
-                mc.mp.SetFloat(mc.mp.fall0, s==null?50: s.transform.position.y - s.destinationY);
+                var falling = terrainGenerator.activeColumns.activeFallings[j].Peek();
+                mc.mp.SetFloat(mc.mp.fall0, falling==null?50: falling.transform.position.y - falling.destinationY);
             }
 
             if (i == 0)
