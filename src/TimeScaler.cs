@@ -186,10 +186,10 @@ public class TimeScaler : Singleton<TimeScaler, DestroyOnLoad>
     /// <summary>
     /// Set easy smoothnes 
     /// </summary>
-    /// <param name="sp"></param>
-    public static void setSmoothnes(float sp)
+    /// <param name="duration"></param>
+    public static void setSmoothnes(float duration)
     {
-        Instance.transitionDuration = sp;
+        Instance.transitionDuration = duration;
     }
 
     /// <summary>
