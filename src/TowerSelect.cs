@@ -87,7 +87,7 @@ public class TowerSelect : MonoBehaviour
         }
         // The tower strip is offset by scrollMultiplier per index; for index 2 that is twice
         // scrollMultiplier.
-        scrolledObject.localPosition = scrolledObject.localPosition = scrollMultiplier * ((float)entryTower);
+        scrolledObject.localPosition = scrollMultiplier * ((float)entryTower);
         bonusesGui.SetActive(false);
         moveStart = false;
     }
