@@ -19,7 +19,7 @@ public class EnergyControl : MonoBehaviour
 		
 	}
 
-	void useEnergy(float energy)
+	void getEnergy(float energy)
 	{
 		// Drains the amount, clamped at zero.
 		this.energy = Mathf.Max(0.0f, this.energy - energy);
