@@ -37,7 +37,7 @@ namespace Bonusator
             manager = Singleton<BonusManager, DestroyOnLoad>.Instance;
             tutorial = Singleton<Level, DestroyOnLoad>.Instance.GetComponent<TutorialManager>();
 
-            this.spawnable = new System.Collections.Generic.List<Bonus>();
+            spawnable = new System.Collections.Generic.List<Bonus>();
             preloaded = new System.Collections.Generic.List<AbstractBonusPoint>();
             // spawnable and preloaded get one entry per bonus with a pickup, so both lists always
             // have the same count.
@@ -48,10 +48,10 @@ namespace Bonusator
                     spawnable.Add(manager.bonuses[i]);
                     // Every pickup is created once up front and kept inactive; spawning just moves
                     // and activates it.
-                    AbstractBonusPoint spawned = GameObject.Instantiate(manager.bonuses[i].inGameSpawnObject) as AbstractBonusPoint;
-                    spawned.gameObject.SetActive(false);
-                    spawned.info = manager.bonuses[i];
-                    preloaded.Add(spawned);
+                    AbstractBonusPoint point = GameObject.Instantiate(manager.bonuses[i].inGameSpawnObject);
+                    point.gameObject.SetActive(false);
+                    point.info = manager.bonuses[i];
+                    preloaded.Add(point);
                 }
             }
         }
@@ -139,8 +139,8 @@ namespace Bonusator
             ShuffleBonuses();
             // The int Range already returns a whole number below Count, so the rounding does not
             // change it.
-            lastSpawned = Mathf.RoundToInt( (float)UnityEngine.Random.Range(0, spawnable.Count));
-            int piv = lastSpawned;
+            lastSpawned = Mathf.RoundToInt( UnityEngine.Random.Range(0, spawnable.Count));
+            int start = lastSpawned;
             // Walks round the shuffled list once from a random start and gives up when back at the
             // start, so the loop always ends.
             while(true)
@@ -152,7 +152,7 @@ namespace Bonusator
                 }
 
                 lastSpawned = (lastSpawned + 1) % spawnable.Count;
-                if(lastSpawned == piv)
+                if(lastSpawned == start)
                 {
                     BelderaLogger.CLogger.LogWarningFormat("#bonus# now bonus that can be spwaned!");
                     return null;
