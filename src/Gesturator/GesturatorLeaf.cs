@@ -136,14 +136,14 @@ namespace Gesturator
 			// Sub-leaves are built from the prefab at double scale and placed first among the
 			// children, so they render behind this leaf.
 			if (generateLeafFromPrefab != null) {
-				var obj= GameObject.Instantiate (generateLeafFromPrefab, Vector3.zero, Quaternion.identity) as GameObject;
-				obj.transform.SetParent (transform);
-				obj.transform.SetAsFirstSibling ();
-				obj.name = transform.name + " subleafs";
-				leafs = obj.GetComponentsInChildren<GesturatorLeaf> ();
-				obj.transform.rotation = transform.rotation;
-				obj.transform.localScale = new Vector3 (2f, 2f, 2f);
-				obj.transform.localPosition = Vector3.zero;
+				var subleafs= GameObject.Instantiate (generateLeafFromPrefab, Vector3.zero, Quaternion.identity);
+				subleafs.transform.SetParent (transform);
+				subleafs.transform.SetAsFirstSibling ();
+				subleafs.name = transform.name + " subleafs";
+				leafs = subleafs.GetComponentsInChildren<GesturatorLeaf> ();
+				subleafs.transform.rotation = transform.rotation;
+				subleafs.transform.localScale = new Vector3 (2f, 2f, 2f);
+				subleafs.transform.localPosition = Vector3.zero;
 			}
 
 			// New leaves start at zero scale, which means hidden.
@@ -170,8 +170,8 @@ namespace Gesturator
 			// gesturator from this leaf.
 			this.gesturator = gl.gesturator;
 			gesturator.setMaxLevel (getLevel () + 1);
-			foreach( var x in leafs)
-				x.setParent(this);
+			foreach( var leaf in leafs)
+				leaf.setParent(this);
 		}
 		public virtual bool isAllowed () {
 			if (gesturator != null) {
