@@ -151,15 +151,15 @@ namespace Gesturator
 
         bool under(GesturatorLeaf leaf)
         {
-            Vector3[] c = new Vector3[4];
-            leaf.image.rectTransform.GetWorldCorners(c);
-            Vector2 p = getMousePosition();
+            Vector3[] corners = new Vector3[4];
+            leaf.image.rectTransform.GetWorldCorners(corners);
+            Vector2 pointer = getMousePosition();
             for (int i = 0; i < 4; i++)
             {
-                Vector2 a = c[i], b = c[(i + 1) % 4];
+                Vector2 a = corners[i], b = corners[(i + 1) % 4];
                 // The corners go clockwise, so a point inside is right of every edge (a hidden,
                 // zero-sized leaf has none).
-                if ((b.x - a.x) * (p.y - a.y) - (b.y - a.y) * (p.x - a.x) >= 0f)
+                if ((b.x - a.x) * (pointer.y - a.y) - (b.y - a.y) * (pointer.x - a.x) >= 0f)
                 {
                     return false;
                 }
