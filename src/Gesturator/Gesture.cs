@@ -163,9 +163,9 @@ namespace Gesturator {
 
             // Conditions work as toggles: only those whose result differs from the current verdict
             // are evaluated.
-            bool r = defaultAllowed;
-            GestureCondition allowedByCondition_ = null;
-            CheckPosition allowedByCheckPosition_ = null;
+            bool allowed = defaultAllowed;
+            GestureCondition allowingCondition = null;
+            CheckPosition previousCheckPosition = null;
 
             if (deepLog) {
                 deepLogHistory.Add("START OF DEEPLOG *************************** \n gesture: " + gesture);
@@ -177,30 +177,30 @@ namespace Gesturator {
                 }
                 // Later check positions are tried only while the gesture is still disallowed; the
                 // first position can decide either way.
-                if (r && cpId > 0) {
+                if (allowed && cpId > 0) {
                     break;
                 }
                 // Consecutive identical check positions are not evaluated twice.
-                if (allowedByCheckPosition_ != context.checkPositions[cpId]) {
+                if (previousCheckPosition != context.checkPositions[cpId]) {
                     for (int i = 0; conditions != null && i < conditions.Length; i++) {
-                        if (conditions[i].result != r) {
+                        if (conditions[i].result != allowed) {
                             // A from-state of 0 matches any animator state.
                             if ((conditions[i]._fromState == context.checkPositions[cpId].stateHash) || (conditions[i]._fromState == 0)) {
-                                bool cd = conditions[i].conditionResult(context, context.checkPositions[cpId]);
+                                bool holds = conditions[i].conditionResult(context, context.checkPositions[cpId]);
                                 if (deepLog) {
-                                    deepLogHistory.Add(i + " cond " + conditions[i] + " = " + cd);
+                                    deepLogHistory.Add(i + " cond " + conditions[i] + " = " + holds);
                                 }
-                                if (cd) {
-                                    r = conditions[i].result;
+                                if (holds) {
+                                    allowed = conditions[i].result;
                                     // Destination fields are copied only when a condition allows,
                                     // so a later remove keeps the last allowing data.
-                                    if (r) {
+                                    if (allowed) {
                                         stepAfterState = conditions[i].stepAfterStateWithOffset;
                                         autoRun = conditions[i].autoRun;
                                         destinationState = conditions[i]._toState;
                                         alias = conditions[i].alias;
-                                        allowedByCondition_ = conditions[i];
-                                        allowedByCondition = allowedByCondition_;
+                                        allowingCondition = conditions[i];
+                                        allowedByCondition = allowingCondition;
                                     }
                                 }
                                 allowedByCheckPosition = cpId;
@@ -208,15 +208,15 @@ namespace Gesturator {
                         }
                     }
                 }
-                allowedByCheckPosition_ = context.checkPositions[cpId];
-                allowedByCondition = allowedByCondition_;
+                previousCheckPosition = context.checkPositions[cpId];
+                allowedByCondition = allowingCondition;
             }
 
             if (deepLog) {
-                deepLogHistory.Add("result: " + r);
+                deepLogHistory.Add("result: " + allowed);
             }
 
-            isAllowed = r;
+            isAllowed = allowed;
         }
 
         public Gesture(GesturatorRoot context) {
