@@ -21,7 +21,7 @@ namespace Gesturator
         /// State list for the inspector, built once and shared by all conditions; states added
         /// later do not appear.
         /// </summary>
-        static string[] l = null;
+        static string[] stateList = null;
 
         [AdvancedInspector.Inspect("inspectIfNotDerived")]
         public bool result;
@@ -122,21 +122,21 @@ namespace Gesturator
         public IList getStates()
         {
 
-            if (l == null) {
-                List<string> l_ = new List<string>();
-                l_.Add("Any state");
+            if (stateList == null) {
+                List<string> states = new List<string>();
+                states.Add("Any state");
                 if (AnimatorStateSniffer.Exists)
                 {
-                    l_.AddRange(AnimatorStateSniffer.Instance.stateNames);
+                    states.AddRange(AnimatorStateSniffer.Instance.stateNames);
                 }
                 else
                 {
-                    l_.Add("! Missing AnimatorStateSniffer in scene to build select.");
+                    states.Add("! Missing AnimatorStateSniffer in scene to build select.");
                 }
 
-                l = l_.ToArray();
+                stateList = states.ToArray();
             }
-            return l;
+            return stateList;
         }
 
         bool inspectIfNotDerived()
