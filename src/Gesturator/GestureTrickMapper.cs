@@ -43,24 +43,24 @@ namespace Gesturator {
             updateAllowByStates();
             foreach (KeyValuePair<int, Gesture> g in gestureDb.data)
             {
-                foreach (GestureCondition t in g.Value.conditions)
+                foreach (GestureCondition condition in g.Value.conditions)
                 {
-                    if (t is AutoGestureCondition)
+                    if (condition is AutoGestureCondition)
                     {
-                        AutoTerrainCheck gg = ((AutoGestureCondition)t).gesture;
+                        AutoTerrainCheck check = ((AutoGestureCondition)condition).gesture;
                         // fromTransition must contain " -> "; the part after the arrow is the
                         // state name that is looked up.
-                        string from = gg.fromTransition.Split(new string[] { " -> " }, StringSplitOptions.None)[1];
+                        string stateName = check.fromTransition.Split(new string[] { " -> " }, StringSplitOptions.None)[1];
 
-                        if (allowByStates.ContainsKey(from))
+                        if (allowByStates.ContainsKey(stateName))
                         {
-                            gg.purchased = allowByStates[from];
+                            check.purchased = allowByStates[stateName];
                         }
                         else
                         {
                             // States with no trick entry count as purchased, so terrain rules for
                             // them are never blocked.
-                            gg.purchased = true;
+                            check.purchased = true;
                         }
 
                     }
@@ -79,11 +79,11 @@ namespace Gesturator {
                 // Two gestures with the same code make Add throw.
                 mapper.Add(g.Value.gesture, trickList);
             }
-            foreach (KeyValuePair<int, TrickInfo> tr_ in trickInfoDb.data)
+            foreach (KeyValuePair<int, TrickInfo> trick in trickInfoDb.data)
             {
-                if (mapper.ContainsKey(tr_.Value.gesture))
+                if (mapper.ContainsKey(trick.Value.gesture))
                 {
-                    mapper[tr_.Value.gesture].Add(tr_.Value);
+                    mapper[trick.Value.gesture].Add(trick.Value);
                 }
             }
 
@@ -95,21 +95,21 @@ namespace Gesturator {
                 // numbers follow that order.
                 mapper[g.Value.gesture].Sort();
                 g.Value.tricks = mapper[g.Value.gesture];
-                List<int> l = new List<int>();
+                List<int> slots = new List<int>();
 
-                foreach (TrickInfo tr_ in mapper[g.Value.gesture]) {
+                foreach (TrickInfo trick in mapper[g.Value.gesture]) {
                     // Only purchasable originals get a slot; default tricks and aliases are left
                     // out.
-                    if (!tr_.defaultAllowed && tr_.similarTo == -1) {
+                    if (!trick.defaultAllowed && trick.similarTo == -1) {
                         // -1 marks a slot whose trick is not yet owned; the slot itself still
                         // exists.
-                        l.Add(tr_.userData > 0 || tr_.defaultAllowed ? tr_.id : -1);
+                        slots.Add(trick.userData > 0 || trick.defaultAllowed ? trick.id : -1);
                         // Slots are 1-based: the first purchasable trick of a gesture gets slot 1.
-                        slotForTrick.Add(tr_.id, l.Count);
+                        slotForTrick.Add(trick.id, slots.Count);
                     }
                 }
 
-                trickAllow.Add(g.Value.gesture, l.ToArray());
+                trickAllow.Add(g.Value.gesture, slots.ToArray());
                 // Availability depends on the tricks just assigned, so it is resolved here rather
                 // than before.
                 g.Value.resolveAvailability();
