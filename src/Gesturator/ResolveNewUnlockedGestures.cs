@@ -21,8 +21,8 @@ namespace Gesturator {
 
         void ResolveNewGestures()
         {
-            Task t;
-            this.StartCoroutineAsync(ResolveNewGesturesAsync(), out t);
+            Task task;
+            this.StartCoroutineAsync(ResolveNewGesturesAsync(), out task);
             Debug.Log("xxxx resolve end game variants ");
         }
 
