@@ -39,8 +39,8 @@ namespace Gesturator {
                 macro = new TerrainMacro(string.Empty, terrain);
                 macro.generate();
             }
-            int[] afterStep = context.mc.terrain.predictedTerrain;
-            int lastStep = 0;
+            int[] predictedTerrain = context.mc.terrain.predictedTerrain;
+            int lastHeight = 0;
             int dir = context.direction;
             for (int step = 0; step <= 10; step++) {
                 // Steps wrap around; step times dir walks backwards when the direction is
@@ -53,17 +53,17 @@ namespace Gesturator {
                     return true;
                 }
                 // Higher ground ahead blocks the search.
-                if (afterStep[targetStep] > checkPosition.height) {
+                if (predictedTerrain[targetStep] > checkPosition.height) {
                     return false;
                 }
                 // A drop ends the search only after the first step, and only if the previous step
                 // was not at the current height.
-                if (afterStep[targetStep] < checkPosition.height && (step > 0) && (lastStep != checkPosition.height)) {
+                if (predictedTerrain[targetStep] < checkPosition.height && (step > 0) && (lastHeight != checkPosition.height)) {
                     return false;
                 }
                     
 
-                lastStep = afterStep[targetStep];
+                lastHeight = predictedTerrain[targetStep];
 
 
                 // Without autoRun only the current step is tested.
